@@ -1,0 +1,22 @@
+using System.Text.Json.Serialization;
+
+namespace ALLALIO.RCLComponent.Data;
+
+/// <summary>
+/// Hubtel configuration properties.
+/// </summary>
+public class HubtelConfig {
+	/// <summary>
+	/// Static, so one value is shared process-wide rather than held per instance.
+	/// </summary>
+	public static string ClientId { get; set; }
+	public static string ClientSecret { get; set; }
+	public static string Sender { get; set; }
+
+	/// <summary>
+	/// Constructor
+	/// </summary>
+	public HubtelConfig()
+	{
+	}
+}

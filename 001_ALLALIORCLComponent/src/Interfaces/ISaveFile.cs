@@ -1,0 +1,10 @@
+namespace ALLALIO.RCLComponent.Interfaces;
+
+public interface ISaveFile
+{
+    /// <summary>
+    /// Writes the stream under the given file name.
+    /// </summary>
+    Task Save(string filename, MemoryStream stream, CancellationToken cancellationToken);
+    
+}
