@@ -1,7 +1,6 @@
 using Couchbase;
 using Couchbase.KeyValue;
 using Couchbase.Lite.Logging;
-using Couchbase.Toys.Model;
 using ALLALIO.RCLComponent.Interfaces;
 using Microsoft.Extensions.Configuration;
 using Couchbase.Extensions.DependencyInjection;

@@ -1,8 +1,5 @@
-using ALLALIO.RCLComponent.Browser;
 using ALLALIO.RCLComponent.Data;
 using ALLALIO.RCLComponent.Interfaces;
-using ALLALIO.RCLComponent.Logger;
-using ALLALIO.RCLComponent.Authorization;
 using ALLALIO.RCLComponent.Shared;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;

@@ -1,9 +1,7 @@
 using Couchbase.Lite;
 using Couchbase.Lite.Query;
 using ALLALIO.RCLComponent.Data;
-using ALLALIO.RCLComponent.Data.ViewModels;
 using ALLALIO.RCLComponent.Data.Models;
-using ALLALIO.RCLComponent.Data.Services;
 using ALLALIO.RCLComponent.Shared;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;

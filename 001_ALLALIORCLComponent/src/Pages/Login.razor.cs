@@ -1,10 +1,6 @@
-using ALLALIO.RCLComponent.Authorization;
-using ALLALIO.RCLComponent.Browser;
 using ALLALIO.RCLComponent.Data;
 using ALLALIO.RCLComponent.Data.Models;
-using ALLALIO.RCLComponent.Data.Repository;
 using ALLALIO.RCLComponent.Interfaces;
-using ALLALIO.RCLComponent.Logger;
 using ALLALIO.RCLComponent.Services;
 using ALLALIO.RCLComponent.Shared;
 using Microsoft.AspNetCore.Authorization;

@@ -1,13 +1,8 @@
-using ALLALIO.RCLComponent.Authorization;
-using ALLALIO.RCLComponent.Browser;
 using ALLALIO.RCLComponent.Data;
 using ALLALIO.RCLComponent.Data.Models;
-using ALLALIO.RCLComponent.Data.Repository;
 using ALLALIO.RCLComponent.Data.ViewModel;
 using ALLALIO.RCLComponent.Extensions;
 using ALLALIO.RCLComponent.Interfaces;
-using ALLALIO.RCLComponent.Interfaces.IProviders;
-using ALLALIO.RCLComponent.Logger;
 using ALLALIO.RCLComponent.Services;
 using ALLALIO.RCLComponent.Shared;
 using ALLALIO.RCLComponent.Utilities;

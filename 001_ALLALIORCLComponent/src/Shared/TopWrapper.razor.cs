@@ -1,6 +1,5 @@
 using System.Security.Claims;
 using CommunityToolkit.Mvvm.Messaging;
-using ALLALIO.RCLComponent.Authentication;
 using ALLALIO.RCLComponent.Data.Repositories;
 using ALLALIO.RCLComponent.Interfaces;
 using ALLALIO.RCLComponent.Services;

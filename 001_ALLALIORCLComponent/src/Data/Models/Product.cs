@@ -1,4 +1,3 @@
-using ALLALIO.RCLComponent.Abstract.Domain;
 using System;
 using System.Collections.Generic;
 using System.Text.Json;

@@ -1,4 +1,3 @@
-using ALLALIO.RCLComponent.Abstract.Domain;
 using System;
 using System.Text.Json;
 using System.Text.Json.Serialization;

@@ -15,7 +15,6 @@ using ALLALIO.RCLComponent.Data.Constants;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using ALLALIO.RCLComponent.Data.ViewModel;
-using ALLALIO.RCLComponent.Pages.GenPage;
 using ALLALIO.RCLComponent.Interfaces;
 using Microsoft.JSInterop;
 

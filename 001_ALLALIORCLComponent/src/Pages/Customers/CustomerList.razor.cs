@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using Couchbase.Lite;
 using Couchbase.Lite.Query;
 using ALLALIO.RCLComponent.Data.Constants;
-using ALLALIO.RCLComponent.Data.Messages;
 using ALLALIO.RCLComponent.Data.Models;
 using ALLALIO.RCLComponent.Data.ViewModel;
 using ALLALIO.RCLComponent.Interfaces;

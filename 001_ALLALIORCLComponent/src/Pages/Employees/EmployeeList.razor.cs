@@ -8,7 +8,6 @@ using Couchbase.Lite.Query;
 
 using ALLALIO.RCLComponent.Data;
 using ALLALIO.RCLComponent.Data.Constants;
-using ALLALIO.RCLComponent.Data.Extentions;
 using ALLALIO.RCLComponent.Data.Models;
 using ALLALIO.RCLComponent.Data.Repositories;
 using ALLALIO.RCLComponent.Data.ViewModel;

@@ -19,7 +19,6 @@ namespace ALLALIO.RCLComponent.Pages.Orders
     using Syncfusion.Blazor.Calendars;
     using Syncfusion.Blazor.Inputs;
     using Syncfusion.Blazor.SplitButtons;
-    using ALLALIO.RCLComponent.Data.Filters;
     using ALLALIO.RCLComponent.Data.ViewModel;
     using ALLALIO.RCLComponent.Shared;
     using Microsoft.AspNetCore.Components.Forms;

@@ -1,7 +1,6 @@
 using Append.Blazor.Printing;
 using Couchbase.Lite;
 using Couchbase.Lite.Query;
-using ALLALIO.RCLComponent.Constants;
 using ALLALIO.RCLComponent.Data.Constants;
 using ALLALIO.RCLComponent.Data.Models;
 using ALLALIO.RCLComponent.Data.Repositories;

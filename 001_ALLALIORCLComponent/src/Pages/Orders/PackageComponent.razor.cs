@@ -2,7 +2,6 @@ using Append.Blazor.Printing;
 using Couchbase.Lite.Query;
 using Couchbase.Lite;
 using ALLALIO.RCLComponent.Data.Constants;
-using ALLALIO.RCLComponent.Data.Helpers;
 using ALLALIO.RCLComponent.Data.Models;
 using ALLALIO.RCLComponent.Data.Repositories;
 using ALLALIO.RCLComponent.Data.ViewModel;

@@ -18,7 +18,6 @@ using Syncfusion.Blazor.Grids;
 using Syncfusion.Blazor.PivotView;
 using System.Collections;
 using System.Linq.Expressions;
-using ALLALIO.RCLComponent.Data.Enums;
 using Syncfusion.Blazor.Calendars;
 using Syncfusion.Blazor.Charts;
 using Syncfusion.Blazor.Navigations;

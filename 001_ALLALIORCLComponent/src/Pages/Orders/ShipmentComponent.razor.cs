@@ -11,7 +11,6 @@ using Microsoft.Extensions.Options;
 using Syncfusion.Blazor.DropDowns;
 using System.Linq;
 using System.Linq.Expressions;
-using ALLALIO.RCLComponent.Data.Domain;
 using ALLALIO.RCLComponent.Interfaces;
 using System.Threading.Channels;
 using static Csv.CsvReader;

@@ -1,8 +1,6 @@
 using Couchbase.Lite;
 using ALLALIO.RCLComponent.Data.Models;
 using ALLALIO.RCLComponent.Data.ViewModel;
-using ALLALIO.RCLComponent.Utilities.Constants;
-using ALLALIO.RCLComponent.Authentication;
 using ALLALIO.RCLComponent.Data.Repositories;
 using ALLALIO.RCLComponent.Interfaces;
 using Microsoft.AspNetCore.Authorization;

@@ -4,7 +4,6 @@ using ALLALIO.RCLComponent.Data.Models;
 using Couchbase.Lite;
 using Syncfusion.Blazor.Grids;
 using ALLALIO.RCLComponent.Interfaces;
-using ALLALIO.RCLComponent.Service;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;

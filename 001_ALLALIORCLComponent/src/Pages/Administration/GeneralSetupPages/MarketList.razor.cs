@@ -3,7 +3,6 @@ using Couchbase.Lite.Query;
 using ALLALIO.RCLComponent.Data.Constants;
 using ALLALIO.RCLComponent.Data.Models;
 using ALLALIO.RCLComponent.Data.ViewModel;
-using ALLALIO.RCLComponent.Pages.Administration.EmployeeRates;
 using ALLALIO.RCLComponent.Shared;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

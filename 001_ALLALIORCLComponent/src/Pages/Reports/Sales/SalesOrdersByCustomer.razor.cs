@@ -26,7 +26,6 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Sales
 	using Syncfusion.Blazor.Charts;
 	using Syncfusion.XlsIO;
 	using System.Data;
-	using ALLALIO.RCLComponent.Shared.Components;
 
 	[Authorize]
 	[Route("/report/sales/salesordersbycustomer")]

@@ -1,0 +1,6 @@
+namespace ALLALIO.AppUI;
+
+public static class Program
+{
+    public static void Main(string[] args) { }
+}
