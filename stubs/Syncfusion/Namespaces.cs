@@ -16,7 +16,6 @@ namespace Syncfusion.Blazor.Popups.Internal { public sealed class BlazorPopupsIn
 namespace Syncfusion.Blazor.SfPdfViewer { public sealed class BlazorSfPdfViewerNamespaceMarker { } }
 namespace Syncfusion.Blazor.SplitButtons { public sealed class BlazorSplitButtonsNamespaceMarker { } }
 namespace Syncfusion.Drawing { public sealed class DrawingNamespaceMarker { } }
-namespace Syncfusion.Licensing { public sealed class LicensingNamespaceMarker { } }
 namespace Syncfusion.Pdf { public sealed class PdfNamespaceMarker { } }
 namespace Syncfusion.Pdf.Barcode { public sealed class PdfBarcodeNamespaceMarker { } }
 namespace Syncfusion.Pdf.Graphics { public sealed class PdfGraphicsNamespaceMarker { } }
