@@ -2,7 +2,6 @@
 // imports, so every using resolves; the real stand-in types live beside these in the folder of each namespace.
 namespace Syncfusion.Blazor.Calendars { public sealed class BlazorCalendarsNamespaceMarker { } }
 namespace Syncfusion.Blazor.Charts { public sealed class BlazorChartsNamespaceMarker { } }
-namespace Syncfusion.Blazor.Data { public sealed class BlazorDataNamespaceMarker { } }
 namespace Syncfusion.Blazor.Data.Internal { public sealed class BlazorDataInternalNamespaceMarker { } }
 namespace Syncfusion.Blazor.DropDowns { public sealed class BlazorDropDownsNamespaceMarker { } }
 namespace Syncfusion.Blazor.DropDowns.Internal { public sealed class BlazorDropDownsInternalNamespaceMarker { } }
