@@ -12,12 +12,6 @@ namespace Syncfusion.Blazor.PivotView { public sealed class BlazorPivotViewNames
 namespace Syncfusion.Blazor.PivotView.Internal { public sealed class BlazorPivotViewInternalNamespaceMarker { } }
 namespace Syncfusion.Blazor.Popups { public sealed class BlazorPopupsNamespaceMarker { } }
 namespace Syncfusion.Blazor.Popups.Internal { public sealed class BlazorPopupsInternalNamespaceMarker { } }
-namespace Syncfusion.Blazor.SfPdfViewer { public sealed class BlazorSfPdfViewerNamespaceMarker { } }
 namespace Syncfusion.Blazor.SplitButtons { public sealed class BlazorSplitButtonsNamespaceMarker { } }
-namespace Syncfusion.Drawing { public sealed class DrawingNamespaceMarker { } }
-namespace Syncfusion.Pdf { public sealed class PdfNamespaceMarker { } }
-namespace Syncfusion.Pdf.Barcode { public sealed class PdfBarcodeNamespaceMarker { } }
-namespace Syncfusion.Pdf.Graphics { public sealed class PdfGraphicsNamespaceMarker { } }
-namespace Syncfusion.Pdf.Grid { public sealed class PdfGridNamespaceMarker { } }
 namespace Syncfusion.PdfExport { public sealed class PdfExportNamespaceMarker { } }
 namespace Syncfusion.XlsIO { public sealed class XlsIONamespaceMarker { } }

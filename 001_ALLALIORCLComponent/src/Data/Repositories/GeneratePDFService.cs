@@ -3,6 +3,7 @@ using Syncfusion.Pdf;
 using Syncfusion.Pdf.Barcode;
 using Syncfusion.Pdf.Grid;
 using Syncfusion.Pdf.Graphics;
+using System.IO;
 using System.Reflection;
 using ALLALIO.RCLComponent.Data.Models;
 using NumericWordsConversion;

@@ -175,7 +175,7 @@ namespace ALLALIO.RCLComponent.Pages.Reports
                 if (type == "pdf")
                 {
                     var svc = new GeneratePDFService();
-                    using var pdfStream = svc.CreateGridPdf(gridData: gridData, gridColumns: columns, title: title, period: period);
+                    using var pdfStream = svc.CreateGridPdf(data: gridData, headers: columns, title: title, period: period);
                     await SaveFile.Save(fileName + ".pdf", pdfStream);
                 }
                 else if (type == "excel")
