@@ -5,7 +5,6 @@ namespace Syncfusion.Blazor.Charts { public sealed class BlazorChartsNamespaceMa
 namespace Syncfusion.Blazor.Data.Internal { public sealed class BlazorDataInternalNamespaceMarker { } }
 namespace Syncfusion.Blazor.DropDowns { public sealed class BlazorDropDownsNamespaceMarker { } }
 namespace Syncfusion.Blazor.DropDowns.Internal { public sealed class BlazorDropDownsInternalNamespaceMarker { } }
-namespace Syncfusion.Blazor.Grids { public sealed class BlazorGridsNamespaceMarker { } }
 namespace Syncfusion.Blazor.Inputs { public sealed class BlazorInputsNamespaceMarker { } }
 namespace Syncfusion.Blazor.Navigations { public sealed class BlazorNavigationsNamespaceMarker { } }
 namespace Syncfusion.Blazor.PivotView { public sealed class BlazorPivotViewNamespaceMarker { } }
