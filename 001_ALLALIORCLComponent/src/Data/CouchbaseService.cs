@@ -1,3 +1,4 @@
+using System.IO;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using Couchbase.Lite;
@@ -8,6 +9,7 @@ using Couchbase.Lite.Query;
 using Couchbase.Lite.Sync;
 using RestSharp;
 using RestSharp.Authenticators;
+using ContentType = RestSharp.ContentType;
 using ALLALIO.RCLComponent.Interfaces;
 using ALLALIO.RCLComponent.Data.Models;
 
