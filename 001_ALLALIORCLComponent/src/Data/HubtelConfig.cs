@@ -12,6 +12,13 @@ public class HubtelConfig {
 	public static string ClientId { get; set; }
 	public static string ClientSecret { get; set; }
 	public static string Sender { get; set; }
+	/// <summary>
+	/// Service addresses: the OTP service (send, resend and verify are appended), the development OTP
+	/// service used by LoginWithMobile, and the SMS send address.
+	/// </summary>
+	public static string OtpUrl { get; set; }
+	public static string DevOtpUrl { get; set; }
+	public static string SmsUrl { get; set; }
 
 	/// <summary>
 	/// Constructor

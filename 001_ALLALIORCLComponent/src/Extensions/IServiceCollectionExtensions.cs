@@ -54,27 +54,31 @@ namespace ALLALIO.RCLComponent.Extensions
             SyncfusionLicenseProvider.RegisterLicense("<syncfusion-license-key>");
 
             // These statics are set before AddCouchbase so the options lambda reads the connection
-            // string from them.
-            CouchbaseAppConfig.EndpointUrl = "wss://sync.salesdb.example:4984/salesdb";
+            // string from them. Each endpoint and credential comes from configuration where it is set
+            // (sections CapellaConfig, HubtelConfig and EmailSettings, as in DalvotraConfig).
+            CouchbaseAppConfig.EndpointUrl = configuration["CapellaConfig:EndpointUrl"] ?? "wss://sync.salesdb.example:4984/salesdb";
             CouchbaseAppConfig.CapellaUrl = "https://cloud.capella.com";
-            CouchbaseAppConfig.AdminUrl = "https://sync.salesdb.example:4985/salesdb";
-            CouchbaseAppConfig.PublicUrl = "https://sync.salesdb.example:4984/salesdb";
-            CouchbaseAppConfig.ConnectionString = "couchbases://cb.salesdb.example";
+            CouchbaseAppConfig.AdminUrl = configuration["CapellaConfig:AdminUrl"] ?? "https://sync.salesdb.example:4985/salesdb";
+            CouchbaseAppConfig.PublicUrl = configuration["CapellaConfig:PublicUrl"] ?? "https://sync.salesdb.example:4984/salesdb";
+            CouchbaseAppConfig.ConnectionString = configuration["CapellaConfig:ConnectionString"] ?? "couchbases://cb.salesdb.example";
             CouchbaseAppConfig.BucketName = "salesdb";
-            CouchbaseAppConfig.Username = "salesdbApp";
-            CouchbaseAppConfig.Password = "<couchbase-password>";
+            CouchbaseAppConfig.Username = configuration["CapellaConfig:Username"] ?? "salesdbApp";
+            CouchbaseAppConfig.Password = configuration["CapellaConfig:Password"] ?? "<couchbase-password>";
             // Configures the Cluster object as a singleton service with a lifetime equal to the service provider.
             services.AddCouchbase(options => {
                 options.ConnectionString = CouchbaseAppConfig.ConnectionString;
-                options.UserName = "salesdb";
-                options.Password = "<couchbase-password>";
+                options.UserName = configuration["CapellaConfig:ServerUserName"] ?? "salesdb";
+                options.Password = configuration["CapellaConfig:ServerPassword"] ?? "<couchbase-password>";
                 // The wan-development profile sets longer timeouts meant for high-latency links.
                 options.ApplyProfile("wan-development");
             });
 
-            HubtelConfig.ClientId = "<hubtel-client-id>";
-            HubtelConfig.ClientSecret = "<hubtel-client-secret>";
+            HubtelConfig.ClientId = configuration["HubtelConfig:ClientId"] ?? "<hubtel-client-id>";
+            HubtelConfig.ClientSecret = configuration["HubtelConfig:ClientSecret"] ?? "<hubtel-client-secret>";
             HubtelConfig.Sender = "ShopSender";
+            HubtelConfig.OtpUrl = configuration["HubtelConfig:OtpUrl"] ?? "https://api-otp.hubtel.com/otp";
+            HubtelConfig.DevOtpUrl = configuration["HubtelConfig:DevOtpUrl"] ?? "https://api-devp-otp-2704.hubtel.com/otp";
+            HubtelConfig.SmsUrl = configuration["HubtelConfig:SmsUrl"] ?? "https://smsc.hubtel.com/v1/messages/send";
 
             // The dd/MM/yyyy pattern shows 5 March 2024 as 05/03/2024. Amounts format with the GH¢
             // symbol.
@@ -89,12 +93,12 @@ namespace ALLALIO.RCLComponent.Extensions
             System.Globalization.CultureInfo.DefaultThreadCurrentCulture = dateFormat;
             System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = dateFormat;
 
-            EmailSettings.Server = "email-smtp.us-west-2.amazonaws.com";
-            EmailSettings.Port = "587";
+            EmailSettings.Server = configuration["EmailSettings:Server"] ?? "email-smtp.us-west-2.amazonaws.com";
+            EmailSettings.Port = configuration["EmailSettings:Port"] ?? "587";
             EmailSettings.SenderName = "noreply";
             EmailSettings.SenderEmail = "noreply@salesdb.example";
-            EmailSettings.UserName = "<smtp-username>";
-            EmailSettings.Password = "<smtp-password>";
+            EmailSettings.UserName = configuration["EmailSettings:UserName"] ?? "<smtp-username>";
+            EmailSettings.Password = configuration["EmailSettings:Password"] ?? "<smtp-password>";
             EmailSettings.ApiBaseUrl = "https://api.zeptomail.com/v1.1/";
             EmailSettings.ApiToken = "<zeptomail-api-token>";
         }

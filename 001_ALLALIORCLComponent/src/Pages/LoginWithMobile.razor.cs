@@ -163,7 +163,7 @@ namespace ALLALIO.RCLComponent.Pages
 
                     var content = new StringContent(requestBody.ToString(), Encoding.UTF8, "application/json");
 
-                    var response = await client.PostAsync("https://api-devp-otp-2704.hubtel.com/otp/send", content);
+                    var response = await client.PostAsync($"{ALLALIO.RCLComponent.Data.HubtelConfig.DevOtpUrl}/send", content);
                     var responseBody = await response.Content.ReadAsStringAsync();
                     messageResponse = JsonSerializer.Deserialize<MessageResponse>(responseBody, new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
 
@@ -198,7 +198,7 @@ namespace ALLALIO.RCLComponent.Pages
                     requestBody.Add("code", verifyModel.VCode);
 
                     var content = new StringContent(requestBody.ToString(), Encoding.UTF8, "application/json");
-                    var response = await client.PostAsync("https://api-devp-otp-2704.hubtel.com/otp/verify", content);
+                    var response = await client.PostAsync($"{ALLALIO.RCLComponent.Data.HubtelConfig.DevOtpUrl}/verify", content);
                     var responseBody = await response.Content.ReadAsStringAsync();
 
                     if (response.IsSuccessStatusCode && string.IsNullOrEmpty(responseBody))

@@ -22,6 +22,22 @@ namespace ALLALIO.RCLComponent.Data.Repositories
             _couchbaseServerService = couchbaseServerService;
         }
 
+        /// <summary>
+        /// Connects to the server; false when it can't be reached.
+        /// </summary>
+        public async Task<bool?> Init()
+        {
+            try
+            {
+                await _couchbaseServerService.InitDB();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
+        }
+
         public async Task<bool> UserExists(string tenant, string username)
         {
             // Document keys here have the form "user::{username}", e.g. "user::alice".

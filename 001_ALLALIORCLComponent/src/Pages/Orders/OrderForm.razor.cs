@@ -583,7 +583,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
 
                                 var content = new StringContent(jsonParams.ToString(), Encoding.UTF8, "application/json");
 
-                                var resp = await client.PostAsync("https://smsc.hubtel.com/v1/messages/send", content);
+                                var resp = await client.PostAsync(HubtelConfig.SmsUrl, content);
                                 var response = await resp.Content.ReadAsStringAsync();
                             }
                         }
@@ -623,7 +623,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
 
                         var content = new StringContent(jsonParams.ToString(), Encoding.UTF8, "application/json");
 
-                        var resp = await client.PostAsync("https://smsc.hubtel.com/v1/messages/send", content);
+                        var resp = await client.PostAsync(HubtelConfig.SmsUrl, content);
                     }
                 }
             }
