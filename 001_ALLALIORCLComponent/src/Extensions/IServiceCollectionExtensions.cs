@@ -123,7 +123,6 @@ namespace ALLALIO.RCLComponent.Extensions
             services.AddScoped<ICartService, CartService>();
             services.AddScoped<LocalStorage>();
             services.AddTransient<ItemRepository>();
-            services.AddSingleton<ALLALIO.RCLComponent.Data.WeatherForecastService>();
             services.AddScoped<TokenStorage>();
         }
     }

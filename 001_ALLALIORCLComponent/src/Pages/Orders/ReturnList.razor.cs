@@ -58,7 +58,7 @@ public class ReturnList:PageBase
 
     public string Status { get; set; }
 
-    string collectionName = nameof(Data.Collection.Return);
+    string collectionName = "Return";
 
     Couchbase.Lite.Collection ReturnCollection { get; set; }
 

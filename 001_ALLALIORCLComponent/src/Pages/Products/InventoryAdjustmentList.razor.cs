@@ -265,16 +265,16 @@ namespace ALLALIO.RCLComponent.Pages.Products
                 // filtering and paging, so the export contains just the visible page.
                 IEnumerable<InventoryAdjustmentGroupVM> Data = DefaultGrid.CurrentViewData.Cast<InventoryAdjustmentGroupVM>();
 
-                // The tuple order must match the first eight visible column headers. The hidden
+                // The field order must match the first eight visible column headers. The hidden
                 // RefNo column is not visible, so DATE is the first header.
-                var gridData = Data.Select(x => (AdjustmentDate: x.AdjustmentDate.ToString("dd/MM/yyyy"),
+                var gridData = Data.Select(x => new { AdjustmentDate = x.AdjustmentDate.ToString("dd/MM/yyyy"),
                                                  x.Reason,
                                                  x.AdjustmentType,
                                                  x.Description,
                                                  x.Status,
                                                  x.ReferenceNo,
                                                  x.CreatedBy,
-                                                 CreatedDate: x.CreatedDate.ToString("dd/MM/yyyy HH:mm"))).ToList<object>();
+                                                 CreatedDate = x.CreatedDate.ToString("dd/MM/yyyy HH:mm") }).ToList<object>();
 
                 //Hide some columns from view data
                 var headers = (await DefaultGrid.GetVisibleColumnsAsync()).Take(8).Select(x => x.HeaderText).ToList();

@@ -1,5 +1,5 @@
 // The host page's script: the global functions the app calls through JS interop (busy indicators, device type,
-// menus, drawers, theme mode, modals, drop-downs, toasts, dialogs, file download). Modals, drop-downs and toasts
+// menus, drawers, theme mode, modals, drop-downs, toasts, file download). Modals, drop-downs and toasts
 // are Bootstrap 5's.
 (function () {
     const style = document.createElement('style');
@@ -143,7 +143,7 @@ window.saveAsFile = function (filename, base64) {
     link.remove();
 };
 
-// What the pages' base class (PageBase) calls: modals and drop-downs by element id, toasts and dialogs.
+// What the pages' base class (PageBase) calls: modals and drop-downs by element id, toasts.
 window.pageBase = {
     openModal: function (id) {
         const element = document.getElementById(id);
@@ -184,37 +184,5 @@ window.pageBase = {
         container.appendChild(toast);
         toast.addEventListener('hidden.bs.toast', function () { toast.remove(); });
         bootstrap.Toast.getOrCreateInstance(toast).show();
-    },
-    // A modal dialog with an OK button (and Cancel when asked); resolves true when OK is pressed, false when the
-    // dialog is closed any other way.
-    ask: function (level, title, message, okCss, cancel) {
-        return new Promise(function (resolve) {
-            const dialog = document.createElement('div');
-            dialog.className = 'modal fade';
-            dialog.tabIndex = -1;
-            dialog.setAttribute('data-page-dialog', '');
-            dialog.innerHTML = '<div class="modal-dialog modal-dialog-centered"><div class="modal-content">' +
-                '<div class="modal-header"><h5 class="modal-title"></h5>' +
-                '<button type="button" class="btn-close" data-bs-dismiss="modal" aria-label="Close"></button></div>' +
-                '<div class="modal-body"></div><div class="modal-footer">' +
-                (cancel ? '<button type="button" class="btn btn-light" data-bs-dismiss="modal">Cancel</button>' : '') +
-                '<button type="button" data-dialog-ok>OK</button></div></div></div>';
-            dialog.querySelector('.modal-title').textContent = title;
-            dialog.querySelector('.modal-header').classList.add('text-bg-' + (window.pageBase.colours[level] || 'secondary'));
-            dialog.querySelector('.modal-body').textContent = message;
-            const ok = dialog.querySelector('[data-dialog-ok]');
-            ok.className = okCss || 'btn btn-primary';
-            let answer = false;
-            ok.addEventListener('click', function () {
-                answer = true;
-                bootstrap.Modal.getInstance(dialog).hide();
-            });
-            dialog.addEventListener('hidden.bs.modal', function () {
-                dialog.remove();
-                resolve(answer);
-            });
-            document.body.appendChild(dialog);
-            new bootstrap.Modal(dialog).show();
-        });
     }
 };

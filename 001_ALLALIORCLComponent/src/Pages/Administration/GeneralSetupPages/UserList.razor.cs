@@ -1,5 +1,6 @@
 using ALLALIO.RCLComponent.Data.Constants;
 using ALLALIO.RCLComponent.Data.Models;
+using ALLALIO.RCLComponent.Interfaces;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

@@ -18,7 +18,6 @@ using FilterType = Syncfusion.Blazor.PivotView.FilterType;
 namespace ALLALIO.RCLComponent.Pages.Reports.Sales
 {
 	[Authorize]
-	[Route("/report/sales/salesordersbyemployee")]
 	public partial class SalesOrdersByEmployee : PageBase
 	{
 		#region DropDowns
