@@ -23,7 +23,7 @@ public class Employee
     [JsonPropertyName("codeName")]
     public string? CodeName { get; set; }
 
-    [JsonPropertyName("birthDate")]
+    [JsonPropertyName("dateOfBirth")]
     public DateTimeOffset? DateOfBirth { get; set; }
 
     [JsonPropertyName("email")]
