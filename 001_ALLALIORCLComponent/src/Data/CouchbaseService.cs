@@ -74,6 +74,7 @@ public class CouchbaseService : IDatabaseService {
       "Return",
       "order",
       "shipment",
+      "package",
       "geoTracking",
       "inventoryAdjustment",
       "complaint",
