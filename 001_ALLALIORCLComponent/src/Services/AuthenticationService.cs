@@ -10,7 +10,7 @@ namespace ALLALIO.RCLComponent.Services;
 /// user its channels, opens the user's local database with replication and stores the token.
 /// The sync password is the stored bcrypt hash, so every sign-in path gives the same credentials.
 /// </summary>
-public class AuthenticationService : IAuthenticationService
+internal class AuthenticationService : IAuthenticationService
 {
     private const string Tenant = "_default";
     private readonly IUserService _userService;
