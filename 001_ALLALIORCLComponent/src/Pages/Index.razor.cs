@@ -20,6 +20,7 @@ using Charts = Syncfusion.Blazor.Charts;
 namespace ALLALIO.RCLComponent.Pages
 {
     [Authorize]
+    [Route("/")]
     [Route("/dashboard")]
     public class Index : PageBase, IDisposable
     {
