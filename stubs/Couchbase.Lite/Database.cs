@@ -18,6 +18,11 @@ public sealed class ListenerToken
     public void Remove() { Interlocked.Exchange(ref _remove, null)?.Invoke(); }
 }
 
+/// <summary>Argument type of a collection change handler (Pages/Index names it; no member is read).</summary>
+public sealed class CollectionChangedEventArgs : EventArgs
+{
+}
+
 public sealed class Database : IDisposable
 {
     internal DocumentStore? Store;
