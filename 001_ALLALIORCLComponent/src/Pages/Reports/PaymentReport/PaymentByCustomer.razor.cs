@@ -11,6 +11,7 @@ using Syncfusion.Blazor.Charts;
 using Syncfusion.Blazor.DropDowns;
 using Syncfusion.Blazor.Grids;
 using Syncfusion.Blazor.PivotView;
+using FilterType = Syncfusion.Blazor.PivotView.FilterType;
 using Syncfusion.PdfExport;
 
 namespace ALLALIO.RCLComponent.Pages.Reports.PaymentReport;

@@ -15,6 +15,7 @@ using Syncfusion.Blazor.Grids;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Navigations;
 using Syncfusion.Blazor.PivotView;
+using FilterType = Syncfusion.Blazor.PivotView.FilterType;
 using Syncfusion.PdfExport;
 using System;
 using System.Collections.Generic;
