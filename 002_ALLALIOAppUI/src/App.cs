@@ -1,0 +1,9 @@
+namespace ALLALIO.AppUI;
+
+public class App : Application
+{
+    public App()
+    {
+        MainPage = new MainPage();
+    }
+}
