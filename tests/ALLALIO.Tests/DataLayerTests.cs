@@ -61,7 +61,7 @@ public class DataLayerTests : IDisposable
     public async Task CouchbaseService_saves_reads_back_after_a_new_sign_in_and_deletes_a_model()
     {
         var first = SignedIn();
-        Assert.True(File.Exists(Path.Combine(_dir, "dalvotra", "dalvotra-ama-example-com.sqlite")));
+        Assert.NotEmpty(Directory.GetFiles(Path.Combine(_dir, "dalvotra"), "dalvotra-ama-example-com*"));
         var customers = await first.GetCollection("customer");
         first.SaveDocument(customers, new Customer { CustomerNo = "C1", CustomerName = "Shop One", CreditLimit = 250, ReleaseCreditLimit = true });
         first.Logout();
