@@ -50,6 +50,8 @@ namespace Syncfusion.Blazor.Grids
         TValue editedOriginal, editedCopy, addedRecord;
         bool preventRender;
 
+        string TableClass => "table align-middle table-row-dashed fs-6 gy-3 e-table" + (EnableHover ? " table-hover" : "") + (AllowTextWrap ? "" : " text-nowrap");
+
         string RowStyle => RowHeight > 0 ? $"height:{RowHeight.ToString(CultureInfo.InvariantCulture)}px" : null;
 
         protected override void OnParametersSet()
