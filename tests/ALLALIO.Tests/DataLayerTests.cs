@@ -99,6 +99,13 @@ public class DataLayerTests : IDisposable
         Assert.True(deliveries.TryTake(out var second, TimeSpan.FromSeconds(10)));
         Assert.Equal(new[] { "B1", "B2" }, second.Select(b => b.Id));
         Assert.Equal("First", second[0].BrandName);
+
+        // The next page's live query detaches this one.
+        var units = await service.GetCollection("uom");
+        await service.GetLiveQueryAsync<Uom>(QueryBuilder.Select(SelectResult.Property("id"), SelectResult.Property("unit"))
+            .From(DataSource.Collection(units)).OrderBy(Ordering.Property("id").Ascending()), _ => { });
+        Save(brands, "B3", new ProductBrand { Id = "B3", BrandName = "Third" }.ToJson());
+        Assert.False(deliveries.TryTake(out _, TimeSpan.FromMilliseconds(500)));
     }
 
     [Fact]
