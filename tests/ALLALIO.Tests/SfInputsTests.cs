@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using ALLALIO.RCLComponent.Data;
+using ALLALIO.RCLComponent.Data.Models;
+using ALLALIO.RCLComponent.Interfaces;
+using ALLALIO.RCLComponent.Pages.Orders;
+using Couchbase.Lite;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace ALLALIO.Tests;
+
+/// <summary>
+/// Pages through the drop-down and input stand-ins, with the program's own registrations (MauiProgram's).
+/// </summary>
+[Collection("AccessTokenInfo")]
+public class SfInputsTests : IDisposable
+{
+    private readonly string _dir = Directory.CreateTempSubdirectory("allalio-sfinputs-").FullName;
+    private readonly string? _xdg = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+
+    public SfInputsTests()
+    {
+        // CouchbaseService keeps its databases under the local application data folder; replication goes nowhere.
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _dir);
+        AccessTokenInfo.User = new CBUser { UserName = "ama@example.com", Password = "secret" };
+    }
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _xdg);
+        AccessTokenInfo.User = null;
+        try { Directory.Delete(_dir, true); } catch (IOException) { }
+    }
+
+    private static void Save(Collection c, string id, string json) => c.Save(new MutableDocument(id, json));
+
+    [Fact]
+    public async Task Catlog_brand_filter_shows_the_chosen_brands_products_and_clearing_it_shows_all()
+    {
+        await using var start = new StartApp();
+        CouchbaseAppConfig.EndpointUrl = "ws://127.0.0.1:9/salesdb";
+        var data = start.App.Services.GetRequiredService<IDatabaseService>();
+        data.InitDatabase();
+        Save(await data.GetCollection("productBrand"), "B1", new ProductBrand { Id = "B1", BrandName = "Coco Farms" }.ToJson());
+        Save(await data.GetCollection("productBrand"), "B2", new ProductBrand { Id = "B2", BrandName = "Sun Foods" }.ToJson());
+        Save(await data.GetCollection("productCategory"), "K1", new ProductCategory { Id = "K1", Name = "Food" }.ToJson());
+        Save(await data.GetCollection("productSize"), "S1", new ProductSize { Id = "S1", Size = "1kg" }.ToJson());
+        Save(await data.GetCollection("uom"), "U1", new Uom { Id = "U1", Unit = "Bag" }.ToJson());
+        var products = await data.GetCollection("product");
+        foreach (var (code, name, brand) in new[] { ("P1", "Cocoa powder", "B1"), ("P2", "Sunflower oil", "B2"), ("P3", "Coconut flakes", "B1") })
+            Save(products, code, new Product { Code = code, Name = name, BrandId = brand, CategoryId = "K1", SizeId = "S1", UomId = "U1", Price = 5, Status = "Active" }.ToJson());
+
+        await using var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.Services.AddFallbackServiceProvider(start.App.Services);
+        ctx.AddAuthorization().SetAuthorized("Ama Mensah");
+        var page = ctx.Render<Catlog>();
+        string[] Shown() => page.FindAll(".product-content h3").Select(h => h.TextContent.Trim()).ToArray();
+        page.WaitForAssertion(() => Assert.Equal(new[] { "Cocoa powder", "Sunflower oil", "Coconut flakes" }, Shown()));
+
+        page.Find(".sf-dd-value").Click();
+        page.FindAll("li.sf-item").Single(li => li.TextContent.Trim() == "Coco Farms").MouseDown();
+
+        Assert.Equal(new[] { "Cocoa powder", "Coconut flakes" }, Shown());
+        Assert.Contains("Coco Farms", page.Find(".sf-dd-value").TextContent);
+
+        page.Find(".sf-clear").Click();
+        Assert.Equal(3, Shown().Length);
+    }
+}
