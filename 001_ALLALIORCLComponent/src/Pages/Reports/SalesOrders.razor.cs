@@ -1,4 +1,6 @@
 using Couchbase.Lite.Mapping;
+using System.IO;
+using System.Threading;
 using Couchbase.Lite;
 using ALLALIO.RCLComponent.Interfaces;
 using ALLALIO.RCLComponent.Services;

@@ -1,3 +1,5 @@
+using System.IO;
+using System.Threading;
 using Couchbase.Lite;
 using Couchbase.Lite.Mapping;
 using Couchbase.Lite.Query;

@@ -1,3 +1,4 @@
+using System.IO;
 using Couchbase.Lite;
 using ALLALIO.RCLComponent.Data.Models;
 using Microsoft.AspNetCore.Authorization;

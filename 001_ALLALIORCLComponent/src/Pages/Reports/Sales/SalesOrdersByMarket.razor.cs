@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Authorization;
 
 namespace ALLALIO.RCLComponent.Pages.Reports.Sales;
 
+using System.IO;
 using Couchbase.Lite;
 using ALLALIO.RCLComponent.Data.Models;
 using ALLALIO.RCLComponent.Interfaces;

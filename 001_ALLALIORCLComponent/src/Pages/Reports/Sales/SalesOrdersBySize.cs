@@ -1,4 +1,6 @@
 namespace ALLALIO.RCLComponent.Pages.Reports.Sales;
+using System.IO;
+using System.Threading;
 using Couchbase.Lite;
 using Couchbase.Lite.Query;
 using ALLALIO.RCLComponent.Data.Models;
