@@ -28,6 +28,8 @@ public class DataLayerTests : IDisposable
 {
     private readonly string _dir = Path.Combine(Path.GetTempPath(), "allalio-data-" + Guid.NewGuid().ToString("N"));
     private readonly string? _xdg = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+    private readonly string _endpoint = CouchbaseAppConfig.EndpointUrl;
+    private readonly CBUser _user = AccessTokenInfo.User;
     private readonly List<CouchbaseService> _services = new();
 
     public DataLayerTests()
@@ -42,7 +44,8 @@ public class DataLayerTests : IDisposable
     {
         foreach (var s in _services) try { s.Logout(); } catch (NullReferenceException) { }
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", _xdg);
-        AccessTokenInfo.User = null;
+        AccessTokenInfo.User = _user;
+        CouchbaseAppConfig.EndpointUrl = _endpoint;
         try { Directory.Delete(_dir, true); } catch (IOException) { }
     }
 
