@@ -86,4 +86,19 @@ public class PdfExcelTests
         Assert.Contains("SO-101 Customer 1 100.50", text);
         Assert.Contains("SO-103 Customer 3 301.50", text);
     }
+
+    [Fact]
+    public void Long_grid_export_to_pdf_continues_over_pages_with_the_header_row_on_each()
+    {
+        var records = Enumerable.Range(1, 120).Select(i => (object)new { OrderNo = "SO-" + i, Customer = "Customer " + i }).ToList();
+
+        using var pdf = new GeneratePDFService().CreateGridPdf(records, new List<string> { "Order #", "Customer" }, "Orders Report", "");
+        using var document = PdfDocument.Open(pdf.ToArray());
+
+        Assert.True(document.NumberOfPages > 1);
+        var pages = document.GetPages().Select(p => string.Join(" ", p.GetWords().Select(w => w.Text))).ToList();
+        Assert.All(pages, text => Assert.Contains("Order # Customer", text));
+        var all = string.Join(" ", pages);
+        Assert.All(Enumerable.Range(1, 120), i => Assert.Contains("SO-" + i + " Customer " + i + " ", all + " "));
+    }
 }
