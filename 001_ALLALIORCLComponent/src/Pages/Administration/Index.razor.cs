@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components;
 using System.Net.NetworkInformation;
 using Syncfusion.Blazor.DropDowns;
 using Couchbase.Lite;
+using System.IO;
 using Couchbase.Lite.Sync;
 using Syncfusion.Blazor.Data;
 using System.Linq.Expressions;

@@ -1,3 +1,4 @@
+using System.IO;
 using CommunityToolkit.Mvvm.Messaging;
 using Couchbase.Lite;
 using Couchbase.Lite.Query;

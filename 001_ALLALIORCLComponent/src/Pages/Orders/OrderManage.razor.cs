@@ -1,4 +1,5 @@
 using Couchbase.Lite;
+using System.IO;
 using Couchbase.Lite.Logging;
 using Couchbase.Lite.Query;
 using ALLALIO.RCLComponent.Data.Constants;

@@ -1,3 +1,4 @@
+using System.Threading;
 using Couchbase.Lite;
 using Couchbase.Lite.Query;
 using ALLALIO.RCLComponent.Data.Models;

@@ -1,3 +1,5 @@
+using System.IO;
+using System.Threading;
 using ALLALIO.RCLComponent.Data.Models;
 using ALLALIO.RCLComponent.Shared;
 using Couchbase.Lite;

@@ -1,3 +1,4 @@
+using System.IO;
 using Couchbase.Lite;
 using Couchbase.Lite.Query;
 using ALLALIO.RCLComponent.Data.Repositories;
