@@ -88,8 +88,6 @@ public class Document
     internal JsonObject Body { get; }
 
     public MutableDocument ToMutable() => new(Id, (JsonObject)Body.DeepClone());
-
-    public string ToJSON() => Body.ToJsonString();
 }
 
 public sealed class MutableDocument : Document

@@ -19,8 +19,6 @@ public sealed class Result
     private readonly List<KeyValuePair<string, JsonNode?>> _columns;
     internal Result(List<KeyValuePair<string, JsonNode?>> columns) { _columns = columns; }
 
-    public IReadOnlyList<string> Keys => _columns.Select(c => c.Key).ToList();
-
     /// <summary>The row as a JSON object, columns in select order.</summary>
     public string ToJSON()
     {
@@ -79,7 +77,6 @@ public interface IOrdering { }
 public interface ISortOrder : IOrdering
 {
     IOrdering Ascending();
-    IOrdering Descending();
 }
 public interface ISelect { IFrom From(IDataSource source); }
 public interface IFrom : IQuery { IOrderBy OrderBy(params IOrdering[] orderings); }
@@ -104,7 +101,6 @@ public static class Ordering
     internal sealed record Order(string Text, string Direction) : ISortOrder
     {
         public IOrdering Ascending() => this with { Direction = " asc" };
-        public IOrdering Descending() => this with { Direction = " desc" };
     }
 }
 
