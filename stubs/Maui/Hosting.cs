@@ -117,8 +117,7 @@ namespace Microsoft.Maui.Hosting
         {
             _web.WebHost.UseStaticWebAssets();
             _web.WebHost.UseUrls(Configuration["Maui:Urls"] ?? "http://127.0.0.1:5080");
-            MauiPlatform.Configuration = Configuration;
-            MauiPlatform.AppName = _web.Environment.ApplicationName;
+            MauiPlatform.Set(Configuration, _web.Environment.ApplicationName);
             var web = _web.Build();
             web.MapStaticAssets();
             web.MapBlazorHub();
@@ -157,10 +156,19 @@ namespace Microsoft.Maui.Hosting
         public ValueTask DisposeAsync() => _web.DisposeAsync();
     }
 
-    // Settings of the platform stand-ins, taken from the app's configuration when its MauiApp is built.
+    // Settings of the platform stand-ins, taken from the app's configuration when its MauiApp is built: those of
+    // the app built in the same flow of calls (so apps built side by side in one process keep apart), else of
+    // the last app built.
     internal static class MauiPlatform
     {
-        public static IConfiguration Configuration { get; set; } = new ConfigurationBuilder().Build();
-        public static string AppName { get; set; } = Assembly.GetEntryAssembly()?.GetName().Name ?? "app";
+        static readonly AsyncLocal<(IConfiguration, string)> Flow = new();
+        static (IConfiguration Configuration, string AppName) _last =
+            (new ConfigurationBuilder().Build(), Assembly.GetEntryAssembly()?.GetName().Name ?? "app");
+
+        public static void Set(IConfiguration configuration, string appName) => Flow.Value = _last = (configuration, appName);
+
+        static (IConfiguration Configuration, string AppName) Current => Flow.Value.Item1 != null ? Flow.Value : _last;
+        public static IConfiguration Configuration => Current.Configuration;
+        public static string AppName => Current.AppName;
     }
 }
