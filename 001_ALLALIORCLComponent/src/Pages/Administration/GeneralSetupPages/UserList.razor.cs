@@ -5,6 +5,8 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Syncfusion.Blazor.Grids;
+using Syncfusion.Blazor.Data;
+using Couchbase.Lite;
 using System.Linq.Expressions;
 using ChangeEventArgs = Microsoft.AspNetCore.Components.ChangeEventArgs;
 
