@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using ALLALIO.RCLComponent.Data;
 using ALLALIO.RCLComponent.Data.Models;
 using ALLALIO.RCLComponent.Interfaces;
+using ALLALIO.RCLComponent.Pages.Administration;
 using ALLALIO.RCLComponent.Pages.Orders;
 using Couchbase.Lite;
 using Microsoft.Extensions.DependencyInjection;
@@ -68,5 +69,35 @@ public class SfInputsTests : IDisposable
 
         page.Find(".sf-clear").Click();
         Assert.Equal(3, Shown().Length);
+    }
+
+    [Fact]
+    public async Task GeneralSetup_switches_to_the_markets_tab_where_a_country_narrows_the_states_offered()
+    {
+        await using var start = new StartApp();
+        CouchbaseAppConfig.EndpointUrl = "ws://127.0.0.1:9/salesdb";
+        start.App.Services.GetRequiredService<IDatabaseService>().InitDatabase();
+        await using var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.Services.AddFallbackServiceProvider(start.App.Services);
+        ctx.AddAuthorization().SetAuthorized("Ama Mensah");
+        var page = ctx.Render<GeneralSetup>();
+
+        var headers = page.FindAll(".sf-tab-headers .nav-link");
+        Assert.Equal(11, headers.Count);
+        Assert.Equal("Product Brands", page.Find(".sf-tab-headers .nav-link.active").TextContent);
+        page.FindAll(".sf-tab-headers .nav-link").Single(a => a.TextContent == "Markets").Click();
+        Assert.Equal("Markets", page.Find(".sf-tab-headers .nav-link.active").TextContent);
+
+        // The add-market form: its country list narrows the state list to that country's states.
+        var country = page.WaitForElement("#kt_modal_add_location .sf-dropdown");
+        country.QuerySelector(".sf-dd-value")!.Click();
+        page.FindAll("#kt_modal_add_location li.sf-item").Single(li => li.TextContent.Trim() == "Ghana").MouseDown();
+        Assert.Contains("Ghana", page.FindAll("#kt_modal_add_location .sf-dd-value")[0].TextContent);
+        page.FindAll("#kt_modal_add_location .sf-dd-value")[1].Click();
+        var states = page.FindAll("#kt_modal_add_location li.sf-item").Select(li => li.TextContent.Trim()).ToList();
+        Assert.Contains("Ashanti", states);
+        Assert.Contains("Ahafo", states);
+        Assert.DoesNotContain("Lagos", states);
     }
 }
