@@ -6,6 +6,7 @@ using ALLALIO.RCLComponent.Data;
 using ALLALIO.RCLComponent.Data.Models;
 using ALLALIO.RCLComponent.Interfaces;
 using ALLALIO.RCLComponent.Pages.Administration.GeneralSetupPages;
+using ALLALIO.RCLComponent.Pages.Products;
 using Couchbase.Lite;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -94,5 +95,44 @@ public class SfGridTests : IDisposable
         page.FindAll(".e-pager .page-link").Single(b => b.TextContent == "1").Click();
         Assert.Equal("Reason a", Rows(page)[0]);
         Assert.Equal("Reason l", Rows(page)[11]);
+    }
+
+    [Fact]
+    public async Task An_adjustments_items_are_added_edited_cancelled_and_deleted_through_the_grids_command_columns()
+    {
+        await using var start = new StartApp();
+        var data = start.App.Services.GetRequiredService<IDatabaseService>();
+        data.InitDatabase();
+        void Save(Collection c, string id, string json) => c.Save(new MutableDocument(id, json));
+        Save(await data.GetCollection("productBrand"), "B1", new ProductBrand { Id = "B1", BrandName = "Coco Farms" }.ToJson());
+        Save(await data.GetCollection("productCategory"), "K1", new ProductCategory { Id = "K1", Name = "Food" }.ToJson());
+        Save(await data.GetCollection("productSize"), "S1", new ProductSize { Id = "S1", Size = "1kg" }.ToJson());
+        Save(await data.GetCollection("uom"), "U1", new Uom { Id = "U1", Unit = "Bag" }.ToJson());
+        Save(await data.GetCollection("product"), "P1", new Product { Code = "P1", Name = "Cocoa powder", BrandId = "B1", CategoryId = "K1", SizeId = "S1", UomId = "U1", Price = 5, Status = "Active" }.ToJson());
+        await using var ctx = Context(start);
+        var adjustment = ctx.Render<InventoryAdjustmentComponent>();
+        await adjustment.InvokeAsync(() => adjustment.Instance.AddAdjustment());
+        string[] Items() => adjustment.FindAll("tr.e-row").Select(r => r.QuerySelectorAll("td")[0].TextContent.Trim()).ToArray();
+
+        // A new item: a row in edit mode whose product is picked in its edit template, kept by Save.
+        adjustment.FindAll("button").Single(b => b.TextContent == "Add New").Click();
+        var added = adjustment.Find("tr.e-addedrow");
+        added.QuerySelector(".sf-dd-value")!.Click();
+        adjustment.FindAll("tr.e-addedrow li.sf-item").Single(li => li.TextContent.Contains("Cocoa powder")).MouseDown();
+        adjustment.Find("tr.e-addedrow button.e-save").Click();
+        Assert.Empty(adjustment.FindAll("tr.e-addedrow"));
+        Assert.Single(Items());
+        Assert.Contains("Cocoa powder", Items()[0]);
+        Assert.Contains("Coco Farms", Items()[0]);
+
+        // Edit opens the row's editors; Cancel leaves the item as it was.
+        adjustment.Find("tr.e-row button.e-edit").Click();
+        Assert.Single(adjustment.FindAll("tr.e-editedrow .sf-dd-value"));
+        adjustment.Find("tr.e-editedrow button.e-cancel").Click();
+        Assert.Empty(adjustment.FindAll("tr.e-editedrow"));
+        Assert.Contains("Cocoa powder", Items()[0]);
+
+        adjustment.Find("tr.e-row button.e-delete").Click();
+        Assert.Empty(Items());
     }
 }
