@@ -25,10 +25,11 @@ internal static class Hubtel
         hubtel.MapPost("/otp/send", async (HttpContext ctx) =>
         {
             var body = await JsonNode.ParseAsync(ctx.Request.Body);
+            // Codes have four digits: the sign-in pages take them through a "0-0-0-0" mask.
             var phone = (string?)body?["phoneNumber"];
             if (string.IsNullOrEmpty(phone)) return Failure("Invalid phone number");
             var requestId = Guid.NewGuid().ToString();
-            var otp = new Otp(phone, Letters(4), Digits(6));
+            var otp = new Otp(phone, Letters(4), Digits(4));
             requests[requestId] = otp;
             Console.WriteLine($"[Hubtel] OTP from {(string?)body!["senderId"]} to {phone} ({(string?)body["countryCode"]}): {otp.Prefix}-{otp.Code}");
             return Sent(requestId, otp);
@@ -38,7 +39,7 @@ internal static class Hubtel
             var body = await JsonNode.ParseAsync(ctx.Request.Body);
             var requestId = (string?)body?["requestId"];
             if (requestId == null || !requests.TryGetValue(requestId, out var old)) return Failure("Invalid request id");
-            var otp = old with { Code = Digits(6) };
+            var otp = old with { Code = Digits(4) };
             requests[requestId] = otp;
             Console.WriteLine($"[Hubtel] OTP resent to {otp.Phone}: {otp.Prefix}-{otp.Code}");
             return Sent(requestId, otp);

@@ -77,10 +77,12 @@ public sealed class ServerTests
         var couchbase = (CouchbaseService)scope.GetRequiredService<IDatabaseService>();
         var refused = (CouchbaseService)provider.CreateScope().ServiceProvider.GetRequiredService<IDatabaseService>();
 
-        Assert.NotNull(await users.GetAndAuthenticateUser("_default", ServersFixture.AdminUserName, ServersFixture.AdminPassword));
+        // The sync user's password is the stored hash, the password every sign-in path hands on.
+        var user = await users.GetAndAuthenticateUser("_default", ServersFixture.AdminUserName, ServersFixture.AdminPassword);
+        Assert.NotNull(user);
         await Assert.ThrowsAsync<UnauthorizedAccessException>(() =>
             refused.LoginAsync(new CBUser { UserName = ServersFixture.AdminUserName, Password = "Wrong#123" }));
-        var signedIn = await couchbase.LoginAsync(new CBUser { UserName = ServersFixture.AdminUserName, Password = ServersFixture.AdminPassword });
+        var signedIn = await couchbase.LoginAsync(user);
 
         Assert.Equal(ServersFixture.AdminUserName, signedIn?.Username);
         SignOut(couchbase);

@@ -1,0 +1,185 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using ALLALIO.RCLComponent.Data.Models;
+using ALLALIO.RCLComponent.Interfaces;
+using ALLALIO.RCLComponent.Pages;
+using ALLALIO.RCLComponent.Pages.Account;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
+
+namespace ALLALIO.Tests;
+
+/// <summary>The sign-in and account pages, rendered with the program's own services against stubs/Servers.</summary>
+[Collection(ServersFixture.Collection)]
+public sealed class SignInTests
+{
+    static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
+    readonly ServersFixture _servers;
+    public SignInTests(ServersFixture servers) => _servers = servers;
+
+    static BunitContext NewContext(StartApp start)
+    {
+        var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.Services.RemoveAll<AuthenticationStateProvider>();
+        ctx.Services.AddFallbackServiceProvider(start.App.Services);
+        return ctx;
+    }
+
+    // Finds and acts in one go on the renderer's thread, so a render in between can't stale the element.
+    static Task Act<T>(IRenderedComponent<T> page, string selector, Action<AngleSharp.Dom.IElement> act) where T : IComponent =>
+        page.InvokeAsync(() => act(page.Find(selector)));
+
+    static Task<AuthenticationState> State(BunitContext ctx) =>
+        ctx.Services.GetRequiredService<AuthenticationStateProvider>().GetAuthenticationStateAsync();
+
+    static async Task<T> Server<T>(StartApp start, Func<ICouchbaseServerService, Task<T>> action) =>
+        await action(start.App.Services.GetRequiredService<ICouchbaseServerService>());
+
+    [Fact]
+    public async Task Password_sign_in_lets_the_seeded_administrator_in()
+    {
+        await using var start = new StartApp();
+        await using var ctx = NewContext(start);
+        var nav = ctx.Services.GetRequiredService<NavigationManager>();
+        var page = ctx.Render<Login2>();
+
+        await Act(page, "input[name=email]", e => e.Change(ServersFixture.AdminUserName));
+        await Act(page, "input[name=password]", e => e.Change(ServersFixture.AdminPassword));
+        await page.InvokeAsync(() => page.FindAll("form")[0].Submit());
+
+        page.WaitForAssertion(() => Assert.Contains("returnUrl", nav.Uri), Wait);
+        var state = await State(ctx);
+        Assert.True(state.User.Identity!.IsAuthenticated);
+        Assert.True(state.User.IsInRole("Admin"));
+        await ctx.Services.GetRequiredService<IAuthenticationService>().Logout();
+    }
+
+    [Fact]
+    public async Task Password_sign_in_refuses_a_wrong_password_and_an_empty_field()
+    {
+        await using var start = new StartApp();
+        await using var ctx = NewContext(start);
+        var page = ctx.Render<Login2>();
+
+        await Act(page, "input[name=email]", e => e.Change(ServersFixture.AdminUserName));
+        await Act(page, "input[name=password]", e => e.Change("not-the-password"));
+        await page.InvokeAsync(() => page.FindAll("form")[0].Submit());
+        page.WaitForAssertion(() => Assert.Contains("Invalid login attempt.", page.Markup), Wait);
+
+        await Act(page, "input[name=password]", e => e.Change(""));
+        await page.InvokeAsync(() => page.FindAll("form")[0].Submit());
+        page.WaitForAssertion(() => Assert.Contains("validation-message", page.Markup), Wait);
+        Assert.False((await State(ctx)).User.Identity?.IsAuthenticated ?? false);
+    }
+
+    [Fact]
+    public async Task A_customer_signs_in_with_the_code_sent_to_the_phone()
+    {
+        await using var start = new StartApp();
+        var customerNo = "C" + Guid.NewGuid().ToString("N")[..8];
+        var phone = "233" + Random.Shared.Next(200000000, 299999999);
+        await Server(start, async s => (await s.TenantCollection("_default", "customer"))
+            .UpsertAsync(customerNo, new { id = customerNo, customerName = "Ama Mensah", phone, type = "customer" }));
+        await using var ctx = NewContext(start);
+        var console = new StringWriter();
+        var stdout = Console.Out;
+        Console.SetOut(TextWriter.Synchronized(console));
+        try
+        {
+            var page = ctx.Render<Login2>();
+            await Act(page, "#container0 .sf-dd-value", e => e.Click());
+            await page.InvokeAsync(() => page.FindAll("#container0 li.sf-item").First(li => li.TextContent.Contains("Ghana")).MouseDown());
+            await Act(page, "#container0 input[inputmode=decimal]", e => e.Change(phone[3..]));
+            await page.InvokeAsync(() => page.FindAll("form")[1].Submit());
+
+            var sent = new Regex($@"\[Hubtel\] OTP .* to \+?{phone}.*: \w+-(\d+)");
+            page.WaitForAssertion(() => Assert.Matches(sent, console.ToString()), Wait);
+            await Act(page, "#container1 input", e => e.Change(sent.Match(console.ToString()).Groups[1].Value));
+            await page.InvokeAsync(() => page.FindAll("form")[2].Submit());
+            page.WaitForAssertion(() => Assert.NotNull(page.Find("#kt_login")), Wait);
+            await Act(page, "#kt_login", e => e.Click());
+
+            var nav = ctx.Services.GetRequiredService<NavigationManager>();
+            page.WaitForAssertion(() => Assert.Contains("returnUrl", nav.Uri), Wait);
+            var state = await State(ctx);
+            Assert.True(state.User.IsInRole("Customer"));
+            await ctx.Services.GetRequiredService<IAuthenticationService>().Logout();
+        }
+        finally
+        {
+            Console.SetOut(stdout);
+        }
+    }
+
+    [Fact]
+    public async Task Register_creates_an_account_for_an_employee_on_the_server_that_can_then_sign_in()
+    {
+        await using var start = new StartApp();
+        var email = $"e{Guid.NewGuid():N}@test.example";
+        var employeeNo = "E" + Guid.NewGuid().ToString("N")[..6];
+        await Server(start, async s => (await s.TenantCollection("_default", "employee"))
+            .UpsertAsync(employeeNo, new { id = employeeNo, firstName = "Kofi", lastName = "Boateng", email, type = "employee" }));
+        await using var ctx = NewContext(start);
+        var nav = ctx.Services.GetRequiredService<NavigationManager>();
+
+        var page = ctx.Render<Register>();
+        await Act(page, "input[name=email]", e => e.Change("nobody@test.example"));
+        await Act(page, "input[name=password]", e => e.Change("Secret#2026"));
+        await Act(page, "input[name=confirm-password]", e => e.Change("Secret#2026"));
+        await Act(page, "input[name=toc]", e => e.Change(true));
+        await Act(page, "form", e => e.Submit());
+        page.WaitForAssertion(() => Assert.Contains("Employee profile not found", page.Markup), Wait);
+
+        await Act(page, "input[name=email]", e => e.Change(email));
+        await Act(page, "form", e => e.Submit());
+        page.WaitForAssertion(() => Assert.EndsWith("/registerconfirm", nav.Uri), Wait);
+
+        var auth = ctx.Services.GetRequiredService<IAuthenticationService>();
+        var signedIn = await auth.Login(new CBUser { UserName = email, Password = "Secret#2026" });
+        Assert.True(signedIn.IsAuthSuccessful, signedIn.ErrorMessage);
+        Assert.True((await State(ctx)).User.IsInRole("Employee"));
+        Assert.Equal(employeeNo, AccessTokenInfo.CustomData.EmployeeNo);
+        await auth.Logout();
+    }
+
+    [Fact]
+    public async Task Sign_out_clears_the_authentication_state()
+    {
+        await using var start = new StartApp();
+        await using var ctx = NewContext(start);
+        var signedIn = await ctx.Services.GetRequiredService<IAuthenticationService>()
+            .Login(new CBUser { UserName = ServersFixture.AdminUserName, Password = ServersFixture.AdminPassword });
+        Assert.True(signedIn.IsAuthSuccessful, signedIn.ErrorMessage);
+        Assert.True((await State(ctx)).User.Identity!.IsAuthenticated);
+
+        var page = ctx.Render<Logout>();
+
+        var nav = ctx.Services.GetRequiredService<NavigationManager>();
+        page.WaitForAssertion(() => Assert.EndsWith("/login2", nav.Uri), Wait);
+        Assert.False((await State(ctx)).User.Identity?.IsAuthenticated ?? false);
+    }
+
+    [Fact]
+    public async Task Support_request_is_mailed_once_the_captcha_is_ticked()
+    {
+        await using var start = new StartApp();
+        await using var ctx = NewContext(start);
+        var before = Directory.GetFiles(_servers.MailFolder, "*.eml").Length;
+        var page = ctx.Render<Support>();
+
+        await page.InvokeAsync(() => page.FindAll("form input[type=text]")[0].Change("Ama Mensah"));
+        await page.InvokeAsync(() => page.FindAll("form input[type=text]")[1].Change("ama@test.example"));
+        await Act(page, "form textarea", e => e.Change("The catalogue does not load."));
+        await Act(page, "input[type=checkbox]", e => e.Change(true));
+        await Act(page, "form", e => e.Submit());
+
+        page.WaitForAssertion(() => Assert.Equal(before + 1, Directory.GetFiles(_servers.MailFolder, "*.eml").Length), Wait);
+        Assert.Contains("The catalogue does not load.", File.ReadAllText(Directory.GetFiles(_servers.MailFolder, "*.eml").OrderBy(File.GetLastWriteTimeUtc).Last()));
+    }
+}
