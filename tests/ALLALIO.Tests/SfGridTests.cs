@@ -7,6 +7,7 @@ using ALLALIO.RCLComponent.Data.Models;
 using ALLALIO.RCLComponent.Interfaces;
 using ALLALIO.RCLComponent.Pages.Administration.GeneralSetupPages;
 using ALLALIO.RCLComponent.Pages.Products;
+using ALLALIO.RCLComponent.Pages.Reports;
 using Couchbase.Lite;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -134,5 +135,32 @@ public class SfGridTests : IDisposable
 
         adjustment.Find("tr.e-row button.e-delete").Click();
         Assert.Empty(Items());
+    }
+
+    [Fact]
+    public async Task The_stock_reports_search_keeps_the_rows_whose_name_code_or_size_contains_the_text()
+    {
+        await using var start = new StartApp();
+        var data = start.App.Services.GetRequiredService<IDatabaseService>();
+        data.InitDatabase();
+        void Save(Collection c, string id, string json) => c.Save(new MutableDocument(id, json));
+        Save(await data.GetCollection("productBrand"), "B1", new ProductBrand { Id = "B1", BrandName = "Coco Farms" }.ToJson());
+        Save(await data.GetCollection("productCategory"), "K1", new ProductCategory { Id = "K1", Name = "Food" }.ToJson());
+        Save(await data.GetCollection("productSize"), "S1", new ProductSize { Id = "S1", Size = "1kg" }.ToJson());
+        Save(await data.GetCollection("uom"), "U1", new Uom { Id = "U1", Unit = "Bag" }.ToJson());
+        var products = await data.GetCollection("product");
+        foreach (var (code, name) in new[] { ("P1", "Cocoa powder"), ("P2", "Sunflower oil"), ("P3", "Coconut flakes") })
+            Save(products, code, new Product { Code = code, Name = name, BrandId = "B1", CategoryId = "K1", SizeId = "S1", UomId = "U1", Price = 5, Status = "Active" }.ToJson());
+        await using var ctx = Context(start);
+        var report = ctx.Render<StockReportByDate>();
+        string[] Names() => report.FindAll("tr.e-row").Select(r => r.QuerySelectorAll("td")[2].TextContent.Trim()).OrderBy(n => n).ToArray();
+        report.WaitForAssertion(() => Assert.Equal(new[] { "Cocoa powder", "Coconut flakes", "Sunflower oil" }, Names()));
+
+        report.Find("input[placeholder='Search Report']").Input("COCO");
+        Assert.Equal(new[] { "Cocoa powder", "Coconut flakes" }, Names());
+        report.Find("input[placeholder='Search Report']").Input("p2");
+        Assert.Equal(new[] { "Sunflower oil" }, Names());
+        report.Find("input[placeholder='Search Report']").Input("1KG");
+        Assert.Equal(3, Names().Length);
     }
 }
