@@ -39,7 +39,7 @@ namespace Syncfusion.Blazor.DropDowns
 
         protected string TextField, ValueField;
         protected RenderFragment<TItem> ItemTemplate, ValueTemplate;
-        protected bool IsOpen;
+        protected bool IsOpen, Typing;
         protected string FilterText = "";
 
         void IDropDownFields.SetFields(string text, string value)
@@ -93,12 +93,12 @@ namespace Syncfusion.Blazor.DropDowns
         {
             if (Readonly) return;
             IsOpen = !IsOpen;
-            FilterText = "";
+            FilterText = ""; Typing = false;
         }
 
-        protected void Close() { IsOpen = false; FilterText = ""; }
+        protected void Close() { IsOpen = false; FilterText = ""; Typing = false; }
 
-        protected void OnFilterInput(ChangeEventArgs e) { FilterText = e.Value?.ToString() ?? ""; IsOpen = true; }
+        protected void OnFilterInput(ChangeEventArgs e) { FilterText = e.Value?.ToString() ?? ""; IsOpen = Typing = true; }
 
         /// <summary>Sets the bound value: the page's field first, then the edit form learns the field changed.</summary>
         protected async Task SetValue(TValue value)
