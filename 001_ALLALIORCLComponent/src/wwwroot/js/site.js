@@ -1,6 +1,6 @@
 // The host page's script: the global functions the app calls through JS interop (busy indicators, device type,
 // menus, drawers, theme mode, modals, drop-downs, toasts, file download). Modals, drop-downs and toasts
-// are Bootstrap 5's.
+// are Bootstrap 5's; the few theme styles the shared UI relies on (menus, drawers, badges, icon glyphs) come first.
 (function () {
     const style = document.createElement('style');
     style.textContent = `
@@ -23,6 +23,17 @@
             #kt_aside { position: sticky; height: 100vh; transform: none; box-shadow: none; flex-shrink: 0; }
         }
         .scrolltop { display: none; }
+        .badge-circle { border-radius: 50%; min-width: 1.6em; }
+        .badge-danger { background: var(--bs-danger); color: #fff; }
+        .symbol > img { width: 35px; height: 35px; border-radius: .475rem; background: var(--bs-secondary-bg); }
+        .bullet-dot { display: inline-block; width: 6px; height: 6px; border-radius: 50%; }
+        [data-bs-theme="dark"] .theme-light-show, [data-bs-theme="light"] .theme-dark-show { display: none; }
+        .ki-duotone, .fas { font-style: normal; }
+        .ki-abstract-14::before { content: "\\2630"; } .ki-basket::before, .ki-handcart::before { content: "\\1F6D2"; }
+        .fa-globe::before { content: "\\1F310"; } .ki-night-day::before { content: "\\2600"; } .ki-moon::before { content: "\\263E"; }
+        .ki-screen::before { content: "\\1F5B5"; } .ki-cross::before { content: "\\2715"; } .ki-trash::before { content: "\\1F5D1"; }
+        .ki-home::before { content: "\\2302"; } .ki-filter::before { content: "\\2AF6"; } .ki-magnifier::before { content: "\\1F50D"; }
+        .ki-plus::before { content: "+"; } .ki-arrows-circle::before { content: "\\21BB"; } .ki-exit-up::before { content: "\\2191"; }
     `;
     document.head.appendChild(style);
 })();
