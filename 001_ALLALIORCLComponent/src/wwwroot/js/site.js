@@ -22,6 +22,7 @@
         @media (min-width: 992px) {
             #kt_aside { position: sticky; height: 100vh; transform: none; box-shadow: none; flex-shrink: 0; }
         }
+        .flex-root { flex: 1; } .flex-column-fluid { flex: 1 0 auto; } .flex-row-fluid { flex: 1 auto; min-width: 0; }
         .scrolltop { display: none; }
         .badge-circle { border-radius: 50%; min-width: 1.6em; }
         .badge-danger { background: var(--bs-danger); color: #fff; }
@@ -33,7 +34,7 @@
         .fa-globe::before { content: "\\1F310"; } .ki-night-day::before { content: "\\2600"; } .ki-moon::before { content: "\\263E"; }
         .ki-screen::before { content: "\\1F5B5"; } .ki-cross::before { content: "\\2715"; } .ki-trash::before { content: "\\1F5D1"; }
         .ki-home::before { content: "\\2302"; } .ki-filter::before { content: "\\2AF6"; } .ki-magnifier::before { content: "\\1F50D"; }
-        .ki-plus::before { content: "+"; } .ki-arrows-circle::before { content: "\\21BB"; } .ki-exit-up::before { content: "\\2191"; }
+        .ki-pencil::before { content: "\\270E"; } .ki-plus::before { content: "+"; } .ki-arrows-circle::before { content: "\\21BB"; } .ki-exit-up::before { content: "\\2191"; }
     `;
     document.head.appendChild(style);
 })();
