@@ -99,8 +99,9 @@ namespace Syncfusion.Blazor.Charts
             Draw(plot, svg);
             var w = plot.Width.ToString(CultureInfo.InvariantCulture);
             var h = plot.Height.ToString(CultureInfo.InvariantCulture);
-            return $"<svg xmlns=\"http://www.w3.org/2000/svg\" class=\"sf-chart-svg\" viewBox=\"0 0 {w} {h}\" width=\"{Enc(width ?? "100%")}\"" +
-                   (height != null ? $" height=\"{Enc(height)}\"" : "") + $" preserveAspectRatio=\"xMidYMid meet\">{svg.Body}</svg>";
+            // Without a width it is drawn at its own size, shrunk to fit a narrower container.
+            return $"<svg xmlns=\"http://www.w3.org/2000/svg\" class=\"sf-chart-svg\" viewBox=\"0 0 {w} {h}\" width=\"{Enc(width ?? w)}\"" +
+                   (height != null ? $" height=\"{Enc(height)}\"" : "") + $" style=\"max-width:100%;height:auto\" preserveAspectRatio=\"xMidYMid meet\">{svg.Body}</svg>";
         }
 
         public static byte[] Image(ChartPlot plot, ExportType type)
@@ -121,8 +122,8 @@ namespace Syncfusion.Blazor.Charts
             double top = 10, bottom = p.Height - 10;
             if (!string.IsNullOrEmpty(p.Title)) { s.Text(p.Width / 2, top + 14, p.Title, 15, "#333", "middle", true); top += 22; }
             if (!string.IsNullOrEmpty(p.SubTitle)) { s.Text(p.Width / 2, top + 12, p.SubTitle, 11, "#666", "middle"); top += 18; }
-            var legendItems = p.Pie ? p.Categories.Select((c, i) => (c, SliceColor(p, i))).ToList()
-                                    : p.Series.Select((x, i) => (x.Name ?? "", x.Color ?? PaletteColor(i))).ToList();
+            var legendItems = (p.Pie ? p.Categories.Select((c, i) => (c, SliceColor(p, i)))
+                                     : p.Series.Select((x, i) => (x.Name, x.Color ?? PaletteColor(i)))).Where(x => !string.IsNullOrEmpty(x.Item1)).ToList();
             if (p.Legend && legendItems.Count > 0)
             {
                 bottom -= 20;

@@ -79,7 +79,8 @@ namespace Syncfusion.Blazor.Charts
             var series = Parts.OfType<ChartSeries>().ToList();
             var plot = new ChartPlot { Title = Title, SubTitle = SubTitle, YTitle = y?.Title, YFormat = y?.LabelFormat ?? y?.Format, Legend = legend?.Visible == true };
             var isDate = x != null && x.ValueType != ValueType.Category;
-            var xFormat = x?.LabelFormat ?? x?.Format;
+            // A date axis without a format labels its points by its interval.
+            var xFormat = x?.LabelFormat ?? x?.Format ?? (!isDate ? null : x.IntervalType switch { IntervalType.Years => "yyyy", IntervalType.Months => "MMM yyyy", _ => "d" });
 
             // Categories: every x value of every series, by first appearance (by value on a date axis).
             var keys = new List<(object Raw, string Label)>();

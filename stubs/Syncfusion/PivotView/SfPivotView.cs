@@ -212,19 +212,22 @@ namespace Syncfusion.Blazor.PivotView
                 {
                     var (node, total, grand) = leaves[i];
                     string text, key, toggle = null;
-                    if (grand) { text = level == 1 ? "Grand Total" : ""; key = level == 1 ? "grand" : "e" + i; }
-                    else if (node.Depth < level) { text = ""; key = "e" + i; }
+                    var rowSpan = 1;
+                    // A header that ends above the last level spans the levels below it.
+                    if (grand ? level > 1 : node.Depth < level) { lastKey = null; continue; }
+                    if (grand) { text = "Grand Total"; key = "grand"; rowSpan = depth; }
                     else
                     {
                         var at = Ancestor(node, level);
                         var own = at == node;
                         text = own && total ? at.Label + " Total" : at.Label;
                         key = at.Path + (own && total ? "#t" : "");
+                        if (own) rowSpan = depth - level + 1;
                         // A collapsed member shows "+", an expanded one "-" over its children; its total column none.
                         if (own ? !total && node.Children.Count > 0 : true) toggle = "c" + at.Path;
                     }
                     if (key == lastKey) row[^1].ColSpan += Math.Max(1, values.Count);
-                    else row.Add(new PivotHeaderCell { Text = text, ColSpan = Math.Max(1, values.Count), Toggle = toggle, Expanded = toggle != null && IsExpanded(toggle) });
+                    else row.Add(new PivotHeaderCell { Text = text, ColSpan = Math.Max(1, values.Count), RowSpan = rowSpan, Toggle = toggle, Expanded = toggle != null && IsExpanded(toggle) });
                     lastKey = key;
                 }
             }
