@@ -64,7 +64,7 @@ namespace Syncfusion.Blazor.Calendars
         {
             if (date is not DateTime d) return default;
             var target = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
-            object value = target == typeof(DateTimeOffset) ? new DateTimeOffset(DateTime.SpecifyKind(d, DateTimeKind.Unspecified), TimeZoneInfo.Local.GetUtcOffset(d)) : d;
+            object value = target == typeof(DateTimeOffset) ? (object)new DateTimeOffset(DateTime.SpecifyKind(d, DateTimeKind.Unspecified), TimeZoneInfo.Local.GetUtcOffset(d)) : d;
             return (T)value;
         }
 
