@@ -48,14 +48,13 @@ public sealed class SmtpStandIn
 
     /// <summary>
     /// The start step that lets mail clients of this user account trust the stand-in: puts the certificate
-    /// (public part) in the user's trusted root store, replacing earlier stand-in certificates.
+    /// (public part) in the user's trusted root store. Earlier ones stay: other stand-in servers of this user (with
+    /// other data folders) may still be running.
     /// </summary>
     public static void Trust(X509Certificate2 certificate)
     {
         using var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
         store.Open(OpenFlags.ReadWrite);
-        foreach (var old in store.Certificates.Find(X509FindType.FindBySubjectDistinguishedName, CertificateSubject, false))
-            if (old.Thumbprint != certificate.Thumbprint) store.Remove(old);
         if (store.Certificates.Find(X509FindType.FindByThumbprint, certificate.Thumbprint, false).Count == 0)
             store.Add(X509CertificateLoader.LoadCertificate(certificate.RawData));
     }
