@@ -7,6 +7,7 @@ using ALLALIO.RCLComponent.Data.Models;
 using ALLALIO.RCLComponent.Helper;
 using ALLALIO.RCLComponent.Interfaces;
 using ALLALIO.RCLComponent.Pages.Reports;
+using ALLALIO.RCLComponent.Pages.Reports.Stock;
 using ClosedXML.Excel;
 using Couchbase.Lite;
 using Microsoft.Extensions.DependencyInjection;
@@ -51,6 +52,9 @@ public class SfPivotReportTests : IAsyncLifetime
         await Save("market", "M1", new Market { Id = "M1", Name = "Makola", Region = "Greater Accra", Country = "Ghana" }.ToJson());
         await Save("market", "M2", new Market { Id = "M2", Name = "Kaneshie", Region = "Greater Accra", Country = "Ghana" }.ToJson());
         await Save("market", "M3", new Market { Id = "M3", Name = "Kejetia", Region = "Ashanti", Country = "Ghana" }.ToJson());
+        await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P07", BatchNo = "B-1", Qty = 10 }.ToJson());
+        await Save("inventory", "I2", new Inventory { Id = "I2", ProductCode = "P08", BatchNo = "B-2", Qty = 4 }.ToJson());
+        await Save("inventory", "I3", new Inventory { Id = "I3", ProductCode = "P07", BatchNo = "B-3", Qty = 5 }.ToJson());
         var date = new DateTimeOffset(2026, 12, 1, 0, 0, 0, TimeSpan.Zero);
         await Save("order", "O1", new Order { Id = "O1", OrderNo = "ORD1", OrderDate = date, ProductCode = "P07", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 2.5, Qty = 4, Total = 10, Status = "Approved" }.ToJson());
         await Save("order", "O2", new Order { Id = "O2", OrderNo = "ORD2", OrderDate = date, ProductCode = "P08", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M2", Price = 1, Qty = 3, Total = 3, Status = "Approved" }.ToJson());
@@ -128,5 +132,22 @@ public class SfPivotReportTests : IAsyncLifetime
         page.FindAll("a.dropdown-item").Single(a => a.TextContent == "Export Chart").Click();
         page.WaitForAssertion(() => Assert.True(File.Exists(Path.Combine(saved, "Chart.png"))));
         Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(Path.Combine(saved, "Chart.png")).Take(4));
+    }
+
+    [Fact]
+    public void The_stock_reports_filter_leaves_the_excluded_product_out_of_the_pivot()
+    {
+        var page = _ctx.Render<StockReportCurrent>();
+        page.WaitForAssertion(() => Assert.Equal(new[] { "+Juice", "+Water", "Grand Total" },
+            page.FindAll("table.e-pivot-table tbody th").Select(th => th.TextContent)), TimeSpan.FromSeconds(10));
+        Assert.Equal(new[] { "19", C(41.5) }, page.FindAll("table.e-pivot-table tbody tr").Last().QuerySelectorAll("td").Select(td => td.TextContent));
+
+        // Members of the default field (product), filter type left at Exclude.
+        page.Find(".sf-multiselect .sf-dd-value").Click();
+        page.FindAll(".sf-multiselect li.sf-item").Single(li => li.TextContent.Trim() == "Water").MouseDown();
+        page.FindAll("button.btn-primary").Single(b => b.TextContent == "Apply").Click();
+
+        Assert.Equal(new[] { "+Juice", "Grand Total" }, page.FindAll("table.e-pivot-table tbody th").Select(th => th.TextContent));
+        Assert.Equal(new[] { "15", C(37.5) }, page.FindAll("table.e-pivot-table tbody tr").Last().QuerySelectorAll("td").Select(td => td.TextContent));
     }
 }
