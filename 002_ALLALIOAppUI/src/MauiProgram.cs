@@ -18,6 +18,7 @@ public static class MauiProgram
 
         builder.Services.AddMauiBlazorWebView();
         builder.Services.AddComponentLayer(builder.Configuration);
+        builder.Services.AddScoped(sp => new HttpClient()); // injected by OrderForm
 
         builder.Services.AddSingleton<IFileSaver>(FileSaver.Default);
         builder.Services.AddSingleton<IGeoLocationService, GeolocationService>();
