@@ -36,6 +36,9 @@ public class SfGridTests : IDisposable
         try { Directory.Delete(_dir, true); } catch (IOException) { }
     }
 
+    // The pages load and hear of saved records on other threads (Task.Run, live queries).
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
     private static BunitContext Context(StartApp start)
     {
         CouchbaseAppConfig.EndpointUrl = "ws://127.0.0.1:9/salesdb";
@@ -53,11 +56,15 @@ public class SfGridTests : IDisposable
     public async Task Reasons_saved_through_the_list_page_appear_in_its_grid_and_its_search_narrows_them()
     {
         await using var start = new StartApp();
+        var data = start.App.Services.GetRequiredService<IDatabaseService>();
+        data.InitDatabase();
+        (await data.GetCollection("adjustmentReason")).Save(new MutableDocument("R1", new AdjustmentReason { Id = "R1", Reason = "Expired" }.ToJson()));
         await using var ctx = Context(start);
         var page = ctx.Render<AdjustmentReasonList>();
-        page.WaitForAssertion(() => Assert.Single(page.FindAll("tr.e-emptyrow")));
+        // The stored reason shows once the page has opened its collection and live query.
+        page.WaitForAssertion(() => Assert.Equal(new[] { "Expired" }, Rows(page)), Wait);
 
-        foreach (var reason in new[] { "Damaged in transit", "Expired", "Stock count correction" })
+        foreach (var reason in new[] { "Damaged in transit", "Stock count correction" })
         {
             // The live query re-renders the page from another thread: find and act in one dispatch.
             await page.InvokeAsync(() => page.FindAll("button").Single(b => b.TextContent == "Add Reason").Click());
@@ -65,13 +72,13 @@ public class SfGridTests : IDisposable
             await page.InvokeAsync(() => page.Find("#kt_modal_reason form").Submit());
         }
 
-        page.WaitForAssertion(() => Assert.Equal(3, Rows(page).Length));
+        page.WaitForAssertion(() => Assert.Equal(3, Rows(page).Length), Wait);
         Assert.Equal(new[] { "Damaged in transit", "Expired", "Stock count correction" }, Rows(page).OrderBy(r => r));
 
         await page.InvokeAsync(() => page.Find("input[placeholder='Search...']").Input("COUNT"));
-        Assert.Equal(new[] { "Stock count correction" }, Rows(page));
+        page.WaitForAssertion(() => Assert.Equal(new[] { "Stock count correction" }, Rows(page)), Wait);
         await page.InvokeAsync(() => page.Find("input[placeholder='Search...']").Input(""));
-        Assert.Equal(3, Rows(page).Length);
+        page.WaitForAssertion(() => Assert.Equal(3, Rows(page).Length), Wait);
     }
 
     [Fact]
@@ -87,13 +94,13 @@ public class SfGridTests : IDisposable
 
         var page = ctx.Render<AdjustmentReasonList>();
 
-        page.WaitForAssertion(() => Assert.Equal(12, Rows(page).Length));
+        page.WaitForAssertion(() => Assert.Equal(12, Rows(page).Length), Wait);
         Assert.Contains("1 of 2 pages (14 items)", page.Find(".e-pager").TextContent);
-        page.FindAll(".e-pager .page-link").Single(b => b.TextContent == "2").Click();
+        await page.InvokeAsync(() => page.FindAll(".e-pager .page-link").Single(b => b.TextContent == "2").Click());
         Assert.Equal(new[] { "Reason b", "Reason a" }, Rows(page));
 
-        page.FindAll("th").Single(th => th.TextContent.Trim() == "REASON").Click();
-        page.FindAll(".e-pager .page-link").Single(b => b.TextContent == "1").Click();
+        await page.InvokeAsync(() => page.FindAll("th").Single(th => th.TextContent.Trim() == "REASON").Click());
+        await page.InvokeAsync(() => page.FindAll(".e-pager .page-link").Single(b => b.TextContent == "1").Click());
         Assert.Equal("Reason a", Rows(page)[0]);
         Assert.Equal("Reason l", Rows(page)[11]);
     }
@@ -154,13 +161,14 @@ public class SfGridTests : IDisposable
         await using var ctx = Context(start);
         var report = ctx.Render<StockReportByDate>();
         string[] Names() => report.FindAll("tr.e-row").Select(r => r.QuerySelectorAll("td")[2].TextContent.Trim()).OrderBy(n => n).ToArray();
-        report.WaitForAssertion(() => Assert.Equal(new[] { "Cocoa powder", "Coconut flakes", "Sunflower oil" }, Names()));
+        report.WaitForAssertion(() => Assert.Equal(new[] { "Cocoa powder", "Coconut flakes", "Sunflower oil" }, Names()), Wait);
 
-        report.Find("input[placeholder='Search Report']").Input("COCO");
-        Assert.Equal(new[] { "Cocoa powder", "Coconut flakes" }, Names());
-        report.Find("input[placeholder='Search Report']").Input("p2");
-        Assert.Equal(new[] { "Sunflower oil" }, Names());
-        report.Find("input[placeholder='Search Report']").Input("1KG");
-        Assert.Equal(3, Names().Length);
+        async Task Search(string text) => await report.InvokeAsync(() => report.Find("input[placeholder='Search Report']").Input(text));
+        await Search("COCO");
+        report.WaitForAssertion(() => Assert.Equal(new[] { "Cocoa powder", "Coconut flakes" }, Names()), Wait);
+        await Search("p2");
+        report.WaitForAssertion(() => Assert.Equal(new[] { "Sunflower oil" }, Names()), Wait);
+        await Search("1KG");
+        report.WaitForAssertion(() => Assert.Equal(3, Names().Length), Wait);
     }
 }

@@ -16,15 +16,15 @@ namespace Syncfusion.Blazor.Data
         public object value { get; set; }
         public bool IgnoreCase { get; set; }
         public bool IgnoreAccent { get; set; }
-        public string Condition { get; set; }
-        public bool IsComplex { get; set; }
-        public List<WhereFilter> predicates { get; set; } = new();
+        internal string Condition { get; set; }
+        internal bool IsComplex { get; set; }
+        internal List<WhereFilter> predicates { get; set; } = new();
 
         public static WhereFilter And(List<WhereFilter> predicates) => new() { IsComplex = true, Condition = "and", predicates = predicates.ToList() };
         public static WhereFilter Or(List<WhereFilter> predicates) => new() { IsComplex = true, Condition = "or", predicates = predicates.ToList() };
 
         /// <summary>True when the record satisfies this filter.</summary>
-        public bool Matches(object record)
+        internal bool Matches(object record)
         {
             if (IsComplex)
             {
@@ -41,15 +41,14 @@ namespace Syncfusion.Blazor.Data
     /// records of a source that satisfy every Where and the Search.</summary>
     public class Query
     {
-        public List<WhereFilter> Filters { get; } = new();
-        public string SearchKey { get; private set; }
-        public string[] SearchFields { get; private set; }
-        public string SearchOperator { get; private set; } = "contains";
-        public bool SearchIgnoreCase { get; private set; } = true;
+        readonly List<WhereFilter> filters = new();
+        string searchKey, searchOperator = "contains";
+        string[] searchFields;
+        bool searchIgnoreCase = true;
 
         public Query Where(WhereFilter predicate)
         {
-            if (predicate != null) Filters.Add(predicate);
+            if (predicate != null) filters.Add(predicate);
             return this;
         }
 
@@ -59,10 +58,10 @@ namespace Syncfusion.Blazor.Data
         /// <summary>Keeps the records where any of the fields matches the key with the operator.</summary>
         public Query Search(string searchKey, string[] fieldNames, string @operator = "contains", bool ignoreCase = true)
         {
-            SearchKey = searchKey;
-            SearchFields = fieldNames;
-            SearchOperator = @operator ?? "contains";
-            SearchIgnoreCase = ignoreCase;
+            this.searchKey = searchKey;
+            searchFields = fieldNames;
+            searchOperator = @operator ?? "contains";
+            searchIgnoreCase = ignoreCase;
             return this;
         }
 
@@ -70,10 +69,10 @@ namespace Syncfusion.Blazor.Data
         {
             if (source == null) return Enumerable.Empty<T>();
             IEnumerable<T> result = source;
-            foreach (var filter in Filters.ToList()) result = result.Where(r => filter.Matches(r));
-            if (!string.IsNullOrEmpty(SearchKey) && SearchFields?.Length > 0)
+            foreach (var filter in filters.ToList()) result = result.Where(r => filter.Matches(r));
+            if (!string.IsNullOrEmpty(searchKey) && searchFields?.Length > 0)
             {
-                var key = SearchKey; var fields = SearchFields; var op = SearchOperator; var ic = SearchIgnoreCase;
+                var key = searchKey; var fields = searchFields; var op = searchOperator; var ic = searchIgnoreCase;
                 result = result.Where(r => fields.Any(f => DataOperations.Compare(DataOperations.ToText(DataOperations.GetValue(r, f)), op, key, ic, false)));
             }
             return result;
@@ -127,7 +126,7 @@ namespace Syncfusion.Blazor.Data
         static bool IsNumber(object v) => v is byte or sbyte or short or ushort or int or uint or long or ulong or float or double or decimal;
 
         /// <summary>Orders two values of a field: numbers, dates and strings by their natural order; null first.</summary>
-        public static int CompareValues(object a, object b, bool ignoreCase = false)
+        internal static int CompareValues(object a, object b, bool ignoreCase = false)
         {
             if (a == null || b == null) return a == null ? (b == null ? 0 : -1) : 1;
             if (IsNumber(a) && IsNumber(b)) return Convert.ToDecimal(a, CultureInfo.InvariantCulture).CompareTo(Convert.ToDecimal(b, CultureInfo.InvariantCulture));
@@ -155,7 +154,7 @@ namespace Syncfusion.Blazor.Data
 
         /// <summary>Applies a filter operator ("equal", "notEqual", "contains", "startsWith", "endsWith", "greaterThan",
         /// "greaterThanOrEqual", "lessThan", "lessThanOrEqual"; case-insensitive names) to a field value.</summary>
-        public static bool Compare(object fieldValue, string op, object filterValue, bool ignoreCase, bool ignoreAccent)
+        internal static bool Compare(object fieldValue, string op, object filterValue, bool ignoreCase, bool ignoreAccent)
         {
             switch ((op ?? "equal").ToLowerInvariant())
             {
@@ -203,8 +202,5 @@ namespace Syncfusion.Blazor.Data
             }
             return CompareValues(a, b, ignoreCase) == 0;
         }
-
-        /// <summary>The operator name of a search Operator value.</summary>
-        public static string OperatorName(Operator op) => op == Syncfusion.Blazor.Operator.None ? "contains" : op.ToString();
     }
 }

@@ -77,8 +77,6 @@ namespace Syncfusion.Blazor.Grids
         [CascadingParameter] GridColumn Column { get; set; }
         [Parameter] public CommandButtonType Type { get; set; }
         [Parameter] public CommandButtonOptions ButtonOption { get; set; }
-        [Parameter] public string ID { get; set; }
-        [Parameter] public string Title { get; set; }
 
         protected override void OnInitialized()
         {
@@ -112,7 +110,6 @@ namespace Syncfusion.Blazor.Grids
     public class GridPageSettings : GridChildBase
     {
         [Parameter] public int PageSize { get; set; } = 12;
-        [Parameter] public int CurrentPage { get; set; } = 1;
 
         protected override void OnParametersSet()
         {

@@ -22,7 +22,6 @@ namespace Syncfusion.Blazor.Grids
     {
         public string IconCss { get; set; }
         public string CssClass { get; set; }
-        public string Content { get; set; }
     }
 
     /// <summary>A cell of a rendered row; AddClass puts CSS classes on its td.</summary>
@@ -36,7 +35,6 @@ namespace Syncfusion.Blazor.Grids
     {
         public GridCommandColumn CommandColumn { get; set; }
         public T RowData { get; set; }
-        public bool Cancel { get; set; }
     }
 
     public class QueryCellInfoEventArgs<T>
@@ -46,26 +44,19 @@ namespace Syncfusion.Blazor.Grids
         public CellDOM Cell { get; set; }
     }
 
+    // Named by handlers the code declares but never wires to a grid.
     public class CellEditArgs<T>
     {
         public T RowData { get; set; }
-        public string ColumnName { get; set; }
-        public object Value { get; set; }
-        public bool Cancel { get; set; }
     }
 
     public class CellSaveArgs<T>
     {
-        public T RowData { get; set; }
         public string ColumnName { get; set; }
         public object Value { get; set; }
-        public bool Cancel { get; set; }
     }
 
-    public class RowEditedEventArgs<T>
-    {
-        public T Data { get; set; }
-    }
+    public class RowEditedEventArgs<T> { }
 
     // Export settings: a header of text blocks (PDF) or of rows of cells (Excel) above the exported table.
     public class PdfExportProperties
@@ -119,7 +110,6 @@ namespace Syncfusion.Blazor.Grids
 
     public class ExcelFooter
     {
-        public int FooterRows { get; set; }
         public List<ExcelRow> Rows { get; set; } = new();
     }
 

@@ -267,7 +267,6 @@ namespace Syncfusion.Blazor.Grids
             {
                 var args = new CommandClickEventArgs<TValue> { CommandColumn = command, RowData = record };
                 await events.CommandClicked.InvokeAsync(args);
-                if (args.Cancel) return;
             }
             switch (command.Type)
             {
@@ -356,7 +355,7 @@ namespace Syncfusion.Blazor.Grids
                     builder.OpenElement(16, "span");
                     builder.AddAttribute(17, "class", command.ButtonOption?.IconCss);
                     builder.CloseElement();
-                    builder.AddContent(18, command.ButtonOption?.Content ?? command.Type.ToString());
+                    builder.AddContent(18, command.Type.ToString());
                     builder.CloseElement();
                 }
             }
