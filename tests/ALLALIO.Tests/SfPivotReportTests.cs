@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -33,6 +34,7 @@ public class SfPivotReportTests : IAsyncLifetime
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", _data);
         CouchbaseAppConfig.EndpointUrl = "ws://127.0.0.1:9/salesdb";
         AccessTokenInfo.User = new CBUser { UserName = "ama@example.com", Password = "secret" };
+        AccessTokenInfo.CustomData = new CustomUserData { id = "U1", Roles = new List<string> { "Admin" } };
         _start = new StartApp();
         _ctx = new BunitContext();
         _ctx.JSInterop.Mode = JSRuntimeMode.Loose;
@@ -55,11 +57,12 @@ public class SfPivotReportTests : IAsyncLifetime
         await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P07", BatchNo = "B-1", Qty = 10 }.ToJson());
         await Save("inventory", "I2", new Inventory { Id = "I2", ProductCode = "P08", BatchNo = "B-2", Qty = 4 }.ToJson());
         await Save("inventory", "I3", new Inventory { Id = "I3", ProductCode = "P07", BatchNo = "B-3", Qty = 5 }.ToJson());
-        var date = new DateTimeOffset(2026, 12, 1, 0, 0, 0, TimeSpan.Zero);
-        await Save("order", "O1", new Order { Id = "O1", OrderNo = "ORD1", OrderDate = date, ProductCode = "P07", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 2.5, Qty = 4, Total = 10, Status = "Approved" }.ToJson());
-        await Save("order", "O2", new Order { Id = "O2", OrderNo = "ORD2", OrderDate = date, ProductCode = "P08", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M2", Price = 1, Qty = 3, Total = 3, Status = "Approved" }.ToJson());
-        await Save("order", "O3", new Order { Id = "O3", OrderNo = "ORD3", OrderDate = date, ProductCode = "P07", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 2.5, Qty = 2, Total = 5, Status = "Approved" }.ToJson());
-        await Save("order", "O4", new Order { Id = "O4", OrderNo = "ORD4", OrderDate = date, ProductCode = "P07", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M3", Price = 2.5, Qty = 5, Total = 12.5, Status = "Approved" }.ToJson());
+        // Today: the dashboard counts this year's orders.
+        var date = DateTimeOffset.Now;
+        await Save("order", "O1", new Order { Id = "O1", OrderNo = "ORD1", OrderDate = date, ProductCode = "P07", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 2.5, Qty = 4, QtyDelivered = 4, Total = 10, Status = "Approved" }.ToJson());
+        await Save("order", "O2", new Order { Id = "O2", OrderNo = "ORD2", OrderDate = date, ProductCode = "P08", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M2", Price = 1, Qty = 3, QtyDelivered = 3, Total = 3, Status = "Approved" }.ToJson());
+        await Save("order", "O3", new Order { Id = "O3", OrderNo = "ORD3", OrderDate = date, ProductCode = "P07", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 2.5, Qty = 2, QtyDelivered = 2, Total = 5, Status = "Approved" }.ToJson());
+        await Save("order", "O4", new Order { Id = "O4", OrderNo = "ORD4", OrderDate = date, ProductCode = "P07", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M3", Price = 2.5, Qty = 5, QtyDelivered = 5, Total = 12.5, Status = "Approved" }.ToJson());
     }
 
     public async Task DisposeAsync()
@@ -68,6 +71,7 @@ public class SfPivotReportTests : IAsyncLifetime
         try { _ctx.Services.GetRequiredService<IDatabaseService>().Logout(); } catch (Exception) { }
         await _start.DisposeAsync();
         AccessTokenInfo.User = null;
+        AccessTokenInfo.CustomData = null;
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", _xdg);
         try { Directory.Delete(_data, true); } catch (IOException) { }
     }
@@ -149,5 +153,19 @@ public class SfPivotReportTests : IAsyncLifetime
 
         Assert.Equal(new[] { "+Juice", "Grand Total" }, page.FindAll("table.e-pivot-table tbody th").Select(th => th.TextContent));
         Assert.Equal(new[] { "15", C(37.5) }, page.FindAll("table.e-pivot-table tbody tr").Last().QuerySelectorAll("td").Select(td => td.TextContent));
+    }
+
+    [Fact]
+    public void The_dashboards_charts_draw_the_sales_per_country_region_and_sales_rep()
+    {
+        _ctx.JSInterop.Setup<string>("isDevice").SetResult("desktop");
+        var page = _ctx.Render<ALLALIO.RCLComponent.Pages.Index>();
+
+        page.WaitForAssertion(() => Assert.Contains("Ghana", page.FindAll("svg.sf-chart-svg text").Select(t => t.TextContent)), TimeSpan.FromSeconds(10));
+        var labels = page.FindAll("svg.sf-chart-svg text").Select(t => t.TextContent).ToList();
+        Assert.Contains("Kojo Asante", labels);
+        Assert.Contains(30.5.ToString("N2"), labels);  // Ghana, and Kojo Asante's sales
+        Assert.Contains(12.5.ToString("N2"), labels);  // Ashanti
+        Assert.Contains(18.0.ToString("N2"), labels);  // Greater Accra
     }
 }
