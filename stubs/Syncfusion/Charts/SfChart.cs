@@ -61,10 +61,14 @@ namespace Syncfusion.Blazor.Charts
             builder.CloseElement();
         }
 
+        int redraws;
+        protected override void OnParametersSet() => redraws = 0;
+
         protected override void OnAfterRender(bool firstRender)
         {
-            // The nested settings receive their values after this component has drawn; draw again when they changed.
-            if (Markup() != drawn) StateHasChanged();
+            // The nested settings receive their values after this component has drawn; draw again when they changed
+            // (a few times at most, should their values differ at every render).
+            if (redraws < 3 && Markup() != drawn) { redraws++; StateHasChanged(); }
         }
     }
 

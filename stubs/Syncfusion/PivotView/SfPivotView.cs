@@ -75,10 +75,14 @@ namespace Syncfusion.Blazor.PivotView
 
         string Signature() => string.Join("|", Parts.OfType<PivotPart>().Select(p => p.Signature()));
 
+        int redraws;
+        protected override void OnParametersSet() => redraws = 0;
+
         protected override void OnAfterRender(bool firstRender)
         {
-            // The settings components receive their values after the pivot has drawn; draw again when they changed.
-            if (Signature() != drawn) StateHasChanged();
+            // The settings components receive their values after the pivot has drawn; draw again when they changed
+            // (a few times at most, should their values differ at every render).
+            if (redraws < 3 && Signature() != drawn) { redraws++; StateHasChanged(); }
         }
 
         // ---------------------------------------------------------------- computing
