@@ -24,7 +24,7 @@ public class SfGridTests : IDisposable
 
     public SfGridTests()
     {
-        // CouchbaseService keeps its databases under the local application data folder; replication goes nowhere.
+        // CouchbaseService keeps its databases under the local application data folder.
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", _dir);
         AccessTokenInfo.User = new CBUser { UserName = "ama@example.com", Password = "secret" };
     }
@@ -39,9 +39,16 @@ public class SfGridTests : IDisposable
     // The pages load and hear of saved records on other threads (Task.Run, live queries).
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
+    private static StartApp Start()
+    {
+        var start = new StartApp();
+        // Replication goes nowhere.
+        CouchbaseAppConfig.EndpointUrl = "ws://127.0.0.1:9/salesdb";
+        return start;
+    }
+
     private static BunitContext Context(StartApp start)
     {
-        CouchbaseAppConfig.EndpointUrl = "ws://127.0.0.1:9/salesdb";
         var ctx = new BunitContext();
         ctx.JSInterop.Mode = JSRuntimeMode.Loose;
         ctx.Services.AddFallbackServiceProvider(start.App.Services);
@@ -55,7 +62,7 @@ public class SfGridTests : IDisposable
     [Fact]
     public async Task Reasons_saved_through_the_list_page_appear_in_its_grid_and_its_search_narrows_them()
     {
-        await using var start = new StartApp();
+        await using var start = Start();
         var data = start.App.Services.GetRequiredService<IDatabaseService>();
         data.InitDatabase();
         (await data.GetCollection("adjustmentReason")).Save(new MutableDocument("R1", new AdjustmentReason { Id = "R1", Reason = "Expired" }.ToJson()));
@@ -84,7 +91,7 @@ public class SfGridTests : IDisposable
     [Fact]
     public async Task The_list_page_shows_its_records_a_page_at_a_time_and_sorts_them_by_a_clicked_header()
     {
-        await using var start = new StartApp();
+        await using var start = Start();
         var data = start.App.Services.GetRequiredService<IDatabaseService>();
         data.InitDatabase();
         var reasons = await data.GetCollection("adjustmentReason");
@@ -108,7 +115,7 @@ public class SfGridTests : IDisposable
     [Fact]
     public async Task An_adjustments_items_are_added_edited_cancelled_and_deleted_through_the_grids_command_columns()
     {
-        await using var start = new StartApp();
+        await using var start = Start();
         var data = start.App.Services.GetRequiredService<IDatabaseService>();
         data.InitDatabase();
         void Save(Collection c, string id, string json) => c.Save(new MutableDocument(id, json));
@@ -147,7 +154,7 @@ public class SfGridTests : IDisposable
     [Fact]
     public async Task The_stock_reports_search_keeps_the_rows_whose_name_code_or_size_contains_the_text()
     {
-        await using var start = new StartApp();
+        await using var start = Start();
         var data = start.App.Services.GetRequiredService<IDatabaseService>();
         data.InitDatabase();
         void Save(Collection c, string id, string json) => c.Save(new MutableDocument(id, json));
