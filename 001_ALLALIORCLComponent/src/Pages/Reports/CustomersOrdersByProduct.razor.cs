@@ -63,6 +63,13 @@ namespace ALLALIO.RCLComponent.Pages.Reports
             // empty list, so the pivot shows an empty table instead of failing.
             Orders = orderResult.Count() > 0 ? orderResult?.ToCObjects<Order>().ToList() : new List<Order>();
 
+            // The joined product document holds only its size id; as in the other sales reports,
+            // each order takes the product record joined with its lookups, which carries SizeName.
+            var productResult = OrderCollection.CreateQuery("select a.id,a.name,a.description,a.imageUrl,a.price,a.qty,sum(i.qty) as inventoryQty,a.qtyOnSelf,a.status,a.brand,a.category,a.size,a.unit,a.owner_id,a.createdDate,a.updatedDate,a.updatedBy,b.* as productBrand,c.* as productCategory,s.* as productSize,u.* as productUom from _.product a inner join _.productBrand b on a.brand=b.id inner join productSize s on a.size=s.id inner join productCategory c on a.category=c.id inner join uom u on a.unit=u.id left join _.inventory i on a.id=i.productCode group by a.id").Execute().AllResults();
+            var products = productResult.Count > 0 ? productResult.ToCObjects<Product>().ToList() : new List<Product>();
+            foreach (var order in Orders)
+                order.Product = products.FirstOrDefault(x => x.Code == order.ProductCode);
+
             // Each order becomes one flat pivot row. Customer and Product come from the left outer
             // joins, so an order whose customer or product id matches no document has no joined
             // data here; these lines dereference it without a check.

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using ALLALIO.RCLComponent.Data;
+using ALLALIO.RCLComponent.Data.Models;
+using ALLALIO.RCLComponent.Interfaces;
+using ALLALIO.RCLComponent.Pages;
+using Couchbase.Lite;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace ALLALIO.Tests;
+
+/// <summary>
+/// The dashboard and the reports over orders, payments and stock in the database (written as the app's pages write
+/// them), with the program's own registrations.
+/// </summary>
+[Collection("AccessTokenInfo")]
+public class JobsReportsTests : IAsyncLifetime
+{
+    readonly string _data = Directory.CreateTempSubdirectory("allalio-reports-").FullName;
+    readonly string? _xdg = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+    StartApp _start = null!;
+    BunitContext _ctx = null!;
+    IDatabaseService _db = null!;
+    static readonly int Year = DateTime.Today.Year;
+
+    public async Task InitializeAsync()
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _data);
+        CouchbaseAppConfig.EndpointUrl = "ws://127.0.0.1:9/salesdb";
+        AccessTokenInfo.User = new CBUser { UserName = "admin@example.com", Password = "secret" };
+        AccessTokenInfo.CustomData = new CustomUserData { id = "U1", Name = "Ama Mensah", EmployeeNo = "E1", Roles = new List<string> { "Admin", "Manager", "Employee" } };
+        _start = new StartApp();
+        _ctx = new BunitContext();
+        _ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        _ctx.Services.AddFallbackServiceProvider(_start.App.Services);
+        _ctx.AddAuthorization().SetAuthorized("Ama Mensah");
+        _db = _ctx.Services.GetRequiredService<IDatabaseService>();
+        _db.InitDatabase();
+
+        await Save("productBrand", "B1", new ProductBrand { Id = "B1", BrandName = "Alvaro" }.ToJson());
+        await Save("productCategory", "K1", new ProductCategory { Id = "K1", Name = "Drinks" }.ToJson());
+        await Save("productSize", "S25", new ProductSize { Id = "S25", Size = "25G" }.ToJson());
+        await Save("productSize", "S5", new ProductSize { Id = "S5", Size = "5G" }.ToJson());
+        await Save("uom", "U1", new Uom { Id = "U1", Unit = "Carton" }.ToJson());
+        await Save("product", "P01", new Product { Code = "P01", Name = "Pear", BrandId = "B1", CategoryId = "K1", SizeId = "S25", UomId = "U1", Price = 100, Status = "Active" }.ToJson());
+        await Save("product", "P02", new Product { Code = "P02", Name = "Lemon", BrandId = "B1", CategoryId = "K1", SizeId = "S5", UomId = "U1", Price = 40, Status = "Active" }.ToJson());
+        await Save("employee", "E1", new Employee { EmployeeNo = "E1", FirstName = "Kojo", LastName = "Asante" }.ToJson());
+        await Save("customer", "C1", new Customer { CustomerNo = "C1", CustomerName = "Adom Stores" }.ToJson());
+        await Save("customer", "C2", new Customer { CustomerNo = "C2", CustomerName = "Kumasi Traders" }.ToJson());
+        await Save("market", "M1", new Market { Id = "M1", Name = "Makola", Region = "Greater Accra", Country = "Ghana" }.ToJson());
+        await Save("market", "M2", new Market { Id = "M2", Name = "Kejetia", Region = "Ashanti", Country = "Ghana" }.ToJson());
+        // Order lines as OrderForm writes them: this year 10 Pear delivered (1000) and 18 Lemon sold of 20 (720);
+        // last year 3 Pear delivered (300).
+        await SaveOrder("L1", "O1", new DateTime(Year, 3, 10), "P01", "C1", "M1", 100, 10, 10, 0);
+        await SaveOrder("L2", "O1", new DateTime(Year, 3, 10), "P02", "C1", "M1", 40, 20, 20, 2);
+        await SaveOrder("L3", "O2", new DateTime(Year, 1, 2), "P02", "C2", "M2", 40, 5, 0, 0);
+        await SaveOrder("L4", "O3", new DateTime(Year - 1, 6, 5), "P01", "C2", "M2", 100, 3, 3, 0);
+    }
+
+    async Task Save(string collection, string id, string json) => (await _db.GetCollection(collection)).Save(new MutableDocument(id, json));
+
+    Task SaveOrder(string id, string no, DateTime date, string product, string customer, string market, double price, int qty, int delivered, int returned) =>
+        Save("order", id, new Order
+        {
+            Id = id, OrderNo = no, OrderDate = new DateTimeOffset(date.AddHours(10)), ProductCode = product, CustomerNo = customer, SalesRepNo = "E1", MarketNo = market,
+            Price = price, Qty = qty, QtyDelivered = delivered, QtyReturned = returned, Total = price * qty, Status = "Confirmed", ItemStatus = "Completed"
+        }.ToJson());
+
+    public async Task DisposeAsync()
+    {
+        await _ctx.DisposeAsync();
+        try { _db.Logout(); } catch (Exception) { }
+        await _start.DisposeAsync();
+        AccessTokenInfo.User = null;
+        AccessTokenInfo.CustomData = null;
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _xdg);
+        try { Directory.Delete(_data, true); } catch (IOException) { }
+    }
+
+    [Fact]
+    public void The_dashboard_sums_this_years_sales_and_a_date_range_preset_recomputes_them()
+    {
+        var page = _ctx.Render<ALLALIO.RCLComponent.Pages.Index>();
+        string Text() => page.Find("#kt_content_container").TextContent;
+        page.WaitForAssertion(() => Assert.Contains("1,720.00Total Sales", Text()), TimeSpan.FromSeconds(10));
+        Assert.Contains("Qty Ordered35Qty", Text());
+
+        // The presets are DateTime? ranges, as the page's picker is typed.
+        var presets = page.Find("select.sf-presets");
+        presets.Change(presets.QuerySelectorAll("option").Single(o => o.TextContent == "Last Year").GetAttribute("value"));
+
+        page.WaitForAssertion(() => Assert.Contains("300.00Total Sales", Text()));
+        Assert.Contains("Qty Ordered3Qty", Text());
+    }
+
+    // A body row of a pivot: its cells.
+    static string[] Row<T>(IRenderedComponent<T> page, string header) where T : Microsoft.AspNetCore.Components.IComponent =>
+        page.FindAll("table.e-pivot-table tbody tr").Single(tr => tr.QuerySelector("th")!.TextContent.EndsWith(header))
+            .QuerySelectorAll("td").Select(td => td.TextContent).ToArray();
+
+    [Fact]
+    public void Customer_orders_by_product_pivots_each_customers_quantities_and_totals_with_the_products_size()
+    {
+        var page = _ctx.Render<ALLALIO.RCLComponent.Pages.Reports.CustomersOrdersByProduct>();
+
+        page.WaitForAssertion(() => Assert.Equal(new[] { "Adom Stores", "Kumasi Traders", "Grand Total" },
+            page.FindAll("table.e-pivot-table tbody th").Select(th => th.TextContent)), TimeSpan.FromSeconds(10));
+        var adom = Row(page, "Adom Stores");
+        Assert.Equal("30", adom[^2]);
+        Assert.EndsWith("1,800.00", adom[^1]);
+        Assert.EndsWith("500.00", Row(page, "Kumasi Traders")[^1]);
+        page.FindAll("table.e-pivot-table thead th").First(th => th.TextContent.EndsWith("Pear")).QuerySelector("span")!.Click();
+        Assert.Contains("25G", page.FindAll("table.e-pivot-table thead th").Select(th => th.TextContent));
+    }
+}
