@@ -61,14 +61,15 @@ public class SfInputsTests : IDisposable
         string[] Shown() => page.FindAll(".product-content h3").Select(h => h.TextContent.Trim()).ToArray();
         page.WaitForAssertion(() => Assert.Equal(new[] { "Cocoa powder", "Sunflower oil", "Coconut flakes" }, Shown()));
 
+        // Live-query renders may hold the dispatcher, so each step waits for the page to show its result.
         page.Find(".sf-dd-value").Click();
-        page.FindAll("li.sf-item").Single(li => li.TextContent.Trim() == "Coco Farms").MouseDown();
+        page.WaitForAssertion(() => page.FindAll("li.sf-item").Single(li => li.TextContent.Trim() == "Coco Farms").MouseDown());
 
-        Assert.Equal(new[] { "Cocoa powder", "Coconut flakes" }, Shown());
+        page.WaitForAssertion(() => Assert.Equal(new[] { "Cocoa powder", "Coconut flakes" }, Shown()));
         Assert.Contains("Coco Farms", page.Find(".sf-dd-value").TextContent);
 
         page.Find(".sf-clear").Click();
-        Assert.Equal(3, Shown().Length);
+        page.WaitForAssertion(() => Assert.Equal(3, Shown().Length));
     }
 
     [Fact]
@@ -86,18 +87,21 @@ public class SfInputsTests : IDisposable
         var headers = page.FindAll(".sf-tab-headers .nav-link");
         Assert.Equal(11, headers.Count);
         Assert.Equal("Product Brands", page.Find(".sf-tab-headers .nav-link.active").TextContent);
+        // Live-query renders may hold the dispatcher, so each step waits for the page to show its result.
         page.FindAll(".sf-tab-headers .nav-link").Single(a => a.TextContent == "Markets").Click();
-        Assert.Equal("Markets", page.Find(".sf-tab-headers .nav-link.active").TextContent);
+        page.WaitForAssertion(() => Assert.Equal("Markets", page.Find(".sf-tab-headers .nav-link.active").TextContent));
 
         // The add-market form: its country list narrows the state list to that country's states.
-        var country = page.WaitForElement("#kt_modal_add_location .sf-dropdown");
-        country.QuerySelector(".sf-dd-value")!.Click();
-        page.FindAll("#kt_modal_add_location li.sf-item").Single(li => li.TextContent.Trim() == "Ghana").MouseDown();
-        Assert.Contains("Ghana", page.FindAll("#kt_modal_add_location .sf-dd-value")[0].TextContent);
+        page.WaitForElement("#kt_modal_add_location .sf-dd-value").Click();
+        page.WaitForAssertion(() => page.FindAll("#kt_modal_add_location li.sf-item").Single(li => li.TextContent.Trim() == "Ghana").MouseDown());
+        page.WaitForAssertion(() => Assert.Contains("Ghana", page.FindAll("#kt_modal_add_location .sf-dd-value")[0].TextContent));
         page.FindAll("#kt_modal_add_location .sf-dd-value")[1].Click();
-        var states = page.FindAll("#kt_modal_add_location li.sf-item").Select(li => li.TextContent.Trim()).ToList();
-        Assert.Contains("Ashanti", states);
-        Assert.Contains("Ahafo", states);
-        Assert.DoesNotContain("Lagos", states);
+        page.WaitForAssertion(() =>
+        {
+            var states = page.FindAll("#kt_modal_add_location li.sf-item").Select(li => li.TextContent.Trim()).ToList();
+            Assert.Contains("Ashanti", states);
+            Assert.Contains("Ahafo", states);
+            Assert.DoesNotContain("Lagos", states);
+        });
     }
 }
