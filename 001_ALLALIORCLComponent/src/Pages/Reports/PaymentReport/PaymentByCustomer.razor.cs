@@ -57,9 +57,9 @@ public partial class PaymentByCustomer : PageBase
     public IList<Customer> Customers { get; set; }
     public IList<PivotPaymentByCustomer> PaymentVMs { get; set; }
 
-    public DateTimeOffset? StartValue { get; set; }
+    public DateTimeOffset? StartValue { get; set; } = new DateTime(DateTime.Now.Year, 1, 1);
 
-    public DateTimeOffset? EndValue { get; set; }
+    public DateTimeOffset? EndValue { get; set; } = new DateTime(DateTime.Now.Year, 12, 31);
     #endregion
     #region Collections
     private Collection PaymentCollection { get; set; }

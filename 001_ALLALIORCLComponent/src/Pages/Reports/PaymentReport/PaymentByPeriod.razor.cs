@@ -22,8 +22,8 @@ namespace ALLALIO.RCLComponent.Pages.Reports.PaymentReport
         public IList<Payment> Payments { get; set; }
         public IList<PivotPaymentByPeriod> PaymentVMs { get; set; }
         private string[] selectedItems;
-        public DateTimeOffset? StartValue { get; set; }
-        public DateTimeOffset? EndValue { get; set; }
+        public DateTimeOffset? StartValue { get; set; } = new DateTime(DateTime.Now.Year, 1, 1);
+        public DateTimeOffset? EndValue { get; set; } = new DateTime(DateTime.Now.Year, 12, 31);
 
         private string selectedField;
         private string selectedType;

@@ -67,8 +67,8 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Sales
 				ToolbarItems.GrandTotal,
 				ToolbarItems.Chart
 			};
-		public DateTimeOffset? StartValue { get; set; }
-		public DateTimeOffset? EndValue { get; set; }
+		public DateTimeOffset? StartValue { get; set; } = new DateTime(DateTime.Now.Year, 1, 1);
+		public DateTimeOffset? EndValue { get; set; } = new DateTime(DateTime.Now.Year, 12, 31);
 		private Collection OrderCollection { get; set; }
 
 		protected override async Task OnInitializedAsync()

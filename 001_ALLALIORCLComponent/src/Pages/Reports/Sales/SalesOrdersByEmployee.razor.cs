@@ -46,8 +46,8 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Sales
 		public IList<Order> Orders { get; set; } = null!;
         public IList<PivotOrdersByEmployee> OrderVMs { get; set; } = null!;
 
-        public DateTimeOffset? StartValue { get; set; }
-		public DateTimeOffset? EndValue { get; set; }
+        public DateTimeOffset? StartValue { get; set; } = new DateTime(DateTime.Now.Year, 1, 1);
+		public DateTimeOffset? EndValue { get; set; } = new DateTime(DateTime.Now.Year, 12, 31);
 		public List<PdfHeaderFooterContent>? HeaderContent = null!;
 		public List<ToolbarItems>? PivotToolbar = null!;
 

@@ -34,8 +34,8 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Sales
         private SfPivotView<PivotSalesOrdersByPeriod> PivotView { get; set; }
         private IList<Order> Orders { get; set; }
         public IList<PivotSalesOrdersByPeriod> PivotData { get; set; }
-        public DateTimeOffset? StartValue { get; set; }
-        public DateTimeOffset? EndValue { get; set; }
+        public DateTimeOffset? StartValue { get; set; } = new DateTime(DateTime.Now.Year, 1, 1);
+        public DateTimeOffset? EndValue { get; set; } = new DateTime(DateTime.Now.Year, 12, 31);
         public List<PivotViewFilterSetting> FilterSettings;
         int selectedIndex;
         bool disabled = false;
