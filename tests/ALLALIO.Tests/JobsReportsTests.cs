@@ -58,6 +58,11 @@ public class JobsReportsTests : IAsyncLifetime
         await SaveOrder("L2", "O1", new DateTime(Year, 3, 10), "P02", "C1", "M1", 40, 20, 20, 2);
         await SaveOrder("L3", "O2", new DateTime(Year, 1, 2), "P02", "C2", "M2", 40, 5, 0, 0);
         await SaveOrder("L4", "O3", new DateTime(Year - 1, 6, 5), "P01", "C2", "M2", 100, 3, 3, 0);
+        // Payments as OrderManage writes them: this year 1000 and 800 from Adom Stores, 500 from Kumasi Traders; one last year.
+        await SavePayment("Y1", "O1", "C1", new DateTime(Year, 3, 12), "Cash", 1000);
+        await SavePayment("Y2", "O1", "C1", new DateTime(Year, 4, 2), "Mobile Money", 800);
+        await SavePayment("Y3", "O2", "C2", new DateTime(Year, 1, 20), "Cheque", 500);
+        await SavePayment("Y4", "O3", "C2", new DateTime(Year - 1, 6, 6), "Cash", 300);
     }
 
     async Task Save(string collection, string id, string json) => (await _db.GetCollection(collection)).Save(new MutableDocument(id, json));
@@ -68,6 +73,9 @@ public class JobsReportsTests : IAsyncLifetime
             Id = id, OrderNo = no, OrderDate = new DateTimeOffset(date.AddHours(10)), ProductCode = product, CustomerNo = customer, SalesRepNo = "E1", MarketNo = market,
             Price = price, Qty = qty, QtyDelivered = delivered, QtyReturned = returned, Total = price * qty, Status = "Confirmed", ItemStatus = "Completed"
         }.ToJson());
+
+    Task SavePayment(string id, string order, string customer, DateTime date, string mode, double amount) =>
+        Save("payment", id, new Payment { Id = id, OrderNo = order, CustomerNo = customer, PaymentDate = new DateTimeOffset(date), PaymentMode = mode, AmountPaid = amount }.ToJson());
 
     public async Task DisposeAsync()
     {
@@ -114,5 +122,18 @@ public class JobsReportsTests : IAsyncLifetime
         Assert.EndsWith("500.00", Row(page, "Kumasi Traders")[^1]);
         page.FindAll("table.e-pivot-table thead th").First(th => th.TextContent.EndsWith("Pear")).QuerySelector("span")!.Click();
         Assert.Contains("25G", page.FindAll("table.e-pivot-table thead th").Select(th => th.TextContent));
+    }
+
+    [Fact]
+    public void Payments_by_customer_sums_this_years_payments_per_customer()
+    {
+        var page = _ctx.Render<ALLALIO.RCLComponent.Pages.Reports.PaymentReport.PaymentByCustomer>();
+
+        // The payment modes stay collapsed under their group, without column grand totals.
+        page.WaitForAssertion(() => Assert.Equal(new[] { "Adom Stores", "Kumasi Traders", "Grand Total" },
+            page.FindAll("table.e-pivot-table tbody th").Select(th => th.TextContent)), TimeSpan.FromSeconds(10));
+        Assert.EndsWith("1,800.00", Row(page, "Adom Stores").Single());
+        Assert.EndsWith("500.00", Row(page, "Kumasi Traders").Single());
+        Assert.EndsWith("2,300.00", Row(page, "Grand Total").Single());
     }
 }

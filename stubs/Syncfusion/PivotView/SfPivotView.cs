@@ -204,7 +204,7 @@ namespace Syncfusion.Blazor.PivotView
                 if ((settings?.ShowGrandTotals ?? true) && (settings?.ShowColumnGrandTotals ?? true)) leaves.Add((colRoot, false, true));
             }
 
-            var depth = cols.Count == 0 ? 0 : leaves.Max(l => l.Grand ? 1 : l.Node.Depth);
+            var depth = cols.Count == 0 || leaves.Count == 0 ? 0 : leaves.Max(l => l.Grand ? 1 : l.Node.Depth);
             var headerRows = depth + 1;
             grid.Header.Add(new List<PivotHeaderCell> { new() { Text = "", RowSpan = headerRows } });
             for (int level = 1; level <= depth; level++)
