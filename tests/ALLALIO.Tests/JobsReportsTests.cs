@@ -106,7 +106,7 @@ public class JobsReportsTests : IAsyncLifetime
 
     // A body row of a pivot: its cells.
     static string[] Row<T>(IRenderedComponent<T> page, string header) where T : Microsoft.AspNetCore.Components.IComponent =>
-        page.FindAll("table.e-pivot-table tbody tr").Single(tr => tr.QuerySelector("th")!.TextContent.EndsWith(header))
+        page.FindAll("table.e-pivot-table tbody tr").Single(tr => tr.QuerySelector("th")!.TextContent.TrimStart('+', '\u2212') == header)
             .QuerySelectorAll("td").Select(td => td.TextContent).ToArray();
 
     [Fact]
@@ -135,5 +135,18 @@ public class JobsReportsTests : IAsyncLifetime
         Assert.EndsWith("1,800.00", Row(page, "Adom Stores").Single());
         Assert.EndsWith("500.00", Row(page, "Kumasi Traders").Single());
         Assert.EndsWith("2,300.00", Row(page, "Grand Total").Single());
+    }
+
+    [Fact]
+    public void Sales_by_size_opens_on_this_years_sales()
+    {
+        var page = _ctx.Render<ALLALIO.RCLComponent.Pages.Reports.Sales.SalesOrdersBySize>();
+
+        // Sold: 10 Pear (25G) for 1000 and 18 Lemon (5G) for 720 this year; last year's Pear is left out.
+        page.WaitForAssertion(() => Assert.Equal(new[] { "25G", "5G", "Grand Total" },
+            page.FindAll("table.e-pivot-table tbody th").Select(th => th.TextContent)), TimeSpan.FromSeconds(10));
+        Assert.Equal("10", Row(page, "25G")[0]);
+        Assert.Equal("18", Row(page, "5G")[0]);
+        Assert.EndsWith("1,720.00", Row(page, "Grand Total")[1]);
     }
 }

@@ -43,9 +43,9 @@ namespace ALLALIO.RCLComponent.Pages
                 set;
             }
 
-            public DateTimeOffset? StartValue { get; set; }
+            public DateTimeOffset? StartValue { get; set; } = new DateTime(DateTime.Now.Year, 1, 1);
 
-            public DateTimeOffset? EndValue { get; set; }
+            public DateTimeOffset? EndValue { get; set; } = new DateTime(DateTime.Now.Year, 12, 31);
             private string[] selectedItems = [];
             private string selectedField = string.Empty;
             private string selectedType = string.Empty;

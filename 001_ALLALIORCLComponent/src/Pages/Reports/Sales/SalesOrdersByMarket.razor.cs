@@ -65,8 +65,8 @@ public class SalesOrdersByMarket : PageBase
     #endregion [Property]
 
     #region [Data Filter Parameter]
-    public DateTimeOffset? StartValue { get; set; }
-    public DateTimeOffset? EndValue { get; set; }
+    public DateTimeOffset? StartValue { get; set; } = new DateTime(DateTime.Now.Year, 1, 1);
+    public DateTimeOffset? EndValue { get; set; } = new DateTime(DateTime.Now.Year, 12, 31);
 
     #endregion [Data Filter Parameter]
 

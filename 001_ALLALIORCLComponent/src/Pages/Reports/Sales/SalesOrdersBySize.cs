@@ -430,10 +430,10 @@ public class SalesOrdersBySize: PageBase
 
 
 
-    public DateTimeOffset? StartValue { get; set; }
+    public DateTimeOffset? StartValue { get; set; } = new DateTime(DateTime.Now.Year, 1, 1);
 
 
-    public DateTimeOffset? EndValue { get; set; }
+    public DateTimeOffset? EndValue { get; set; } = new DateTime(DateTime.Now.Year, 12, 31);
     private Collection OrderCollection { get; set; }
 
     public List<PdfHeaderFooterContent> HeaderContent = new List<PdfHeaderFooterContent>();

@@ -57,7 +57,7 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Stock
         public List<PivotStock1> PivotStocks { get; set; }
         public DateTimeOffset? StartValue { get; set; }
         public DateTimeOffset? EndValue { get; set; }
-        public DateTime? DateValue { get; set; }
+        public DateTime? DateValue { get; set; } = DateTime.Now;
         private Collection ProductCollection { get; set; }
         private Collection InventoryCollection { get; set; }
 
@@ -100,7 +100,7 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Stock
         /// </summary>
         protected override async Task OnInitializedAsync()
         {
-            // This is expected to set DateValue. GetReport below dereferences it without a check.
+            // DateValue starts on today (this year), which GetReport below reads without a check.
             InitPredifinedDateRange();
             Database = await Task.Run(() => CouchbaseService.GetDatabase());
             ProductCollection = await Task.Run(() => CouchbaseService.GetCollection(collectionName));
