@@ -34,7 +34,8 @@ public sealed class SmtpStandIn
         if (!File.Exists(file))
         {
             using var rsa = RSA.Create(2048);
-            var request = new CertificateRequest(CertificateSubject, rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            // Each certificate gets a name of its own, so a client finds the right one among those of other stand-in servers.
+            var request = new CertificateRequest($"{CertificateSubject} {Guid.NewGuid():N}", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
             var names = new SubjectAlternativeNameBuilder();
             names.AddIpAddress(IPAddress.Loopback);
             names.AddDnsName("localhost");

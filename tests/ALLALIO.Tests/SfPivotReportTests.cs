@@ -148,8 +148,9 @@ public class SfPivotReportTests : IAsyncLifetime
 
         // Members of the default field (product), filter type left at Exclude.
         page.Find(".sf-multiselect .sf-dd-value").Click();
-        page.FindAll(".sf-multiselect li.sf-item").Single(li => li.TextContent.Trim() == "Water").MouseDown();
-        page.FindAll("button.btn-primary").Single(b => b.TextContent == "Apply").Click();
+        page.WaitForAssertion(() => Assert.Single(page.FindAll(".sf-multiselect li.sf-item"), li => li.TextContent.Trim() == "Water"), TimeSpan.FromSeconds(10));
+        page.InvokeAsync(() => page.FindAll(".sf-multiselect li.sf-item").Single(li => li.TextContent.Trim() == "Water").MouseDown()).Wait();
+        page.InvokeAsync(() => page.FindAll("button.btn-primary").Single(b => b.TextContent == "Apply").Click()).Wait();
 
         Assert.Equal(new[] { "+Juice", "Grand Total" }, page.FindAll("table.e-pivot-table tbody th").Select(th => th.TextContent));
         Assert.Equal(new[] { "15", C(37.5) }, page.FindAll("table.e-pivot-table tbody tr").Last().QuerySelectorAll("td").Select(td => td.TextContent));

@@ -93,7 +93,10 @@ public sealed class SignInTests
         try
         {
             var page = ctx.Render<Login2>();
+            // The country list (and the guess of the caller's country, which resets the form) load after the first render.
+            page.WaitForState(() => page.RenderCount > 1, Wait);
             await Act(page, "#container0 .sf-dd-value", e => e.Click());
+            page.WaitForAssertion(() => Assert.Contains(page.FindAll("#container0 li.sf-item"), li => li.TextContent.Contains("Ghana")), Wait);
             await page.InvokeAsync(() => page.FindAll("#container0 li.sf-item").First(li => li.TextContent.Contains("Ghana")).MouseDown());
             await Act(page, "#container0 input[inputmode=decimal]", e => e.Change(phone[3..]));
             await page.InvokeAsync(() => page.FindAll("form")[1].Submit());
