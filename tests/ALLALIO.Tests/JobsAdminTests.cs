@@ -8,6 +8,7 @@ using ALLALIO.RCLComponent.Interfaces;
 using ALLALIO.RCLComponent.Pages;
 using ALLALIO.RCLComponent.Pages.Account;
 using ALLALIO.RCLComponent.Pages.Administration.GeneralSetupPages;
+using Couchbase.Lite;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.DependencyInjection;
@@ -64,6 +65,25 @@ public class JobsAdminTests : IDisposable
 
         page.WaitForAssertion(() => Assert.Equal("25.50 Retail",
             string.Join(" ", page.Find("tr.e-row").QuerySelectorAll("td").Take(2).Select(td => td.TextContent.Trim())).Replace("GH¢", "")), Wait);
+    }
+
+    [Fact]
+    public async Task A_location_saved_in_the_geotracking_collection_shows_in_its_grid_and_its_form_takes_decimal_coordinates()
+    {
+        await using var start = new StartApp();
+        var data = start.App.Services.GetRequiredService<IDatabaseService>();
+        data.InitDatabase();
+        await using var ctx = Context(start);
+        var page = ctx.Render<GeoTrackingList>();
+        page.WaitForAssertion(() => Assert.Single(page.FindAll("tr.e-emptyrow")), Wait);
+
+        // A location arriving later (a save elsewhere, replication) reaches the grid through the live query.
+        (await data.GetCollection("geoTracking")).Save(new MutableDocument("G1",
+            new GeoTracking { Id = "G1", Latitude = 5.6037, Longitude = -0.187 }.ToJson()));
+        page.WaitForAssertion(() => Assert.Contains("5.6037", page.Find("tr.e-row").TextContent), Wait);
+
+        // The browser refuses a number input's decimals unless its step allows them.
+        Assert.All(page.FindAll("#kt_modal_add_geolocation input[type=number]"), i => Assert.Equal("any", i.GetAttribute("step")));
     }
 }
 

@@ -184,7 +184,7 @@ namespace ALLALIO.RCLComponent.Pages.Administration.GeneralSetupPages
         private void UpdateRecord(IList<GeoTracking> records)
         {
             GeoTrackings = records;
-            StateHasChanged();
+            InvokeAsync(StateHasChanged);
         }
         async void RealmChanged(object sender, EventArgs eventArgs)
         {
