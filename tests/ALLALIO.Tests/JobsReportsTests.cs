@@ -149,4 +149,20 @@ public class JobsReportsTests : IAsyncLifetime
         Assert.Equal("18", Row(page, "5G")[0]);
         Assert.EndsWith("1,720.00", Row(page, "Grand Total")[1]);
     }
+
+    [Fact]
+    public async Task Stock_history_opens_on_this_years_adjustments_by_month()
+    {
+        // Stock as ProductForm's Adjust Stock writes it: an inventory document per batch and a Manual adjustment.
+        await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "BT1", Qty = 45 }.ToJson());
+        foreach (var (id, month) in new[] { ("A1", 2), ("A2", 4) })
+            await Save("inventoryAdjustment", id, new InventoryAdjustment { Id = id, RefNo = "R" + id, AdjustmentDate = new DateTimeOffset(new DateTime(Year, month, 1)), Reason = "Received",
+                ProductCode = "P01", BatchNo = "BT1", QtyAdjusted = 45, NewQty = 45, ReferenceNumber = id, Status = "Adjusted", AdjustmentType = "Manual" }.ToJson());
+
+        var page = _ctx.Render<ALLALIO.RCLComponent.Pages.Reports.Stock.StockReportHistory>();
+
+        page.WaitForAssertion(() => Assert.Equal(new[] { "", "Apr", "Feb", "Mar", "Grand Total" },
+            page.FindAll("table.e-pivot-table thead tr").First().QuerySelectorAll("th").Select(th => th.TextContent)), TimeSpan.FromSeconds(10));
+        Assert.Equal(new[] { "45", "45", "45", "135" }, Row(page, "Pear"));
+    }
 }
