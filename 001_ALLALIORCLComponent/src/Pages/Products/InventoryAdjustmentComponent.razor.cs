@@ -192,8 +192,8 @@ namespace ALLALIO.RCLComponent.Pages.Products
 				await OnIndicator("kt_inventoryadjustment_submit");
 
 				// Check If Reference Number - Already Exist
-				var query = InventoryAdjCollection.CreateQuery("select * from _.inventoryAdjustment where refNo=$refNo");
-				query.Parameters = new Parameters().SetString("refNo", model.RefNo);
+				var query = InventoryAdjCollection.CreateQuery("select * from _.inventoryAdjustment where referenceNumber=$refNo");
+				query.Parameters = new Parameters().SetString("refNo", model.ReferenceNumber);
 				var resultQ = query.Execute().AllResults();
 				var dataq = resultQ?.Count > 0 ? resultQ?.ToCObjects<InventoryAdjustment>("inventoryAdjustment").FirstOrDefault() : null;
 

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using ALLALIO.RCLComponent.Data;
+using ALLALIO.RCLComponent.Data.Models;
+using ALLALIO.RCLComponent.Interfaces;
+using ALLALIO.RCLComponent.Pages.Customers;
+using ALLALIO.RCLComponent.Pages.Products;
+using Couchbase.Lite;
+using Microsoft.Extensions.DependencyInjection;
+using Syncfusion.Blazor.Popups;
+
+namespace ALLALIO.Tests;
+
+/// <summary>
+/// The master-data jobs (customers, stock adjustments) through their pages with the program's own registrations.
+/// </summary>
+[Collection("AccessTokenInfo")]
+public class JobsMasterTests : IAsyncLifetime
+{
+    readonly string _data = Directory.CreateTempSubdirectory("allalio-master-").FullName;
+    readonly string? _xdg = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+    static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+    StartApp _start = null!;
+    BunitContext _ctx = null!;
+    IDatabaseService _db = null!;
+
+    public async Task InitializeAsync()
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _data);
+        CouchbaseAppConfig.EndpointUrl = "ws://127.0.0.1:9/salesdb";
+        AccessTokenInfo.User = new CBUser { UserName = "admin@example.com", Password = "secret" };
+        AccessTokenInfo.CustomData = new CustomUserData { id = "U1", Name = "Ama Mensah", EmployeeNo = "E1", Roles = new List<string> { "Admin", "Employee" } };
+        _start = new StartApp();
+        _ctx = new BunitContext();
+        _ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        _ctx.Services.AddFallbackServiceProvider(_start.App.Services);
+        _ctx.AddAuthorization().SetAuthorized("Ama Mensah").SetRoles("Admin").SetClaims(
+            new System.Security.Claims.Claim("Permission", "Permission.InventoryAdjustment.Create"),
+            new System.Security.Claims.Claim("Permission", "Permission.Customers.Delete"));
+        _db = _ctx.Services.GetRequiredService<IDatabaseService>();
+        _db.InitDatabase();
+
+        await Save("productBrand", "B1", new ProductBrand { Id = "B1", BrandName = "Alvaro" }.ToJson());
+        await Save("productCategory", "K1", new ProductCategory { Id = "K1", Name = "Drinks" }.ToJson());
+        await Save("productSize", "S25", new ProductSize { Id = "S25", Size = "25G" }.ToJson());
+        await Save("uom", "U1", new Uom { Id = "U1", Unit = "Carton" }.ToJson());
+        await Save("product", "P01", new Product { Code = "P01", Name = "Pear", BrandId = "B1", CategoryId = "K1", SizeId = "S25", UomId = "U1", Price = 100, Status = "Active" }.ToJson());
+    }
+
+    async Task Save(string collection, string id, string json) => (await _db.GetCollection(collection)).Save(new MutableDocument(id, json));
+
+    async Task<List<JsonObject>> Docs(string collection) =>
+        (await _db.GetCollection(collection)).CreateQuery($"select * from _.`{collection}`").Execute().AllResults()
+            .Select(r => JsonNode.Parse(r.ToJSON())!.AsObject().First().Value!.AsObject()).ToList();
+
+    public async Task DisposeAsync()
+    {
+        await _ctx.DisposeAsync();
+        try { _db.Logout(); } catch (Exception) { }
+        await _start.DisposeAsync();
+        AccessTokenInfo.User = null;
+        AccessTokenInfo.CustomData = null;
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _xdg);
+        try { Directory.Delete(_data, true); } catch (IOException) { }
+    }
+
+    [Fact]
+    public async Task A_new_adjustment_is_refused_while_its_reference_number_is_taken_and_with_a_new_one_sets_the_batchs_stock()
+    {
+        await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
+        // An earlier adjustment, as the adjustment form saves it, under the user's reference number GRN-7.
+        await Save("inventoryAdjustment", "A1", new InventoryAdjustment { Id = "A1", RefNo = "R1", ReferenceNumber = "GRN-7", AdjustmentDate = DateTimeOffset.Now,
+            ProductCode = "P01", BatchNo = "B7", QtyAvailable = 0, QtyAdjusted = 10, NewQty = 10, Reason = "Count", Status = "Adjusted", AdjustmentType = "Manual" }.ToJson());
+        var dialogs = _ctx.Render<SfDialogProvider>();
+        var adj = _ctx.Render<InventoryAdjustmentComponent>();
+        await adj.InvokeAsync(() => adj.Instance.AddAdjustment());
+
+        await adj.InvokeAsync(() => adj.Find(".modal-body input[type=text]").Change("GRN-7"));
+        adj.Instance.model.Reason = "Count";
+        // One line: Pear, batch B7 (10 available), +5.
+        await adj.InvokeAsync(() => adj.FindAll("button").Single(b => b.TextContent == "Add New").Click());
+        await adj.InvokeAsync(() => adj.Find("tr.e-addedrow .sf-dd-value").Click());
+        await adj.InvokeAsync(() => adj.FindAll("tr.e-addedrow li.sf-item").Single(li => li.TextContent.Contains("Pear")).MouseDown());
+        await adj.InvokeAsync(() => adj.Find("tr.e-addedrow input[placeholder='Batch No.']").Input("B7"));
+        await adj.InvokeAsync(() => adj.FindAll("tr.e-addedrow li.sf-item").Single(li => li.TextContent.Contains("B7")).MouseDown());
+        await adj.InvokeAsync(() => adj.Find("tr.e-addedrow .sf-numeric input").Change("5"));
+        await adj.InvokeAsync(() => adj.Find("tr.e-addedrow button.e-save").Click());
+
+        await adj.InvokeAsync(() => adj.Find("form").Submit());
+        dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
+        dialogs.WaitForAssertion(() => Assert.Contains("already exist", dialogs.Markup), Wait);
+        Assert.Single(await Docs("inventoryAdjustment"));
+        Assert.Equal(10, (int)(await Docs("inventory")).Single()["qty"]!);
+        await dialogs.InvokeAsync(() => dialogs.Find(".sf-ok").Click());
+
+        await adj.InvokeAsync(() => adj.Find(".modal-body input[type=text]").Change("GRN-8"));
+        await adj.InvokeAsync(() => adj.Find("form").Submit());
+        dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
+        adj.WaitForAssertion(() => Assert.Equal(2, Docs("inventoryAdjustment").Result.Count), Wait);
+        var line = (await Docs("inventoryAdjustment")).Single(a => (string?)a["referenceNumber"] == "GRN-8");
+        Assert.Equal(5, (int)line["qtyAdjusted"]!);
+        Assert.Equal("B7", (string?)line["batchNo"]);
+        Assert.Equal(15, (int)(await Docs("inventory")).Single()["qty"]!);
+    }
+}
