@@ -501,13 +501,13 @@ public class ReturnComponent : PageBase, IDisposable
 					var curRet =  ReturnCollection.GetDocument(item.Id).ToMutable();					
 					if (status.Equals("approved", StringComparison.CurrentCultureIgnoreCase))
 					{						
-						curRet.SetString("Status",status);						
+						curRet.SetString("status",status);						
 						ReturnCollection.Save(curRet);
 					}
 					else if (status.Equals("received", StringComparison.CurrentCultureIgnoreCase))
 					{
 						curRet.SetString("receiveStatus", status);
-						curRet.SetInt("qtyReceived", model.QtyReceived);
+						curRet.SetInt("qtyRecieved", model.QtyReceived);
 						curRet.SetString("remarks", model.Remarks);
 						ReturnCollection.Save(curRet);
 						var order = OrderCollection.GetDocument(item.Order.Id).ToMutable();
