@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using ALLALIO.RCLComponent.Data;
+using ALLALIO.RCLComponent.Data.Models;
+using ALLALIO.RCLComponent.Data.ViewModel;
+using ALLALIO.RCLComponent.Interfaces;
+using ALLALIO.RCLComponent.Pages.Orders;
+using Couchbase.Lite;
+using Microsoft.Extensions.DependencyInjection;
+using Syncfusion.Blazor.Popups;
+
+namespace ALLALIO.Tests;
+
+/// <summary>
+/// The selling and fulfilment jobs (checkout, returns) through their pages with the program's own registrations.
+/// </summary>
+[Collection("AccessTokenInfo")]
+public class JobsSellingTests : IAsyncLifetime
+{
+    readonly string _data = Directory.CreateTempSubdirectory("allalio-selling-").FullName;
+    readonly string? _xdg = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+    static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+    StartApp _start = null!;
+    BunitContext _ctx = null!;
+    IDatabaseService _db = null!;
+
+    public async Task InitializeAsync()
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _data);
+        CouchbaseAppConfig.EndpointUrl = "ws://127.0.0.1:9/salesdb";
+        AccessTokenInfo.User = new CBUser { UserName = "admin@example.com", Password = "secret" };
+        AccessTokenInfo.CustomData = new CustomUserData { id = "U1", Name = "Ama Mensah", EmployeeNo = "E1", Roles = new List<string> { "Admin", "Manager", "Employee" } };
+        _start = new StartApp();
+        _ctx = new BunitContext();
+        _ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        _ctx.Services.AddFallbackServiceProvider(_start.App.Services);
+        // OrderForm injects an HttpClient: the program's own registration, not bUnit's placeholder.
+        foreach (var d in _ctx.Services.Where(d => d.ServiceType == typeof(System.Net.Http.HttpClient)).ToList()) _ctx.Services.Remove(d);
+        _ctx.AddAuthorization().SetAuthorized("Ama Mensah").SetRoles("Manager").SetClaims(
+            new System.Security.Claims.Claim("Permission", "Permission.Returns.Approve"),
+            new System.Security.Claims.Claim("Permission", "Permission.Returns.CanReceive"));
+        _db = _ctx.Services.GetRequiredService<IDatabaseService>();
+        _db.InitDatabase();
+
+        await Save("productBrand", "B1", new ProductBrand { Id = "B1", BrandName = "Alvaro" }.ToJson());
+        await Save("productCategory", "K1", new ProductCategory { Id = "K1", Name = "Drinks" }.ToJson());
+        await Save("productSize", "S25", new ProductSize { Id = "S25", Size = "25G" }.ToJson());
+        await Save("uom", "U1", new Uom { Id = "U1", Unit = "Carton" }.ToJson());
+        await Save("product", "P01", new Product { Code = "P01", Name = "Pear", BrandId = "B1", CategoryId = "K1", SizeId = "S25", UomId = "U1", Price = 100, Status = "Active" }.ToJson());
+        await Save("employee", "E1", new Employee { EmployeeNo = "E1", FirstName = "Kojo", LastName = "Asante" }.ToJson());
+        await Save("market", "M1", new Market { Id = "M1", Name = "Makola", Region = "Greater Accra", Country = "Ghana" }.ToJson());
+        await Save("customer", "C1", new Customer { CustomerNo = "C1", CustomerName = "Adom Stores", CreditLimit = 100000 }.ToJson());
+    }
+
+    async Task Save(string collection, string id, string json) => (await _db.GetCollection(collection)).Save(new MutableDocument(id, json));
+
+    async Task<List<JsonObject>> Docs(string collection) =>
+        (await _db.GetCollection(collection)).CreateQuery($"select * from _.`{collection}`").Execute().AllResults()
+            .Select(r => JsonNode.Parse(r.ToJSON())!.AsObject().First().Value!.AsObject()).ToList();
+
+    public async Task DisposeAsync()
+    {
+        await _ctx.DisposeAsync();
+        try { _db.Logout(); } catch (Exception) { }
+        await _start.DisposeAsync();
+        AccessTokenInfo.User = null;
+        AccessTokenInfo.CustomData = null;
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _xdg);
+        try { Directory.Delete(_data, true); } catch (IOException) { }
+    }
+
+    [Fact]
+    public async Task Checkout_from_the_cart_writes_a_Draft_order_line_and_clears_the_cart()
+    {
+        var cart = _ctx.Services.GetRequiredService<ICartService>();
+        await cart.AddToCart(new CartProduct { Product = new ProductVM { Code = "P01", Name = "Pear", Unit = "Carton", Price = 100 }, Qty = 3, TotalAmount = 300 });
+        _ctx.Render<SfDialogProvider>();
+
+        var page = _ctx.Render<OrderForm>();
+        page.WaitForAssertion(() => Assert.Contains("Pear", page.Find("table").TextContent), Wait);
+
+        // Market: the second drop-down of the form (customer first; it defaults to the first customer).
+        await page.InvokeAsync(() => page.FindAll(".sf-dd-value")[1].Click());
+        await page.InvokeAsync(() => page.FindAll("li.sf-item").Single(li => li.TextContent.Contains("Makola")).MouseDown());
+        await page.InvokeAsync(() => page.Find("form").Submit());
+
+        var orders = await Docs("order");
+        page.WaitForAssertion(() => Assert.Single(orders = Docs("order").Result), Wait);
+        var line = orders[0];
+        Assert.Equal("Draft", (string?)line["status"]);
+        Assert.Equal("C1", (string?)line["customer"]);
+        Assert.Equal("M1", (string?)line["market"]);
+        Assert.Equal(300d, (double)line["total"]!);
+        Assert.Empty(await cart.GetAllCart());
+    }
+
+    [Fact]
+    public async Task A_return_approved_then_received_puts_the_quantity_back_in_stock()
+    {
+        await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
+        await Save("order", "L1", new Order { Id = "L1", OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = "P01", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 5, QtyDelivered = 5, Total = 500, Status = "Confirmed" }.ToJson());
+        // As ReturnComponent's New Return saves it.
+        await Save("Return", "R1", new Return { Id = "R1", RMANo = "RET1", ReturnDate = DateTimeOffset.Now, OrderNo = "O1", OrderId = "L1", BatchNo = "B7", QtyReturn = 2, Reason = "Damaged", Status = "Pending Approval", ReceiveStatus = "Not Received", EmployeeNo = "E1" }.ToJson());
+        var dialogs = _ctx.Render<SfDialogProvider>();
+        var rc = _ctx.Render<ReturnComponent>();
+        rc.Instance.OrderNo = "O1";
+
+        await rc.InvokeAsync(() => rc.Instance.ViewReturn("RET1"));
+        await rc.InvokeAsync(() => rc.FindAll("a").Single(a => a.TextContent == "Approve").Click());
+        dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
+        rc.WaitForAssertion(() => Assert.Equal("Approved", (string?)Docs("Return").Result.Single()["status"]), Wait);
+
+        await rc.InvokeAsync(() => rc.Instance.ViewReturn("RET1"));
+        rc.WaitForAssertion(() => Assert.Contains(rc.FindAll("a"), a => a.TextContent == "Receive"), Wait);
+        // QTY RECEIVED: the second number box of the row.
+        await rc.InvokeAsync(() => rc.FindAll("tr.e-row input")[2].Change("2"));
+        await rc.InvokeAsync(() => rc.FindAll("a").Single(a => a.TextContent == "Receive").Click());
+        dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
+
+        rc.WaitForAssertion(() => Assert.Equal("Received", (string?)Docs("Return").Result.Single()["receiveStatus"]), Wait);
+        var ret = (await Docs("Return")).Single();
+        Assert.Equal(2, (int)ret["qtyRecieved"]!);
+        Assert.Equal(12, (int)(await Docs("inventory")).Single()["qty"]!);
+        Assert.Equal(2, (int)(await Docs("order")).Single()["qtyReturned"]!);
+    }
+}
