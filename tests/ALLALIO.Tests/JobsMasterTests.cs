@@ -8,6 +8,7 @@ using ALLALIO.RCLComponent.Data;
 using ALLALIO.RCLComponent.Data.Models;
 using ALLALIO.RCLComponent.Interfaces;
 using ALLALIO.RCLComponent.Pages.Customers;
+using ALLALIO.RCLComponent.Pages.Employees;
 using ALLALIO.RCLComponent.Pages.Products;
 using Couchbase.Lite;
 using Microsoft.Extensions.DependencyInjection;
@@ -40,7 +41,8 @@ public class JobsMasterTests : IAsyncLifetime
         _ctx.Services.AddFallbackServiceProvider(_start.App.Services);
         _ctx.AddAuthorization().SetAuthorized("Ama Mensah").SetRoles("Admin").SetClaims(
             new System.Security.Claims.Claim("Permission", "Permission.InventoryAdjustment.Create"),
-            new System.Security.Claims.Claim("Permission", "Permission.Customers.Delete"));
+            new System.Security.Claims.Claim("Permission", "Permission.Customers.Delete"),
+            new System.Security.Claims.Claim("Permission", "Permission.Employees.Create"));
         _db = _ctx.Services.GetRequiredService<IDatabaseService>();
         _db.InitDatabase();
 
@@ -105,5 +107,58 @@ public class JobsMasterTests : IAsyncLifetime
         Assert.Equal(5, (int)line["qtyAdjusted"]!);
         Assert.Equal("B7", (string?)line["batchNo"]);
         Assert.Equal(15, (int)(await Docs("inventory")).Single()["qty"]!);
+    }
+    [Fact]
+    public async Task An_employee_added_in_the_form_is_saved_with_the_chosen_position_and_listed_under_its_name()
+    {
+        await Save("position", "POS1", new Position { Id = "POS1", PositionName = "Sales Rep" }.ToJson());
+        var page = _ctx.Render<EmployeeList>();
+        await page.InvokeAsync(() => page.FindAll("button").Single(b => b.TextContent == "Add Employee").Click());
+
+        // Employee no., first and last name, code name, email, phone, date of birth, address 1 and 2, city.
+        string[] typed = { null!, "Kofi", "Mensah", "KM", "kofi@example.com", "233244000111", null!, "1 High St", null!, "Accra" };
+        for (int i = 0; i < typed.Length; i++)
+            if (typed[i] != null) await page.InvokeAsync(() => page.FindAll("#kt_modal_employee input")[i].Change(typed[i]));
+        // Drop-downs: position, status, country, region.
+        foreach (var (index, text) in new[] { (0, "Sales Rep"), (1, "Active"), (2, "Ghana"), (3, "Greater Accra") })
+        {
+            await page.InvokeAsync(() => page.FindAll("#kt_modal_employee .sf-dd-value")[index].Click());
+            await page.InvokeAsync(() => page.FindAll("#kt_modal_employee li.sf-item").First(li => li.TextContent.Trim() == text).MouseDown());
+        }
+        await page.InvokeAsync(() => page.Find("#kt_modal_employee form").Submit());
+
+        page.WaitForAssertion(() => Assert.Single(Docs("employee").Result), Wait);
+        var saved = (await Docs("employee")).Single();
+        Assert.Equal("POS1", (string?)saved["position"]);
+        Assert.Equal("Greater Accra", (string?)saved["region"]);
+        Assert.StartsWith("E", (string?)saved["id"]);
+        page.WaitForAssertion(() => Assert.Contains("Sales Rep", page.Find("tr.e-row").TextContent), Wait);
+    }
+
+    [Fact]
+    public async Task The_customer_named_Unknown_is_not_deleted_while_another_customer_is_after_the_confirmation()
+    {
+        await Save("customer", "C0", new Customer { CustomerNo = "C0", CustomerName = "Unknown", Status = "Active" }.ToJson());
+        await Save("customer", "C1", new Customer { CustomerNo = "C1", CustomerName = "Adom Stores", Status = "Active" }.ToJson());
+        var dialogs = _ctx.Render<SfDialogProvider>();
+        var page = _ctx.Render<CustomerList>();
+        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("tr.e-row").Count), Wait);
+
+        async Task Delete(string name)
+        {
+            var row = page.FindAll("tr.e-row").Single(r => r.TextContent.Contains(name));
+            await page.InvokeAsync(() => row.QuerySelector(".sf-dropdown-button button")!.Click());
+            await page.InvokeAsync(() => page.FindAll("tr.e-row").Single(r => r.TextContent.Contains(name))
+                .QuerySelectorAll("a").Single(a => a.TextContent == "Delete").Click());
+        }
+
+        await Delete("Unknown");
+        Assert.Contains(_ctx.JSInterop.Invocations, i => i.Identifier == "pageBase.showToast" && i.Arguments.Contains("This record cannot be deleted"));
+        Assert.DoesNotContain("Are you sure", dialogs.Markup);
+        Assert.Equal(2, (await Docs("customer")).Count);
+
+        await Delete("Adom Stores");
+        dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
+        page.WaitForAssertion(() => Assert.Equal("Unknown", (string?)Docs("customer").Result.Single()["customerName"]), Wait);
     }
 }
