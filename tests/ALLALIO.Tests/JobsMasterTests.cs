@@ -161,4 +161,35 @@ public class JobsMasterTests : IAsyncLifetime
         dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
         page.WaitForAssertion(() => Assert.Equal("Unknown", (string?)Docs("customer").Result.Single()["customerName"]), Wait);
     }
+    [Fact]
+    public async Task Adjust_Stock_on_a_product_sets_the_batchs_stock_lists_the_adjustment_and_deleting_it_restores_the_stock()
+    {
+        await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
+        await Save("adjustmentReason", "AR1", new AdjustmentReason { Id = "AR1", Reason = "Count" }.ToJson());
+        var dialogs = _ctx.Render<SfDialogProvider>();
+        var page = _ctx.Render<ProductForm>(ps => ps.Add(p => p.Code, "P01"));
+        const string Modal = "#kt_modal_adjuststock";
+        page.WaitForAssertion(() => Assert.Contains("Pear", page.Find(Modal).TextContent), Wait);
+
+        await page.InvokeAsync(() => page.FindAll("a").Single(a => a.TextContent.Trim() == "Adjust Stock").Click());
+        await page.InvokeAsync(() => page.Find(Modal + " input[placeholder='Batch No.']").Input("B7"));
+        await page.InvokeAsync(() => page.FindAll(Modal + " li.sf-item").Single(li => li.TextContent.Contains("B7")).MouseDown());
+        await page.InvokeAsync(() => page.Find(Modal + " .sf-numeric input").Change("5"));
+        await page.InvokeAsync(() => page.Find(Modal + " .sf-dd-value").Click());
+        await page.InvokeAsync(() => page.FindAll(Modal + " li.sf-item").Single(li => li.TextContent.Contains("Count")).MouseDown());
+        await page.InvokeAsync(() => page.Find(Modal + " form").Submit());
+        dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
+
+        page.WaitForAssertion(() => Assert.Equal(15, (int)Docs("inventory").Result.Single()["qty"]!), Wait);
+        var saved = (await Docs("inventoryAdjustment")).Single();
+        Assert.Equal("Manual", (string?)saved["adjustmentType"]);
+        Assert.Equal(10, (int)saved["qtyAvailable"]!);
+        page.WaitForAssertion(() => Assert.Contains("B7", page.Find("#kt_ecommerce_add_product_adjustment tr.e-row").TextContent), Wait);
+
+        await page.InvokeAsync(() => page.Find("#kt_ecommerce_add_product_adjustment tr.e-row .sf-dropdown-button button").Click());
+        await page.InvokeAsync(() => page.FindAll("#kt_ecommerce_add_product_adjustment tr.e-row a").Single(a => a.TextContent == "Delete").Click());
+        dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
+        page.WaitForAssertion(() => Assert.Empty(Docs("inventoryAdjustment").Result), Wait);
+        Assert.Equal(10, (int)(await Docs("inventory")).Single()["qty"]!);
+    }
 }
