@@ -42,7 +42,10 @@ public class JobsMasterTests : IAsyncLifetime
         _ctx.AddAuthorization().SetAuthorized("Ama Mensah").SetRoles("Admin").SetClaims(
             new System.Security.Claims.Claim("Permission", "Permission.InventoryAdjustment.Create"),
             new System.Security.Claims.Claim("Permission", "Permission.Customers.Delete"),
-            new System.Security.Claims.Claim("Permission", "Permission.Employees.Create"));
+            new System.Security.Claims.Claim("Permission", "Permission.Employees.Create"),
+            new System.Security.Claims.Claim("Permission", "Permission.Products.Read"));
+        // The program's printing service, built in the test's scope so its script calls reach bUnit's JS runtime.
+        _ctx.Services.AddScoped<Append.Blazor.Printing.IPrintingService, Append.Blazor.Printing.PrintingService>();
         _db = _ctx.Services.GetRequiredService<IDatabaseService>();
         _db.InitDatabase();
 
@@ -191,5 +194,29 @@ public class JobsMasterTests : IAsyncLifetime
         dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
         page.WaitForAssertion(() => Assert.Empty(Docs("inventoryAdjustment").Result), Wait);
         Assert.Equal(10, (int)(await Docs("inventory")).Single()["qty"]!);
+    }
+    [Fact]
+    public async Task The_inventory_lists_stock_per_batch_with_its_value_filters_by_brand_and_prints_the_list_as_a_PDF()
+    {
+        await Save("productBrand", "B2", new ProductBrand { Id = "B2", BrandName = "Zeta" }.ToJson());
+        await Save("product", "P02", new Product { Code = "P02", Name = "Cola", BrandId = "B2", CategoryId = "K1", SizeId = "S25", UomId = "U1", Price = 20, Status = "Active" }.ToJson());
+        await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
+        await Save("inventory", "I2", new Inventory { Id = "I2", ProductCode = "P02", BatchNo = "C1", Qty = 3 }.ToJson());
+        var page = _ctx.Render<InventoryList>();
+        string[] Rows() => page.FindAll("tr.e-row").Select(r => string.Join(" ", r.QuerySelectorAll("td").Select(td => td.TextContent.Trim()).Where(t => t != ""))).OrderBy(r => r).ToArray();
+        page.WaitForAssertion(() => Assert.Equal(2, Rows().Length), Wait);
+        Assert.StartsWith("P01 Pear B7 Alvaro Drinks 25G 10", Rows()[0]);
+        Assert.Contains("1000", Rows()[0]);
+
+        await page.InvokeAsync(() => page.Find("#filterdropdown + .dropdown-menu .sf-dd-value").Click());
+        await page.InvokeAsync(() => page.FindAll("li.sf-item").Single(li => li.TextContent.Trim() == "Zeta").MouseDown());
+        await page.InvokeAsync(() => page.FindAll("button").Single(b => b.TextContent.Trim() == "Apply").Click());
+        page.WaitForAssertion(() => Assert.StartsWith("P02 Cola C1 Zeta", Assert.Single(Rows())), Wait);
+
+        await page.InvokeAsync(() => page.Find("button[title=Print]").Click());
+        var print = Assert.Single(_ctx.JSInterop.Invocations, i => i.Identifier == "print");
+        var pdf = Convert.FromBase64String(((string)print.Arguments[0]!).Split(',')[1]);
+        Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(pdf, 0, 4));
+        Assert.Equal(true, print.Arguments[1]);
     }
 }
