@@ -370,11 +370,11 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                     if (prefixLast == prefixDate)
                     {
                         // Adds one to the trailing counter and left-pads it to three digits with
-                        // zeros. For example, a last slip of PKG2405007 gives 8, "000".Remove(1)
+                        // zeros. For example, a last slip of PKG2405007 gives 8, "000".Remove(2)
                         // gives "00", and the result is "008". Counts above 999 are used unpadded,
                         // so the slip simply grows longer.
                         var numsLast = Convert.ToInt32(packageLast.PackageSlipNo.Remove(0, 7)) + 1;
-                        var nums = numsLast.ToString().Length > 3 ? numsLast.ToString() : $"{"000".Remove(numsLast.ToString().Length)}{numsLast}";
+                        var nums = numsLast.ToString().Length > 3 ? numsLast.ToString() : $"{"000".Remove(3 - numsLast.ToString().Length)}{numsLast}";
                         slipNo = prefixLast + nums;
                     }
                     else

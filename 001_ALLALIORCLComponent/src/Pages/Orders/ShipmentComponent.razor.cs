@@ -228,7 +228,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
 						// number has digits: 7 -> "00" + "7", 42 -> "0" + "42", 999 -> "" + "999".
 						// At 1000, Remove gets an index past the end of "000" and throws, so the
 						// method returns null.
-						var zeros = "000".Remove((oldnum.ToString().Length));
+						var zeros = "000".Remove(3 - oldnum.ToString().Length);
 						num = $"{zeros}{oldnum}";
 						num = substr + num;
 
