@@ -127,4 +127,19 @@ public class JobsSellingTests : IAsyncLifetime
         Assert.Equal(12, (int)(await Docs("inventory")).Single()["qty"]!);
         Assert.Equal(2, (int)(await Docs("order")).Single()["qtyReturned"]!);
     }
+    [Fact]
+    public async Task A_second_package_of_the_month_gets_the_next_three_digit_slip_number()
+    {
+        var prefix = $"PKG{DateTime.Now:yyMM}";
+        await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
+        await Save("order", "L1", new Order { Id = "L1", OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = "P01", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 5, Total = 500, Status = "Confirmed" }.ToJson());
+        // As PackageComponent saves the month's first slip.
+        await Save("package", "K1", new Package { Id = "K1", PackageSlipNo = prefix + "001", PackageDate = DateTimeOffset.Now, PackageProductCode = "P01", OrderNo = "O1", OrderId = "L1", BatchNo = "B7", Qty = 2, Status = "Not Shipped", CustomerNo = "C1" }.ToJson());
+        var pc = _ctx.Render<PackageComponent>();
+        pc.Instance.OrderNo = "O1";
+
+        await pc.InvokeAsync(() => pc.Instance.AddPackage());
+
+        pc.WaitForAssertion(() => Assert.Equal(prefix + "002", pc.Find("#kt_modal_package input[readonly]").GetAttribute("value")), Wait);
+    }
 }
