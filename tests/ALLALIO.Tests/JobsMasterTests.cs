@@ -219,4 +219,27 @@ public class JobsMasterTests : IAsyncLifetime
         Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(pdf, 0, 4));
         Assert.Equal(true, print.Arguments[1]);
     }
+    [Fact]
+    public async Task The_product_list_shows_each_products_stock_over_its_batches_filters_by_status_and_deletes_after_the_confirmation()
+    {
+        await Save("product", "P02", new Product { Code = "P02", Name = "Old Soda", BrandId = "B1", CategoryId = "K1", SizeId = "S25", UomId = "U1", Price = 20, Status = "Inactive" }.ToJson());
+        await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
+        await Save("inventory", "I2", new Inventory { Id = "I2", ProductCode = "P01", BatchNo = "B8", Qty = 4 }.ToJson());
+        var dialogs = _ctx.Render<SfDialogProvider>();
+        var page = _ctx.Render<ProductList>();
+        IEnumerable<AngleSharp.Dom.IElement> Rows() => page.FindAll("tr.e-row").Where(r => r.TextContent.Contains("Pear") || r.TextContent.Contains("Old Soda"));
+        page.WaitForAssertion(() => Assert.Equal(2, Rows().Count()), Wait);
+        // QTY: the sum over the product's batches, then its unit.
+        Assert.Contains("14 Carton", string.Join(" ", Rows().Single(r => r.TextContent.Contains("Pear")).QuerySelectorAll("span").Select(e => e.TextContent.Trim())));
+
+        await page.InvokeAsync(() => page.Find("#filterdropdown + .dropdown-menu .sf-dd-value").Click());
+        await page.InvokeAsync(() => page.FindAll("li.sf-item").Single(li => li.TextContent.Trim() == "Inactive").MouseDown());
+        await page.InvokeAsync(() => page.FindAll("button").Single(b => b.TextContent.Trim() == "Apply").Click());
+        page.WaitForAssertion(() => Assert.Contains("Old Soda", Assert.Single(Rows()).TextContent), Wait);
+
+        // The row's buttons: detail toggle, edit, delete.
+        await page.InvokeAsync(() => Rows().Single().QuerySelectorAll("button")[2].Click());
+        dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
+        page.WaitForAssertion(() => Assert.Equal("P01", (string?)Docs("product").Result.Single()["id"]), Wait);
+    }
 }
