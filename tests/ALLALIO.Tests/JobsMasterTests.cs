@@ -19,35 +19,21 @@ namespace ALLALIO.Tests;
 /// <summary>
 /// The master-data jobs (customers, stock adjustments) through their pages with the program's own registrations.
 /// </summary>
-[Collection("AccessTokenInfo")]
-public class JobsMasterTests : IAsyncLifetime
+public class JobsMasterTests : LocalAppTest
 {
-    readonly string _data = Directory.CreateTempSubdirectory("allalio-master-").FullName;
-    readonly string? _xdg = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
     static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
-    StartApp _start = null!;
-    BunitContext _ctx = null!;
-    IDatabaseService _db = null!;
 
-    public async Task InitializeAsync()
+    protected override string[] Roles => new[] { "Admin", "Employee" };
+
+    public override async Task InitializeAsync()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _data);
-        CouchbaseAppConfig.EndpointUrl = "ws://127.0.0.1:9/salesdb";
-        AccessTokenInfo.User = new CBUser { UserName = "admin@example.com", Password = "secret" };
-        AccessTokenInfo.CustomData = new CustomUserData { id = "U1", Name = "Ama Mensah", EmployeeNo = "E1", Roles = new List<string> { "Admin", "Employee" } };
-        _start = new StartApp();
-        _ctx = new BunitContext();
-        _ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        _ctx.Services.AddFallbackServiceProvider(_start.App.Services);
-        _ctx.AddAuthorization().SetAuthorized("Ama Mensah").SetRoles("Admin").SetClaims(
+        SignIn(a => a.SetRoles("Admin").SetClaims(
             new System.Security.Claims.Claim("Permission", "Permission.InventoryAdjustment.Create"),
             new System.Security.Claims.Claim("Permission", "Permission.Customers.Delete"),
             new System.Security.Claims.Claim("Permission", "Permission.Employees.Create"),
-            new System.Security.Claims.Claim("Permission", "Permission.Products.Read"));
-        // The program's printing service, built in the test's scope so its script calls reach bUnit's JS runtime.
-        _ctx.Services.AddScoped<Append.Blazor.Printing.IPrintingService, Append.Blazor.Printing.PrintingService>();
-        _db = _ctx.Services.GetRequiredService<IDatabaseService>();
-        _db.InitDatabase();
+            new System.Security.Claims.Claim("Permission", "Permission.Products.Read")),
+            // The program's printing service, built in the test's scope so its script calls reach bUnit's JS runtime.
+            s => s.AddScoped<Append.Blazor.Printing.IPrintingService, Append.Blazor.Printing.PrintingService>());
 
         await Save("productBrand", "B1", new ProductBrand { Id = "B1", BrandName = "Alvaro" }.ToJson());
         await Save("productCategory", "K1", new ProductCategory { Id = "K1", Name = "Drinks" }.ToJson());
@@ -56,22 +42,9 @@ public class JobsMasterTests : IAsyncLifetime
         await Save("product", "P01", new Product { Code = "P01", Name = "Pear", BrandId = "B1", CategoryId = "K1", SizeId = "S25", UomId = "U1", Price = 100, Status = "Active" }.ToJson());
     }
 
-    async Task Save(string collection, string id, string json) => (await _db.GetCollection(collection)).Save(new MutableDocument(id, json));
-
     async Task<List<JsonObject>> Docs(string collection) =>
         (await _db.GetCollection(collection)).CreateQuery($"select * from _.`{collection}`").Execute().AllResults()
             .Select(r => JsonNode.Parse(r.ToJSON())!.AsObject().First().Value!.AsObject()).ToList();
-
-    public async Task DisposeAsync()
-    {
-        await _ctx.DisposeAsync();
-        try { _db.Logout(); } catch (Exception) { }
-        await _start.DisposeAsync();
-        AccessTokenInfo.User = null;
-        AccessTokenInfo.CustomData = null;
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _xdg);
-        try { Directory.Delete(_data, true); } catch (IOException) { }
-    }
 
     [Fact]
     public async Task A_new_adjustment_is_refused_while_its_reference_number_is_taken_and_with_a_new_one_sets_the_batchs_stock()

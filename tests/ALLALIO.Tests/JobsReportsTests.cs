@@ -16,29 +16,15 @@ namespace ALLALIO.Tests;
 /// The dashboard and the reports over orders, payments and stock in the database (written as the app's pages write
 /// them), with the program's own registrations.
 /// </summary>
-[Collection("AccessTokenInfo")]
-public class JobsReportsTests : IAsyncLifetime
+public class JobsReportsTests : LocalAppTest
 {
-    readonly string _data = Directory.CreateTempSubdirectory("allalio-reports-").FullName;
-    readonly string? _xdg = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-    StartApp _start = null!;
-    BunitContext _ctx = null!;
-    IDatabaseService _db = null!;
     static readonly int Year = DateTime.Today.Year;
 
-    public async Task InitializeAsync()
+    protected override string[] Roles => new[] { "Admin", "Manager", "Employee" };
+
+    public override async Task InitializeAsync()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _data);
-        CouchbaseAppConfig.EndpointUrl = "ws://127.0.0.1:9/salesdb";
-        AccessTokenInfo.User = new CBUser { UserName = "admin@example.com", Password = "secret" };
-        AccessTokenInfo.CustomData = new CustomUserData { id = "U1", Name = "Ama Mensah", EmployeeNo = "E1", Roles = new List<string> { "Admin", "Manager", "Employee" } };
-        _start = new StartApp();
-        _ctx = new BunitContext();
-        _ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        _ctx.Services.AddFallbackServiceProvider(_start.App.Services);
-        _ctx.AddAuthorization().SetAuthorized("Ama Mensah");
-        _db = _ctx.Services.GetRequiredService<IDatabaseService>();
-        _db.InitDatabase();
+        SignIn();
 
         await Save("productBrand", "B1", new ProductBrand { Id = "B1", BrandName = "Alvaro" }.ToJson());
         await Save("productCategory", "K1", new ProductCategory { Id = "K1", Name = "Drinks" }.ToJson());
@@ -65,8 +51,6 @@ public class JobsReportsTests : IAsyncLifetime
         await SavePayment("Y4", "O3", "C2", new DateTime(Year - 1, 6, 6), "Cash", 300);
     }
 
-    async Task Save(string collection, string id, string json) => (await _db.GetCollection(collection)).Save(new MutableDocument(id, json));
-
     Task SaveOrder(string id, string no, DateTime date, string product, string customer, string market, double price, int qty, int delivered, int returned) =>
         Save("order", id, new Order
         {
@@ -76,17 +60,6 @@ public class JobsReportsTests : IAsyncLifetime
 
     Task SavePayment(string id, string order, string customer, DateTime date, string mode, double amount) =>
         Save("payment", id, new Payment { Id = id, OrderNo = order, CustomerNo = customer, PaymentDate = new DateTimeOffset(date), PaymentMode = mode, AmountPaid = amount }.ToJson());
-
-    public async Task DisposeAsync()
-    {
-        await _ctx.DisposeAsync();
-        try { _db.Logout(); } catch (Exception) { }
-        await _start.DisposeAsync();
-        AccessTokenInfo.User = null;
-        AccessTokenInfo.CustomData = null;
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _xdg);
-        try { Directory.Delete(_data, true); } catch (IOException) { }
-    }
 
     [Fact]
     public void The_dashboard_sums_this_years_sales_and_a_date_range_preset_recomputes_them()

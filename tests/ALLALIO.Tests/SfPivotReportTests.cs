@@ -20,30 +20,12 @@ namespace ALLALIO.Tests;
 /// The sales orders report (a pivot view) over orders in the database, with the program's own registrations:
 /// the table it computes and the files its exports hand to the user.
 /// </summary>
-[Collection("AccessTokenInfo")]
-public class SfPivotReportTests : IAsyncLifetime
+public class SfPivotReportTests : LocalAppTest
 {
-    readonly string _data = Directory.CreateTempSubdirectory("allalio-pivot-").FullName;
-    readonly string? _xdg = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-    StartApp _start = null!;
-    BunitContext _ctx = null!;
 
-    public async Task InitializeAsync()
+    public override async Task InitializeAsync()
     {
-        // CouchbaseService keeps its database under the local application data folder.
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _data);
-        CouchbaseAppConfig.EndpointUrl = "ws://127.0.0.1:9/salesdb";
-        AccessTokenInfo.User = new CBUser { UserName = "ama@example.com", Password = "secret" };
-        AccessTokenInfo.CustomData = new CustomUserData { id = "U1", Roles = new List<string> { "Admin" } };
-        _start = new StartApp();
-        _ctx = new BunitContext();
-        _ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        _ctx.Services.AddFallbackServiceProvider(_start.App.Services);
-        _ctx.AddAuthorization().SetAuthorized("Ama Mensah");
-
-        var service = _ctx.Services.GetRequiredService<IDatabaseService>();
-        service.InitDatabase();
-        async Task Save(string collection, string id, string json) => (await service.GetCollection(collection)).Save(new MutableDocument(id, json));
+        SignIn();
         await Save("productBrand", "B1", new ProductBrand { Id = "B1", BrandName = "Brandy" }.ToJson());
         await Save("productCategory", "K1", new ProductCategory { Id = "K1", Name = "Drinks" }.ToJson());
         await Save("productSize", "S1", new ProductSize { Id = "S1", Size = "500ml" }.ToJson());
@@ -63,17 +45,6 @@ public class SfPivotReportTests : IAsyncLifetime
         await Save("order", "O2", new Order { Id = "O2", OrderNo = "ORD2", OrderDate = date, ProductCode = "P08", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M2", Price = 1, Qty = 3, QtyDelivered = 3, Total = 3, Status = "Approved" }.ToJson());
         await Save("order", "O3", new Order { Id = "O3", OrderNo = "ORD3", OrderDate = date, ProductCode = "P07", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 2.5, Qty = 2, QtyDelivered = 2, Total = 5, Status = "Approved" }.ToJson());
         await Save("order", "O4", new Order { Id = "O4", OrderNo = "ORD4", OrderDate = date, ProductCode = "P07", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M3", Price = 2.5, Qty = 5, QtyDelivered = 5, Total = 12.5, Status = "Approved" }.ToJson());
-    }
-
-    public async Task DisposeAsync()
-    {
-        await _ctx.DisposeAsync();
-        try { _ctx.Services.GetRequiredService<IDatabaseService>().Logout(); } catch (Exception) { }
-        await _start.DisposeAsync();
-        AccessTokenInfo.User = null;
-        AccessTokenInfo.CustomData = null;
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _xdg);
-        try { Directory.Delete(_data, true); } catch (IOException) { }
     }
 
     // A body row of the pivot: its header and its cells (Juice qty, total, Water qty, total, Grand Total qty, total).
