@@ -42,10 +42,6 @@ public class JobsMasterTests : LocalAppTest
         await Save("product", "P01", new Product { Code = "P01", Name = "Pear", BrandId = "B1", CategoryId = "K1", SizeId = "S25", UomId = "U1", Price = 100, Status = "Active" }.ToJson());
     }
 
-    async Task<List<JsonObject>> Docs(string collection) =>
-        (await _db.GetCollection(collection)).CreateQuery($"select * from _.`{collection}`").Execute().AllResults()
-            .Select(r => JsonNode.Parse(r.ToJSON())!.AsObject().First().Value!.AsObject()).ToList();
-
     [Fact]
     public async Task A_new_adjustment_is_refused_while_its_reference_number_is_taken_and_with_a_new_one_sets_the_batchs_stock()
     {

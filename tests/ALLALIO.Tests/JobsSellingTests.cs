@@ -18,33 +18,19 @@ namespace ALLALIO.Tests;
 /// <summary>
 /// The selling and fulfilment jobs (checkout, returns) through their pages with the program's own registrations.
 /// </summary>
-[Collection("AccessTokenInfo")]
-public class JobsSellingTests : IAsyncLifetime
+public class JobsSellingTests : LocalAppTest
 {
-    readonly string _data = Directory.CreateTempSubdirectory("allalio-selling-").FullName;
-    readonly string? _xdg = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
     static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
-    StartApp _start = null!;
-    BunitContext _ctx = null!;
-    IDatabaseService _db = null!;
 
-    public async Task InitializeAsync()
+    protected override string[] Roles => new[] { "Admin", "Manager", "Employee" };
+
+    public override async Task InitializeAsync()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _data);
-        CouchbaseAppConfig.EndpointUrl = "ws://127.0.0.1:9/salesdb";
-        AccessTokenInfo.User = new CBUser { UserName = "admin@example.com", Password = "secret" };
-        AccessTokenInfo.CustomData = new CustomUserData { id = "U1", Name = "Ama Mensah", EmployeeNo = "E1", Roles = new List<string> { "Admin", "Manager", "Employee" } };
-        _start = new StartApp();
-        _ctx = new BunitContext();
-        _ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        _ctx.Services.AddFallbackServiceProvider(_start.App.Services);
-        // OrderForm injects an HttpClient: the program's own registration, not bUnit's placeholder.
-        foreach (var d in _ctx.Services.Where(d => d.ServiceType == typeof(System.Net.Http.HttpClient)).ToList()) _ctx.Services.Remove(d);
-        _ctx.AddAuthorization().SetAuthorized("Ama Mensah").SetRoles("Manager").SetClaims(
+        SignIn(a => a.SetRoles("Manager").SetClaims(
             new System.Security.Claims.Claim("Permission", "Permission.Returns.Approve"),
-            new System.Security.Claims.Claim("Permission", "Permission.Returns.CanReceive"));
-        _db = _ctx.Services.GetRequiredService<IDatabaseService>();
-        _db.InitDatabase();
+            new System.Security.Claims.Claim("Permission", "Permission.Returns.CanReceive")),
+            // OrderForm injects an HttpClient: the program's own registration, not bUnit's placeholder.
+            s => { foreach (var d in s.Where(d => d.ServiceType == typeof(System.Net.Http.HttpClient)).ToList()) s.Remove(d); });
 
         await Save("productBrand", "B1", new ProductBrand { Id = "B1", BrandName = "Alvaro" }.ToJson());
         await Save("productCategory", "K1", new ProductCategory { Id = "K1", Name = "Drinks" }.ToJson());
@@ -54,23 +40,6 @@ public class JobsSellingTests : IAsyncLifetime
         await Save("employee", "E1", new Employee { EmployeeNo = "E1", FirstName = "Kojo", LastName = "Asante" }.ToJson());
         await Save("market", "M1", new Market { Id = "M1", Name = "Makola", Region = "Greater Accra", Country = "Ghana" }.ToJson());
         await Save("customer", "C1", new Customer { CustomerNo = "C1", CustomerName = "Adom Stores", CreditLimit = 100000 }.ToJson());
-    }
-
-    async Task Save(string collection, string id, string json) => (await _db.GetCollection(collection)).Save(new MutableDocument(id, json));
-
-    async Task<List<JsonObject>> Docs(string collection) =>
-        (await _db.GetCollection(collection)).CreateQuery($"select * from _.`{collection}`").Execute().AllResults()
-            .Select(r => JsonNode.Parse(r.ToJSON())!.AsObject().First().Value!.AsObject()).ToList();
-
-    public async Task DisposeAsync()
-    {
-        await _ctx.DisposeAsync();
-        try { _db.Logout(); } catch (Exception) { }
-        await _start.DisposeAsync();
-        AccessTokenInfo.User = null;
-        AccessTokenInfo.CustomData = null;
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _xdg);
-        try { Directory.Delete(_data, true); } catch (IOException) { }
     }
 
     [Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using ALLALIO.RCLComponent.Data;
 using ALLALIO.RCLComponent.Data.Models;
@@ -57,6 +59,11 @@ public abstract class LocalAppTest : IAsyncLifetime
 
     protected async Task Save(string collection, string id, string json) =>
         (await _db.GetCollection(collection)).Save(new MutableDocument(id, json));
+
+    /// <summary>The documents of a collection as stored.</summary>
+    protected async Task<List<JsonObject>> Docs(string collection) =>
+        (await _db.GetCollection(collection)).CreateQuery($"select * from _.`{collection}`").Execute().AllResults()
+            .Select(r => JsonNode.Parse(r.ToJSON())!.AsObject().First().Value!.AsObject()).ToList();
 
     public async Task DisposeAsync()
     {
