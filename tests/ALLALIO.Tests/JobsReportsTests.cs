@@ -95,6 +95,12 @@ public class JobsReportsTests : LocalAppTest
         Assert.EndsWith("500.00", Row(page, "Kumasi Traders")[^1]);
         page.FindAll("table.e-pivot-table thead th").First(th => th.TextContent.EndsWith("Pear")).QuerySelector("span")!.Click();
         Assert.Contains("25G", page.FindAll("table.e-pivot-table thead th").Select(th => th.TextContent));
+
+        // The report's only export is its toolbar's: the workbook is downloaded in the browser.
+        page.FindAll("button").First(b => b.TextContent == "Export to Excel").Click();
+        var download = Assert.Single(_ctx.JSInterop.Invocations, i => i.Identifier == "sfStandIn.download");
+        Assert.Equal("Export.xlsx", download.Arguments[0]);
+        Assert.StartsWith("PK", System.Text.Encoding.ASCII.GetString(Convert.FromBase64String((string)download.Arguments[1]!), 0, 2));
     }
 
     [Fact]

@@ -388,6 +388,19 @@ namespace Syncfusion.Blazor.PivotView
                     builder.AddContent(16, chart ? "Chart" : "Grid");
                     builder.CloseElement();
                 }
+                // The toolbar's Export downloads the table in the browser.
+                if (Toolbar.Contains(ToolbarItems.Export))
+                    foreach (var (excel, allowed) in new[] { (true, AllowExcelExport), (false, AllowPdfExport) })
+                    {
+                        if (!allowed) continue;
+                        builder.OpenElement(17, "button");
+                        builder.SetKey(excel ? "excel" : "pdf");
+                        builder.AddAttribute(18, "type", "button");
+                        builder.AddAttribute(19, "class", "btn btn-sm btn-light me-2");
+                        builder.AddAttribute(20, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => DownloadAsync(excel)));
+                        builder.AddContent(21, excel ? "Export to Excel" : "Export to PDF");
+                        builder.CloseElement();
+                    }
                 builder.CloseElement();
             }
 
@@ -473,6 +486,14 @@ namespace Syncfusion.Blazor.PivotView
             // The host page keeps the reference each page registers (GLOBAL.SetDotnetReference) and calls its ExcelExportStream.
             await JS.InvokeVoidAsync("GLOBAL.ExcelExportStream", Convert.ToBase64String(bytes));
             Completed(excelExportProperties?.FileName ?? "Export");
+        }
+
+        async Task DownloadAsync(bool excel)
+        {
+            var name = excel ? "Export.xlsx" : "Export.pdf";
+            var bytes = excel ? PivotExport.Excel(Compute(), null) : PivotExport.Pdf(Compute(), null, null).ToArray();
+            await JS.InvokeVoidAsync("sfStandIn.download", name, Convert.ToBase64String(bytes));
+            Completed(name);
         }
 
         public Task ExportToExcelAsync(bool isMultipleExport, ExcelExportProperties excelExportProperties) =>
