@@ -103,9 +103,10 @@ public sealed class SignInTests
 
             var sent = new Regex($@"\[Hubtel\] OTP .* to \+?{phone}.*: \w+-(\d+)");
             page.WaitForAssertion(() => Assert.Matches(sent, console.ToString()), Wait);
+            page.WaitForAssertion(() => Assert.Contains("step-active", page.Find("#container1").ClassName), Wait);
             await Act(page, "#container1 input", e => e.Change(sent.Match(console.ToString()).Groups[1].Value));
             await page.InvokeAsync(() => page.FindAll("form")[2].Submit());
-            page.WaitForAssertion(() => Assert.NotNull(page.Find("#kt_login")), Wait);
+            page.WaitForAssertion(() => Assert.Contains("step-active", page.Find("#container2").ClassName), Wait);
             await Act(page, "#kt_login", e => e.Click());
 
             var nav = ctx.Services.GetRequiredService<NavigationManager>();
