@@ -19,43 +19,21 @@ namespace ALLALIO.Tests;
 /// <summary>
 /// The administration jobs (settings pages, general-setup tabs, users), with the program's own registrations.
 /// </summary>
-[Collection("AccessTokenInfo")]
-public class JobsAdminTests : IDisposable
+public class JobsAdminTests : LocalAppTest
 {
-    private readonly string _dir = Directory.CreateTempSubdirectory("allalio-jobsadmin-").FullName;
-    private readonly string? _xdg = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
-    public JobsAdminTests()
+    public override Task InitializeAsync()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _dir);
-        AccessTokenInfo.User = new CBUser { UserName = "ama@example.com", Password = "secret" };
-    }
-
-    public void Dispose()
-    {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _xdg);
-        AccessTokenInfo.User = null;
-        try { Directory.Delete(_dir, true); } catch (IOException) { }
-    }
-
-    private static BunitContext Context(StartApp start)
-    {
-        CouchbaseAppConfig.EndpointUrl = "ws://127.0.0.1:9/salesdb";
-        var ctx = new BunitContext();
-        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        ctx.Services.AddFallbackServiceProvider(start.App.Services);
-        ctx.AddAuthorization().SetAuthorized("Ama Mensah").SetRoles("Admin");
-        return ctx;
+        SignIn(a => a.SetRoles("Admin"));
+        return Task.CompletedTask;
     }
 
     [Fact]
     public async Task A_price_typed_in_the_price_list_form_is_saved_with_its_amount()
     {
         // The price box has no Min or Max: the typed amount must not be clamped to 0.
-        await using var start = new StartApp();
-        await using var ctx = Context(start);
-        var page = ctx.Render<PriceList>();
+        var page = _ctx.Render<PriceList>();
         page.WaitForAssertion(() => Assert.Single(page.FindAll("tr.e-emptyrow")), Wait);
 
         await page.InvokeAsync(() => page.FindAll("button").Single(b => b.TextContent == "Add New").Click());
@@ -70,16 +48,11 @@ public class JobsAdminTests : IDisposable
     [Fact]
     public async Task A_location_saved_in_the_geotracking_collection_shows_in_its_grid_and_its_form_takes_decimal_coordinates()
     {
-        await using var start = new StartApp();
-        var data = start.App.Services.GetRequiredService<IDatabaseService>();
-        data.InitDatabase();
-        await using var ctx = Context(start);
-        var page = ctx.Render<GeoTrackingList>();
+        var page = _ctx.Render<GeoTrackingList>();
         page.WaitForAssertion(() => Assert.Single(page.FindAll("tr.e-emptyrow")), Wait);
 
         // A location arriving later (a save elsewhere, replication) reaches the grid through the live query.
-        (await data.GetCollection("geoTracking")).Save(new MutableDocument("G1",
-            new GeoTracking { Id = "G1", Latitude = 5.6037, Longitude = -0.187 }.ToJson()));
+        await Save("geoTracking", "G1", new GeoTracking { Id = "G1", Latitude = 5.6037, Longitude = -0.187 }.ToJson());
         page.WaitForAssertion(() => Assert.Contains("5.6037", page.Find("tr.e-row").TextContent), Wait);
 
         // The browser refuses a number input's decimals unless its step allows them.

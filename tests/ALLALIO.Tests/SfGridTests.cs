@@ -16,44 +16,15 @@ namespace ALLALIO.Tests;
 /// <summary>
 /// List pages through the grid stand-in, with the program's own registrations (MauiProgram's).
 /// </summary>
-[Collection("AccessTokenInfo")]
-public class SfGridTests : IDisposable
+public class SfGridTests : LocalAppTest
 {
-    private readonly string _dir = Directory.CreateTempSubdirectory("allalio-sfgrid-").FullName;
-    private readonly string? _xdg = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-
-    public SfGridTests()
-    {
-        // CouchbaseService keeps its databases under the local application data folder.
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _dir);
-        AccessTokenInfo.User = new CBUser { UserName = "ama@example.com", Password = "secret" };
-    }
-
-    public void Dispose()
-    {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _xdg);
-        AccessTokenInfo.User = null;
-        try { Directory.Delete(_dir, true); } catch (IOException) { }
-    }
-
     // The pages load and hear of saved records on other threads (Task.Run, live queries).
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
-    private static StartApp Start()
+    public override Task InitializeAsync()
     {
-        var start = new StartApp();
-        // Replication goes nowhere.
-        CouchbaseAppConfig.EndpointUrl = "ws://127.0.0.1:9/salesdb";
-        return start;
-    }
-
-    private static BunitContext Context(StartApp start)
-    {
-        var ctx = new BunitContext();
-        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        ctx.Services.AddFallbackServiceProvider(start.App.Services);
-        ctx.AddAuthorization().SetAuthorized("Ama Mensah").SetRoles("Admin");
-        return ctx;
+        SignIn(a => a.SetRoles("Admin"));
+        return Task.CompletedTask;
     }
 
     private static string[] Rows(IRenderedComponent<AdjustmentReasonList> page) =>
@@ -62,12 +33,8 @@ public class SfGridTests : IDisposable
     [Fact]
     public async Task Reasons_saved_through_the_list_page_appear_in_its_grid_and_its_search_narrows_them()
     {
-        await using var start = Start();
-        var data = start.App.Services.GetRequiredService<IDatabaseService>();
-        data.InitDatabase();
-        (await data.GetCollection("adjustmentReason")).Save(new MutableDocument("R1", new AdjustmentReason { Id = "R1", Reason = "Expired" }.ToJson()));
-        await using var ctx = Context(start);
-        var page = ctx.Render<AdjustmentReasonList>();
+        await Save("adjustmentReason", "R1", new AdjustmentReason { Id = "R1", Reason = "Expired" }.ToJson());
+        var page = _ctx.Render<AdjustmentReasonList>();
         // The stored reason shows once the page has opened its collection and live query.
         page.WaitForAssertion(() => Assert.Equal(new[] { "Expired" }, Rows(page)), Wait);
 
@@ -91,15 +58,10 @@ public class SfGridTests : IDisposable
     [Fact]
     public async Task The_list_page_shows_its_records_a_page_at_a_time_and_sorts_them_by_a_clicked_header()
     {
-        await using var start = Start();
-        var data = start.App.Services.GetRequiredService<IDatabaseService>();
-        data.InitDatabase();
-        var reasons = await data.GetCollection("adjustmentReason");
         for (var i = 1; i <= 14; i++)
-            reasons.Save(new MutableDocument($"R{i:00}", new AdjustmentReason { Id = $"R{i:00}", Reason = $"Reason {(char)('a' + 14 - i)}" }.ToJson()));
-        await using var ctx = Context(start);
+            await Save("adjustmentReason", $"R{i:00}", new AdjustmentReason { Id = $"R{i:00}", Reason = $"Reason {(char)('a' + 14 - i)}" }.ToJson());
 
-        var page = ctx.Render<AdjustmentReasonList>();
+        var page = _ctx.Render<AdjustmentReasonList>();
 
         page.WaitForAssertion(() => Assert.Equal(12, Rows(page).Length), Wait);
         Assert.Contains("1 of 2 pages (14 items)", page.Find(".e-pager").TextContent);
@@ -115,17 +77,12 @@ public class SfGridTests : IDisposable
     [Fact]
     public async Task An_adjustments_items_are_added_edited_cancelled_and_deleted_through_the_grids_command_columns()
     {
-        await using var start = Start();
-        var data = start.App.Services.GetRequiredService<IDatabaseService>();
-        data.InitDatabase();
-        void Save(Collection c, string id, string json) => c.Save(new MutableDocument(id, json));
-        Save(await data.GetCollection("productBrand"), "B1", new ProductBrand { Id = "B1", BrandName = "Coco Farms" }.ToJson());
-        Save(await data.GetCollection("productCategory"), "K1", new ProductCategory { Id = "K1", Name = "Food" }.ToJson());
-        Save(await data.GetCollection("productSize"), "S1", new ProductSize { Id = "S1", Size = "1kg" }.ToJson());
-        Save(await data.GetCollection("uom"), "U1", new Uom { Id = "U1", Unit = "Bag" }.ToJson());
-        Save(await data.GetCollection("product"), "P1", new Product { Code = "P1", Name = "Cocoa powder", BrandId = "B1", CategoryId = "K1", SizeId = "S1", UomId = "U1", Price = 5, Status = "Active" }.ToJson());
-        await using var ctx = Context(start);
-        var adjustment = ctx.Render<InventoryAdjustmentComponent>();
+        await Save("productBrand", "B1", new ProductBrand { Id = "B1", BrandName = "Coco Farms" }.ToJson());
+        await Save("productCategory", "K1", new ProductCategory { Id = "K1", Name = "Food" }.ToJson());
+        await Save("productSize", "S1", new ProductSize { Id = "S1", Size = "1kg" }.ToJson());
+        await Save("uom", "U1", new Uom { Id = "U1", Unit = "Bag" }.ToJson());
+        await Save("product", "P1", new Product { Code = "P1", Name = "Cocoa powder", BrandId = "B1", CategoryId = "K1", SizeId = "S1", UomId = "U1", Price = 5, Status = "Active" }.ToJson());
+        var adjustment = _ctx.Render<InventoryAdjustmentComponent>();
         await adjustment.InvokeAsync(() => adjustment.Instance.AddAdjustment());
         string[] Items() => adjustment.FindAll("tr.e-row").Select(r => r.QuerySelectorAll("td")[0].TextContent.Trim()).ToArray();
 
@@ -154,19 +111,13 @@ public class SfGridTests : IDisposable
     [Fact]
     public async Task The_stock_reports_search_keeps_the_rows_whose_name_code_or_size_contains_the_text()
     {
-        await using var start = Start();
-        var data = start.App.Services.GetRequiredService<IDatabaseService>();
-        data.InitDatabase();
-        void Save(Collection c, string id, string json) => c.Save(new MutableDocument(id, json));
-        Save(await data.GetCollection("productBrand"), "B1", new ProductBrand { Id = "B1", BrandName = "Coco Farms" }.ToJson());
-        Save(await data.GetCollection("productCategory"), "K1", new ProductCategory { Id = "K1", Name = "Food" }.ToJson());
-        Save(await data.GetCollection("productSize"), "S1", new ProductSize { Id = "S1", Size = "1kg" }.ToJson());
-        Save(await data.GetCollection("uom"), "U1", new Uom { Id = "U1", Unit = "Bag" }.ToJson());
-        var products = await data.GetCollection("product");
+        await Save("productBrand", "B1", new ProductBrand { Id = "B1", BrandName = "Coco Farms" }.ToJson());
+        await Save("productCategory", "K1", new ProductCategory { Id = "K1", Name = "Food" }.ToJson());
+        await Save("productSize", "S1", new ProductSize { Id = "S1", Size = "1kg" }.ToJson());
+        await Save("uom", "U1", new Uom { Id = "U1", Unit = "Bag" }.ToJson());
         foreach (var (code, name) in new[] { ("P1", "Cocoa powder"), ("P2", "Sunflower oil"), ("P3", "Coconut flakes") })
-            Save(products, code, new Product { Code = code, Name = name, BrandId = "B1", CategoryId = "K1", SizeId = "S1", UomId = "U1", Price = 5, Status = "Active" }.ToJson());
-        await using var ctx = Context(start);
-        var report = ctx.Render<StockReportByDate>();
+            await Save("product", code, new Product { Code = code, Name = name, BrandId = "B1", CategoryId = "K1", SizeId = "S1", UomId = "U1", Price = 5, Status = "Active" }.ToJson());
+        var report = _ctx.Render<StockReportByDate>();
         string[] Names() => report.FindAll("tr.e-row").Select(r => r.QuerySelectorAll("td")[2].TextContent.Trim()).OrderBy(n => n).ToArray();
         report.WaitForAssertion(() => Assert.Equal(new[] { "Cocoa powder", "Coconut flakes", "Sunflower oil" }, Names()), Wait);
 

@@ -15,49 +15,20 @@ namespace ALLALIO.Tests;
 /// <summary>
 /// Pages through the drop-down and input stand-ins, with the program's own registrations (MauiProgram's).
 /// </summary>
-[Collection("AccessTokenInfo")]
-public class SfInputsTests : IDisposable
+public class SfInputsTests : LocalAppTest
 {
-    private readonly string _dir = Directory.CreateTempSubdirectory("allalio-sfinputs-").FullName;
-    private readonly string? _xdg = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-
-    public SfInputsTests()
-    {
-        // CouchbaseService keeps its databases under the local application data folder; replication goes nowhere.
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _dir);
-        AccessTokenInfo.User = new CBUser { UserName = "ama@example.com", Password = "secret" };
-    }
-
-    public void Dispose()
-    {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _xdg);
-        AccessTokenInfo.User = null;
-        try { Directory.Delete(_dir, true); } catch (IOException) { }
-    }
-
-    private static void Save(Collection c, string id, string json) => c.Save(new MutableDocument(id, json));
-
     [Fact]
     public async Task Catlog_brand_filter_shows_the_chosen_brands_products_and_clearing_it_shows_all()
     {
-        await using var start = new StartApp();
-        CouchbaseAppConfig.EndpointUrl = "ws://127.0.0.1:9/salesdb";
-        var data = start.App.Services.GetRequiredService<IDatabaseService>();
-        data.InitDatabase();
-        Save(await data.GetCollection("productBrand"), "B1", new ProductBrand { Id = "B1", BrandName = "Coco Farms" }.ToJson());
-        Save(await data.GetCollection("productBrand"), "B2", new ProductBrand { Id = "B2", BrandName = "Sun Foods" }.ToJson());
-        Save(await data.GetCollection("productCategory"), "K1", new ProductCategory { Id = "K1", Name = "Food" }.ToJson());
-        Save(await data.GetCollection("productSize"), "S1", new ProductSize { Id = "S1", Size = "1kg" }.ToJson());
-        Save(await data.GetCollection("uom"), "U1", new Uom { Id = "U1", Unit = "Bag" }.ToJson());
-        var products = await data.GetCollection("product");
+        await Save("productBrand", "B1", new ProductBrand { Id = "B1", BrandName = "Coco Farms" }.ToJson());
+        await Save("productBrand", "B2", new ProductBrand { Id = "B2", BrandName = "Sun Foods" }.ToJson());
+        await Save("productCategory", "K1", new ProductCategory { Id = "K1", Name = "Food" }.ToJson());
+        await Save("productSize", "S1", new ProductSize { Id = "S1", Size = "1kg" }.ToJson());
+        await Save("uom", "U1", new Uom { Id = "U1", Unit = "Bag" }.ToJson());
         foreach (var (code, name, brand) in new[] { ("P1", "Cocoa powder", "B1"), ("P2", "Sunflower oil", "B2"), ("P3", "Coconut flakes", "B1") })
-            Save(products, code, new Product { Code = code, Name = name, BrandId = brand, CategoryId = "K1", SizeId = "S1", UomId = "U1", Price = 5, Status = "Active" }.ToJson());
+            await Save("product", code, new Product { Code = code, Name = name, BrandId = brand, CategoryId = "K1", SizeId = "S1", UomId = "U1", Price = 5, Status = "Active" }.ToJson());
 
-        await using var ctx = new BunitContext();
-        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        ctx.Services.AddFallbackServiceProvider(start.App.Services);
-        ctx.AddAuthorization().SetAuthorized("Ama Mensah");
-        var page = ctx.Render<Catlog>();
+        var page = _ctx.Render<Catlog>();
         string[] Shown() => page.FindAll(".product-content h3").Select(h => h.TextContent.Trim()).ToArray();
         page.WaitForAssertion(() => Assert.Equal(new[] { "Cocoa powder", "Sunflower oil", "Coconut flakes" }, Shown()));
 
@@ -73,16 +44,9 @@ public class SfInputsTests : IDisposable
     }
 
     [Fact]
-    public async Task GeneralSetup_switches_to_the_markets_tab_where_a_country_narrows_the_states_offered()
+    public void GeneralSetup_switches_to_the_markets_tab_where_a_country_narrows_the_states_offered()
     {
-        await using var start = new StartApp();
-        CouchbaseAppConfig.EndpointUrl = "ws://127.0.0.1:9/salesdb";
-        start.App.Services.GetRequiredService<IDatabaseService>().InitDatabase();
-        await using var ctx = new BunitContext();
-        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        ctx.Services.AddFallbackServiceProvider(start.App.Services);
-        ctx.AddAuthorization().SetAuthorized("Ama Mensah");
-        var page = ctx.Render<GeneralSetup>();
+        var page = _ctx.Render<GeneralSetup>();
 
         var headers = page.FindAll(".sf-tab-headers .nav-link");
         Assert.Equal(11, headers.Count);
