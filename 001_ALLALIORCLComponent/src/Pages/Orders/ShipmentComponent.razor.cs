@@ -226,7 +226,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
 						var oldnum = Convert.ToInt32(shipment.ShipmentNo.Remove(0, 7)) + 1;
 						// This pads the counter to three digits by dropping as many zeros as the
 						// number has digits: 7 -> "00" + "7", 42 -> "0" + "42", 999 -> "" + "999".
-						// At 1000, Remove gets an index past the end of "000" and throws, so the
+						// At 1000, Remove gets a negative index and throws, so the
 						// method returns null.
 						var zeros = "000".Remove(3 - oldnum.ToString().Length);
 						num = $"{zeros}{oldnum}";
