@@ -91,22 +91,14 @@ namespace Microsoft.Maui.Devices.Sensors
 
     public class GeolocationRequest
     {
-        public GeolocationRequest(GeolocationAccuracy accuracy) => DesiredAccuracy = accuracy;
-        public GeolocationAccuracy DesiredAccuracy { get; set; }
+        public GeolocationRequest(GeolocationAccuracy accuracy) { }
     }
 
     public class GeolocationListeningRequest
     {
-        public GeolocationListeningRequest(GeolocationAccuracy accuracy) : this(accuracy, TimeSpan.FromSeconds(1)) { }
+        public GeolocationListeningRequest(GeolocationAccuracy accuracy) { }
 
-        public GeolocationListeningRequest(GeolocationAccuracy accuracy, TimeSpan minimumTime)
-        {
-            DesiredAccuracy = accuracy;
-            MinimumTime = minimumTime;
-        }
-
-        public GeolocationAccuracy DesiredAccuracy { get; set; }
-        public TimeSpan MinimumTime { get; set; }
+        public GeolocationListeningRequest(GeolocationAccuracy accuracy, TimeSpan minimumTime) { }
     }
 
     public class GeolocationLocationChangedEventArgs : EventArgs
@@ -134,19 +126,16 @@ namespace Microsoft.Maui.Devices.Sensors
 
         public static IGeolocation Default { get; } = new Device();
 
-        public static bool IsListeningForeground { get; private set; }
-
         public static event EventHandler<GeolocationLocationChangedEventArgs> LocationChanged;
 
         // Listening reports the position once; a device that does not move reports nothing more.
         public static Task<bool> StartListeningForegroundAsync(GeolocationListeningRequest request)
         {
-            IsListeningForeground = true;
             LocationChanged?.Invoke(null, new GeolocationLocationChangedEventArgs(Position()));
             return Task.FromResult(true);
         }
 
-        public static void StopListeningForeground() => IsListeningForeground = false;
+        public static void StopListeningForeground() { }
 
         static Location Position()
         {

@@ -79,13 +79,10 @@ namespace Syncfusion.Blazor.Navigations
     public class StepperChangedEventArgs
     {
         public int ActiveStep { get; set; }
-        public int PreviousStep { get; set; }
-        public bool IsInteracted { get; set; }
     }
 
-    /// <summary>Raised before the active step changes; Cancel keeps the current step.</summary>
+    /// <summary>Raised before the active step changes.</summary>
     public class StepperChangeEventArgs : StepperChangedEventArgs
     {
-        public bool Cancel { get; set; }
     }
 }

@@ -39,14 +39,12 @@ namespace Syncfusion.Blazor.PivotView
         [Parameter] public IEnumerable<TValue> DataSource { get; set; }
         [Parameter] public bool ExpandAll { get; set; }
         [Parameter] public bool EnableSorting { get; set; } = true;
-        [Parameter] public bool ShowGrandTotals { get; set; } = true;
         [Parameter] public bool ShowColumnGrandTotals { get; set; } = true;
-        [Parameter] public bool ShowRowGrandTotals { get; set; } = true;
         /// <summary>Set by the pages (not a parameter): records whose members are not kept are left out of the table.</summary>
         public List<PivotViewFilterSetting> FilterSettings { get; set; } = new();
 
         internal override string Signature() =>
-            $"data {System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(DataSource)} {DataSource?.Count()} {ExpandAll} {EnableSorting} {ShowGrandTotals} {ShowColumnGrandTotals} {ShowRowGrandTotals} " +
+            $"data {System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(DataSource)} {DataSource?.Count()} {ExpandAll} {EnableSorting} {ShowColumnGrandTotals} " +
             string.Join(";", (FilterSettings ?? new()).Select(f => $"{f.Name}:{f.Type}:{(f.Items == null ? "-" : string.Join(",", f.Items))}"));
     }
 

@@ -201,7 +201,7 @@ namespace Syncfusion.Blazor.PivotView
             else
             {
                 Walk(colRoot);
-                if ((settings?.ShowGrandTotals ?? true) && (settings?.ShowColumnGrandTotals ?? true)) leaves.Add((colRoot, false, true));
+                if (settings?.ShowColumnGrandTotals ?? true) leaves.Add((colRoot, false, true));
             }
 
             var depth = cols.Count == 0 || leaves.Count == 0 ? 0 : leaves.Max(l => l.Grand ? 1 : l.Node.Depth);
@@ -268,7 +268,7 @@ namespace Syncfusion.Blazor.PivotView
             else
             {
                 foreach (var n in rowRoot.Children) AddRow(n, false);
-                if ((settings?.ShowGrandTotals ?? true) && (settings?.ShowRowGrandTotals ?? true)) AddRow(rowRoot, true);
+                AddRow(rowRoot, true);
             }
             return grid;
         }
