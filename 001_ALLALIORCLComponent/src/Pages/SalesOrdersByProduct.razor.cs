@@ -1,6 +1,5 @@
 using ALLALIO.RCLComponent.Data.Models;
 using System.IO;
-using System.Threading;
 using Couchbase.Lite;
 using Couchbase.Lite.Query;
 using Syncfusion.Blazor.Calendars;
