@@ -12,7 +12,7 @@ public class QueryOptions
     }
 }
 
-public enum QueryStatus { Running, Success, Errors, Completed, Stopped, Timeout, Closed, Fatal, Aborted, Unknown }
+public enum QueryStatus { Running, Success, Errors, Completed, Stopped, Closed, Unknown }
 
 public class QueryMetaData
 {

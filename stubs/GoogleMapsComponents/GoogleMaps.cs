@@ -88,7 +88,7 @@ namespace GoogleMapsComponents
 
 namespace GoogleMapsComponents.Maps
 {
-    public enum MapTypeId { Roadmap, Satellite, Hybrid, Terrain }
+    public enum MapTypeId { Roadmap }
 
     public class MapTypeStyle { }
 

@@ -75,7 +75,7 @@ namespace Microsoft.Maui.Storage
 
 namespace Microsoft.Maui.Devices.Sensors
 {
-    public enum GeolocationAccuracy { Default, Lowest, Low, Medium, High, Best }
+    public enum GeolocationAccuracy { Default, Medium, Best }
 
     public class Location
     {
@@ -149,7 +149,7 @@ namespace Microsoft.Maui.Devices.Sensors
 
 namespace Microsoft.Maui.ApplicationModel
 {
-    public enum PermissionStatus { Unknown, Denied, Disabled, Granted, Restricted, Limited }
+    public enum PermissionStatus { Unknown, Disabled, Granted }
 
     public static class Permissions
     {
@@ -165,7 +165,7 @@ namespace Microsoft.Maui.ApplicationModel
 
 namespace Microsoft.Maui.Networking
 {
-    public enum NetworkAccess { Unknown, None, Local, ConstrainedInternet, Internet }
+    public enum NetworkAccess { Unknown, None, Local, Internet }
 
     public class ConnectivityChangedEventArgs : EventArgs
     {

@@ -11,8 +11,8 @@ namespace Syncfusion.Blazor
     }
 
     /// <summary>Comparison used by searches and filters; (Operator)5 is NotEqual.</summary>
-    public enum Operator { None, Contains, StartsWith, EndsWith, Equal, NotEqual, LessThan, LessThanOrEqual, GreaterThan, GreaterThanOrEqual }
+    public enum Operator { None, Contains, StartsWith, EndsWith, Equal, NotEqual }
 
     /// <summary>Animation played when a tab's content changes; the stand-in switches without animation.</summary>
-    public enum AnimationEffect { None, FadeIn, FadeOut, SlideLeftIn, SlideRightIn }
+    public enum AnimationEffect { None }
 }

@@ -8,7 +8,7 @@ using Microsoft.AspNetCore.Components;
 
 namespace Syncfusion.Blazor.Calendars
 {
-    public enum CalendarView { Month, Year, Decade }
+    public enum CalendarView { Month, Decade }
 
     /// <summary>The chosen range; raised when both ends are set, and with both null when the range is cleared.</summary>
     public class RangePickerEventArgs<T>

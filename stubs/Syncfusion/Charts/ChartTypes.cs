@@ -2,13 +2,13 @@
 namespace Syncfusion.Blazor.Charts
 {
     public enum ChartSeriesType { Column, Line, Area, Bar }
-    public enum LabelPosition { Top, Middle, Bottom, Outer, Auto }
-    public enum AccumulationLabelPosition { Outside, Inside }
+    public enum LabelPosition { Top, Middle, Bottom, Auto }
+    public enum AccumulationLabelPosition { Outside }
     public enum ValueType { Category, DateTime, DateTimeCategory, Double }
-    public enum IntervalType { Auto, Years, Months, Days, Hours, Minutes }
-    public enum LabelIntersectAction { None, Trim, Hide, Rotate45, Rotate90 }
+    public enum IntervalType { Auto, Years, Months }
+    public enum LabelIntersectAction { None, Trim, Hide }
     public enum EdgeLabelPlacement { None, Hide, Shift }
-    public enum ChartShape { Circle, Rectangle, Triangle, Diamond }
+    public enum ChartShape { Circle, Rectangle }
     /// <summary>Image format of a chart export.</summary>
     public enum ExportType { PNG, JPEG }
 }

@@ -3,7 +3,7 @@ using Microsoft.AspNetCore.Components;
 
 namespace Syncfusion.Blazor.DropDowns
 {
-    public enum VisualMode { Default, Box, Delimiter, CheckBox }
+    public enum VisualMode { Default, Box, CheckBox }
 
     public class MultiSelectChangeEventArgs<TValue>
     {

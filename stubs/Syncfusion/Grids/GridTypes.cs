@@ -5,17 +5,17 @@ using System.Collections.Generic;
 namespace Syncfusion.Blazor.Grids
 {
     // Numeric values are relied on by the code ((ColumnType)8 is Date): keep the order.
-    public enum ColumnType { None, String, Number, Integer, Double, Long, Decimal, Boolean, Date, DateTime, DateOnly, TimeOnly, CheckBox }
+    public enum ColumnType { None, String, Number, Integer, Double, Long, Decimal, Boolean, Date, DateTime, CheckBox }
     public enum TextAlign { Left, Right, Center, Justify }
-    public enum ClipMode { Clip, Ellipsis, EllipsisWithTooltip }
-    public enum EditType { DefaultEdit, BooleanEdit, DropDownEdit, DatePickerEdit, DateTimePickerEdit, NumericEdit }
-    public enum EditMode { Normal, Dialog, Batch }
+    public enum ClipMode { Clip, EllipsisWithTooltip }
+    public enum EditType { DefaultEdit, DropDownEdit, NumericEdit }
+    public enum EditMode { Normal, Batch }
     public enum CommandButtonType { None, Edit, Delete, Save, Cancel }
     public enum SelectionMode { Row, Cell, Both }
     public enum SelectionType { Single, Multiple }
-    public enum AggregateType { Sum, Average, Max, Min, Count, TrueCount, FalseCount, Custom }
+    public enum AggregateType { Sum, Average, Max, Min, Count, Custom }
     public enum PageOrientation { Landscape, Portrait }
-    public enum ContentType { Text, PageNumber, Line, Image }
+    public enum ContentType { Text, Line, Image }
     public enum ExcelHorizontalAlign { Left, Right, Center, Fill }
 
     public class CommandButtonOptions

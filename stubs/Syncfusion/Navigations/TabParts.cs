@@ -6,10 +6,10 @@ using Microsoft.AspNetCore.Components.Rendering;
 
 namespace Syncfusion.Blazor.Navigations
 {
-    public enum ContentLoad { Dynamic, Init, Demand }
+    public enum ContentLoad { Dynamic }
     public enum HeaderPosition { Top, Bottom, Left, Right }
-    public enum OverflowMode { Scrollable, Popup, Extended, MultiRow }
-    public enum ItemType { Button, Separator, Input }
+    public enum OverflowMode { Scrollable, Popup }
+    public enum ItemType { Button, Input }
 
     /// <summary>A container that only renders its children (TabItems, StepperSteps, animation settings).</summary>
     public abstract class ChildContentHolder : ComponentBase

@@ -193,7 +193,7 @@ namespace Syncfusion.Pdf.Graphics
         public float All { set => Left = Right = Top = Bottom = value; }
     }
 
-    public enum PdfLayoutType { Paginate, OnePage }
+    public enum PdfLayoutType { Paginate }
 
     public class PdfLayoutFormat
     {
