@@ -70,8 +70,8 @@ public partial class PaymentByCustomer : PageBase
     #region BlazAway Methods
     protected override async Task OnInitializedAsync()
     {
-        // The default range has to be set here because GetReport below filters on StartValue and
-        // EndValue.
+        // The presets; the default range that GetReport below filters on is set where StartValue and
+        // EndValue are declared.
         InitPredifinedDateRange();
 
         Database = await Task.Run(CouchbaseService.GetDatabase);

@@ -43,8 +43,8 @@ namespace ALLALIO.RCLComponent.Pages.Reports.PaymentReport
 
         protected override async Task OnInitializedAsync()
         {
-            // The date range has to be set before GetReport runs, because the filter and the chart
-            // title (`StartValue.Value`) both read it.
+            // The presets; the date range, read by the filter and the chart title (`StartValue.Value`),
+            // is set where StartValue and EndValue are declared.
             InitPredifinedDateRange();
             
             // The collection is fetched only after the database, and replication starts only once

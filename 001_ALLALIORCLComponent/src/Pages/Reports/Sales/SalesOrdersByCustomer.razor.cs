@@ -73,8 +73,8 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Sales
 
 		protected override async Task OnInitializedAsync()
 		{
-			// Presets and the default range come first, because GetReport filters orders by
-			// StartValue and EndValue.
+			// The presets; the default range that GetReport filters orders by is set where
+			// StartValue and EndValue are declared.
 			InitPredifinedDateRange();
 
 			// The database and the order collection must be open before replication starts and

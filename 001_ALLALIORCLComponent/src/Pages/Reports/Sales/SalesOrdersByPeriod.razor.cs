@@ -51,8 +51,8 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Sales
 
         protected override async Task OnInitializedAsync()
         {
-            // This has to run before GetReport, because the date filter there and the chart title
-            // in the markup both read StartValue and EndValue.
+            // The presets. StartValue and EndValue, read by the date filter in GetReport and the chart title
+            // in the markup, start on this year where they are declared.
             InitPredifinedDateRange();
 
             // the code in the Task.Run method will be run in another thread
