@@ -11,29 +11,15 @@ using Microsoft.AspNetCore.Components.Rendering;
 
 namespace Syncfusion.Blazor.Charts
 {
-    /// <summary>A chart that collects its nested settings and draws them.</summary>
-    internal interface IChartHost
-    {
-        List<object> Parts { get; }
-    }
-
-    /// <summary>A settings component nested in a chart: it registers itself with the chart and renders its children.</summary>
-    public abstract class ChartPart : ComponentBase, IDisposable
-    {
-        [CascadingParameter] internal IChartHost Host { get; set; }
-        [Parameter] public RenderFragment ChildContent { get; set; }
-
-        protected override void OnInitialized() => Host?.Parts.Add(this);
-        protected override void BuildRenderTree(RenderTreeBuilder builder) => builder.AddContent(0, ChildContent);
-        public void Dispose() => Host?.Parts.Remove(this);
-    }
+    /// <summary>A settings component nested in a chart.</summary>
+    public abstract class ChartPart : SettingsPart { }
 
     /// <summary>Shared render cycle of SfChart and SfAccumulationChart: children first, then the SVG, redrawn when the
     /// settings the children gave differ from the ones drawn.</summary>
-    public abstract class ChartHostComponent : ComponentBase, IChartHost
+    public abstract class ChartHostComponent : ComponentBase, ISettingsHost
     {
-        List<object> IChartHost.Parts { get; } = new();
-        internal List<object> Parts => ((IChartHost)this).Parts;
+        List<object> ISettingsHost.Parts { get; } = new();
+        internal List<object> Parts => ((ISettingsHost)this).Parts;
         string drawn;
 
         [Parameter] public RenderFragment ChildContent { get; set; }
@@ -51,8 +37,8 @@ namespace Syncfusion.Blazor.Charts
         {
             builder.OpenElement(0, "div");
             builder.AddAttribute(1, "class", "sf-chart");
-            builder.OpenComponent<CascadingValue<IChartHost>>(2);
-            builder.AddComponentParameter(3, "Value", (IChartHost)this);
+            builder.OpenComponent<CascadingValue<ISettingsHost>>(2);
+            builder.AddComponentParameter(3, "Value", (ISettingsHost)this);
             builder.AddComponentParameter(4, "IsFixed", true);
             builder.AddComponentParameter(5, "ChildContent", ChildContent);
             builder.CloseComponent();

@@ -9,20 +9,9 @@ using Microsoft.AspNetCore.Components.Rendering;
 
 namespace Syncfusion.Blazor.PivotView
 {
-    internal interface IPivotHost
+    /// <summary>A settings component nested in a pivot view.</summary>
+    public abstract class PivotPart : SettingsPart
     {
-        List<object> Parts { get; }
-    }
-
-    /// <summary>A settings component nested in a pivot view: it registers itself and renders its children.</summary>
-    public abstract class PivotPart : ComponentBase, IDisposable
-    {
-        [CascadingParameter] internal IPivotHost Host { get; set; }
-        [Parameter] public RenderFragment ChildContent { get; set; }
-
-        protected override void OnInitialized() => Host?.Parts.Add(this);
-        protected override void BuildRenderTree(RenderTreeBuilder builder) => builder.AddContent(0, ChildContent);
-        public void Dispose() => Host?.Parts.Remove(this);
         /// <summary>The values this part gives the pivot, to tell when the pivot must compute again.</summary>
         internal virtual string Signature() => GetType().Name;
     }

@@ -38,7 +38,7 @@ namespace Syncfusion.Blazor.PivotView
     }
 
     [CascadingTypeParameter(nameof(TValue))]
-    public class SfPivotView<TValue> : ComponentBase, IPivotHost
+    public class SfPivotView<TValue> : ComponentBase, ISettingsHost
     {
         [Inject] IJSRuntime JS { get; set; }
 
@@ -64,8 +64,8 @@ namespace Syncfusion.Blazor.PivotView
         [Parameter] public bool EnableVirtualization { get; set; }
         [Parameter] public bool EnableValueSorting { get; set; }
 
-        List<object> IPivotHost.Parts { get; } = new();
-        List<object> Parts => ((IPivotHost)this).Parts;
+        List<object> ISettingsHost.Parts { get; } = new();
+        List<object> Parts => ((ISettingsHost)this).Parts;
         readonly HashSet<string> toggled = new();
         bool? showChart;
         string drawn;
@@ -364,8 +364,8 @@ namespace Syncfusion.Blazor.PivotView
             builder.OpenElement(0, "div");
             builder.AddAttribute(1, "class", "e-pivotview sf-pivot");
             builder.AddAttribute(2, "style", $"width:{Width ?? "100%"};min-height:{MinHeight ?? "auto"}");
-            builder.OpenComponent<CascadingValue<IPivotHost>>(3);
-            builder.AddComponentParameter(4, "Value", (IPivotHost)this);
+            builder.OpenComponent<CascadingValue<ISettingsHost>>(3);
+            builder.AddComponentParameter(4, "Value", (ISettingsHost)this);
             builder.AddComponentParameter(5, "IsFixed", true);
             builder.AddComponentParameter(6, "ChildContent", ChildContent);
             builder.CloseComponent();
