@@ -70,8 +70,8 @@ namespace ALLALIO.RCLComponent.Pages.Reports
             foreach (var order in Orders)
                 order.Product = products.FirstOrDefault(x => x.Code == order.ProductCode);
 
-            // Each order becomes one flat pivot row. Customer and Product come from the left outer
-            // joins, so an order whose customer or product id matches no document has no joined
+            // Each order becomes one flat pivot row. Customer comes from the left outer join, Product
+            // from the list above, so an order whose customer or product matches no record has no joined
             // data here; these lines dereference it without a check.
             OrderVMs = Orders.Select(x => new PivotCustOrders
             {
