@@ -202,8 +202,7 @@ namespace Syncfusion.Pdf.Graphics
 
     public class PdfLayoutResult
     {
-        public PdfLayoutResult(PdfPage page, RectangleF bounds) { Page = page; Bounds = bounds; }
-        public PdfPage Page { get; }
+        public PdfLayoutResult(RectangleF bounds) => Bounds = bounds;
         public RectangleF Bounds { get; }
     }
 
@@ -229,11 +228,11 @@ namespace Syncfusion.Pdf.Graphics
                 PdfTextAlignment.Center => new RectangleF(0, location.Y, 2 * location.X, 0),
                 _ => new RectangleF(location.X, location.Y, width - location.X, 0)
             };
-            return new PdfLayoutResult(page, page.Graphics.DrawString(Text, Font, Brush, area, align, PdfVerticalAlignment.Top));
+            return new PdfLayoutResult(page.Graphics.DrawString(Text, Font, Brush, area, align, PdfVerticalAlignment.Top));
         }
 
         public PdfLayoutResult Draw(PdfPage page, RectangleF layoutRectangle) =>
-            new(page, page.Graphics.DrawString(Text, Font, Brush, layoutRectangle, StringFormat?.Alignment ?? PdfTextAlignment.Left,
+            new(page.Graphics.DrawString(Text, Font, Brush, layoutRectangle, StringFormat?.Alignment ?? PdfTextAlignment.Left,
                 StringFormat?.LineAlignment ?? PdfVerticalAlignment.Top));
     }
 }
