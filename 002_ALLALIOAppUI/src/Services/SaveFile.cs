@@ -16,7 +16,7 @@ public class SaveFile : ALLALIO.RCLComponent.Interfaces.ISaveFile
     /// A cancelled or failed save returns quietly with no toast, so callers cannot tell it apart
     /// from success.
     /// </summary>
-    public async Task Save(string filename, MemoryStream stream, CancellationToken cancellationToken = default)
+    public async Task Save(string filename, MemoryStream stream, CancellationToken cancellationToken)
     {
         var result = await _fileSaver.SaveAsync(filename, stream, cancellationToken);
 
