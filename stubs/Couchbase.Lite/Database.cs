@@ -41,11 +41,7 @@ public sealed class Database : IDisposable
 
     internal DocumentStore Open => Store ?? throw new InvalidOperationException("The database is closed.");
 
-    public Collection CreateCollection(string name, string scope = "_default")
-    {
-        Open.CreateCollection(scope, name);
-        return new Collection(this, name, scope);
-    }
+    public Collection CreateCollection(string name, string scope = "_default") => new(this, name, scope);
 
     public void Close()
     {

@@ -18,9 +18,6 @@ public static class DatabaseStandInExtensions
     public static void ApplyRemote(this Database db, string collection, string id, JsonObject? body) =>
         db.Open.Put("_default", collection, id, body, remote: true);
 
-    /// <summary>The collections created in this database (scope _default).</summary>
-    public static IReadOnlyList<string> CollectionNames(this Database db) => db.Open.CollectionNames("_default");
-
     /// <summary>Called after every local save or delete, with the change.</summary>
     public static ListenerToken AddLocalChangeListener(this Database db, Action<StandInChange> listener) =>
         db.Open.AddLocalListener(listener);
@@ -41,8 +38,7 @@ internal sealed class DocumentStore : IDocumentSource
         _path = path;
         _conn = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, Pooling = false }.ToString());
         _conn.Open();
-        Exec("create table if not exists collections(scope text not null, name text not null, primary key(scope, name));" +
-             "create table if not exists docs(scope text not null, coll text not null, id text not null, body text," +
+        Exec("create table if not exists docs(scope text not null, coll text not null, id text not null, body text," +
              " seq integer not null, remote integer not null, primary key(scope, coll, id));");
         using var cmd = _conn.CreateCommand();
         cmd.CommandText = "select coalesce(max(seq), 0) from docs";
@@ -76,25 +72,6 @@ internal sealed class DocumentStore : IDocumentSource
         cmd.CommandText = sql;
         foreach (var (n, v) in ps) cmd.Parameters.AddWithValue(n, v ?? DBNull.Value);
         cmd.ExecuteNonQuery();
-    }
-
-    public void CreateCollection(string scope, string name)
-    {
-        lock (this) Exec("insert or ignore into collections(scope, name) values($s, $n)", ("$s", scope), ("$n", name));
-    }
-
-    public IReadOnlyList<string> CollectionNames(string scope)
-    {
-        lock (this)
-        {
-            using var cmd = _conn.CreateCommand();
-            cmd.CommandText = "select name from collections where scope = $s order by rowid";
-            cmd.Parameters.AddWithValue("$s", scope);
-            using var r = cmd.ExecuteReader();
-            var names = new List<string>();
-            while (r.Read()) names.Add(r.GetString(0));
-            return names;
-        }
     }
 
     public JsonObject? Get(string scope, string coll, string id)
