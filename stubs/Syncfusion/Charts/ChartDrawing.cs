@@ -93,15 +93,15 @@ namespace Syncfusion.Blazor.Charts
             return System.Text.RegularExpressions.Regex.Replace(s, "<[^>]+>", "");
         }
 
-        public static string Svg(ChartPlot plot, string width = null, string height = null)
+        public static string Svg(ChartPlot plot)
         {
             var svg = new SvgSurface();
             Draw(plot, svg);
             var w = plot.Width.ToString(CultureInfo.InvariantCulture);
             var h = plot.Height.ToString(CultureInfo.InvariantCulture);
-            // Without a width it is drawn at its own size, shrunk to fit a narrower container.
-            return $"<svg xmlns=\"http://www.w3.org/2000/svg\" class=\"sf-chart-svg\" viewBox=\"0 0 {w} {h}\" width=\"{Enc(width ?? w)}\"" +
-                   (height != null ? $" height=\"{Enc(height)}\"" : "") + $" style=\"max-width:100%;height:auto\" preserveAspectRatio=\"xMidYMid meet\">{svg.Body}</svg>";
+            // Drawn at its own size, shrunk to fit a narrower container.
+            return $"<svg xmlns=\"http://www.w3.org/2000/svg\" class=\"sf-chart-svg\" viewBox=\"0 0 {w} {h}\" width=\"{w}\"" +
+                   $" style=\"max-width:100%;height:auto\" preserveAspectRatio=\"xMidYMid meet\">{svg.Body}</svg>";
         }
 
         public static byte[] Image(ChartPlot plot, ExportType type)

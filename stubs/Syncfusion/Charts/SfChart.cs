@@ -25,13 +25,11 @@ namespace Syncfusion.Blazor.Charts
         [Parameter] public RenderFragment ChildContent { get; set; }
         [Parameter] public string Title { get; set; }
         [Parameter] public string SubTitle { get; set; }
-        [Parameter] public string Width { get; set; }
-        [Parameter] public string Height { get; set; }
         [Parameter(CaptureUnmatchedValues = true)] public Dictionary<string, object> OtherAttributes { get; set; }
 
         internal abstract ChartPlot Plot();
 
-        string Markup() => ChartPainter.Svg(Plot(), Width, Height);
+        string Markup() => ChartPainter.Svg(Plot());
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
