@@ -35,7 +35,6 @@ namespace Syncfusion.Blazor.Grids
         [Parameter] public bool AutoFit { get; set; }
         [Parameter] public bool AllowEditing { get; set; } = true;
         [Parameter] public bool AllowAdding { get; set; } = true;
-        [Parameter] public bool AllowSearching { get; set; } = true;
         [Parameter] public EditType EditType { get; set; }
         [Parameter] public RenderFragment<object> Template { get; set; }
         [Parameter] public RenderFragment<object> EditTemplate { get; set; }

@@ -136,7 +136,7 @@ namespace Syncfusion.Blazor.Grids
             {
                 var fields = SearchSettings?.Fields?.Length > 0
                     ? SearchSettings.Fields
-                    : Columns.Where(c => c.IsShown && c.AllowSearching && !string.IsNullOrEmpty(c.Field)).Select(c => c.Field).ToArray();
+                    : Columns.Where(c => c.IsShown && !string.IsNullOrEmpty(c.Field)).Select(c => c.Field).ToArray();
                 var op = SearchSettings == null || SearchSettings.Operator == Operator.None ? "contains" : SearchSettings.Operator.ToString();
                 data = new Query().Search(SearchKey, fields, op, SearchSettings?.IgnoreCase ?? true).Apply(data);
             }

@@ -71,7 +71,6 @@ namespace Syncfusion.Blazor.Navigations
     public class StepperStep : ComponentBase, IDisposable
     {
         [CascadingParameter] SfStepper Stepper { get; set; }
-        [Parameter] public string Label { get; set; }
         protected override void OnInitialized() => Stepper?.Add(this);
         public void Dispose() => Stepper?.Remove(this);
     }
