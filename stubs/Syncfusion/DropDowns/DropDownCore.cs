@@ -33,7 +33,6 @@ namespace Syncfusion.Blazor.DropDowns
         [Parameter] public bool Readonly { get; set; }
         [Parameter] public string PopupWidth { get; set; }
         [Parameter] public string ID { get; set; }
-        [Parameter] public string CssClass { get; set; }
         [Parameter] public Query Query { get; set; }
         [Parameter] public RenderFragment ChildContent { get; set; }
 
