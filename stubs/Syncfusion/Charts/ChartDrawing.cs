@@ -38,7 +38,6 @@ namespace Syncfusion.Blazor.Charts
         public List<string> Tips = new();     // per point tooltip
         public string Marker;                 // Circle, Rectangle or null
         public double MarkerSize = 6, LineWidth = 2;
-        public string Color;
     }
 
     internal interface IChartSurface
@@ -123,7 +122,7 @@ namespace Syncfusion.Blazor.Charts
             if (!string.IsNullOrEmpty(p.Title)) { s.Text(p.Width / 2, top + 14, p.Title, 15, "#333", "middle", true); top += 22; }
             if (!string.IsNullOrEmpty(p.SubTitle)) { s.Text(p.Width / 2, top + 12, p.SubTitle, 11, "#666", "middle"); top += 18; }
             var legendItems = (p.Pie ? p.Categories.Select((c, i) => (c, SliceColor(p, i)))
-                                     : p.Series.Select((x, i) => (x.Name, x.Color ?? PaletteColor(i)))).Where(x => !string.IsNullOrEmpty(x.Item1)).ToList();
+                                     : p.Series.Select((x, i) => (x.Name, PaletteColor(i)))).Where(x => !string.IsNullOrEmpty(x.Item1)).ToList();
             if (p.Legend && legendItems.Count > 0)
             {
                 bottom -= 20;
@@ -212,7 +211,7 @@ namespace Syncfusion.Blazor.Charts
             for (int si = 0; si < p.Series.Count; si++)
             {
                 var ser = p.Series[si];
-                var color = ser.Color ?? PaletteColor(si);
+                var color = PaletteColor(si);
                 if (ser.Kind == "Column")
                 {
                     int ci = columns.IndexOf(ser);

@@ -87,7 +87,7 @@ namespace Syncfusion.Blazor.Charts
                 var s = series[i];
                 var ps = new PlotSeries
                 {
-                    Name = s.Name, Color = s.Fill, LineWidth = s.Width > 0 ? s.Width : 2,
+                    Name = s.Name, LineWidth = s.Width > 0 ? s.Width : 2,
                     Kind = s.Type == ChartSeriesType.Line ? "Line" : s.Type == ChartSeriesType.Area ? "Area" : "Column",
                     Marker = s.Marker?.Visible == true ? s.Marker.Shape.ToString() : null,
                     MarkerSize = s.Marker?.Width > 0 ? s.Marker.Width : 6
@@ -154,7 +154,6 @@ namespace Syncfusion.Blazor.Charts
         [Parameter] public double ColumnWidth { get; set; }
         [Parameter] public double Opacity { get; set; } = 1;
         [Parameter] public double Width { get; set; } = 2;
-        [Parameter] public string Fill { get; set; }
         [Parameter] public string TooltipMappingName { get; set; }
         [Parameter] public string PointColorMapping { get; set; }
 
@@ -294,7 +293,6 @@ namespace Syncfusion.Blazor.Charts
     {
         [Parameter] public string Size { get; set; }
         [Parameter] public string FontWeight { get; set; }
-        [Parameter] public string Color { get; set; }
     }
 
     public class AccumulationChartTooltipSettings : ChartPart

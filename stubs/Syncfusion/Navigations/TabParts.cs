@@ -57,13 +57,12 @@ namespace Syncfusion.Blazor.Navigations
     public class ToolbarItem : ComponentBase
     {
         [Parameter] public ItemType Type { get; set; }
-        [Parameter] public string Text { get; set; }
         [Parameter] public RenderFragment Template { get; set; }
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenElement(0, "div");
             builder.AddAttribute(1, "class", "sf-toolbar-item");
-            if (Template != null) builder.AddContent(2, Template); else builder.AddContent(3, Text);
+            builder.AddContent(2, Template);
             builder.CloseElement();
         }
     }
