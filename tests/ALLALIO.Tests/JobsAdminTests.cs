@@ -1,18 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using ALLALIO.RCLComponent.Data;
 using ALLALIO.RCLComponent.Data.Models;
-using ALLALIO.RCLComponent.Interfaces;
-using ALLALIO.RCLComponent.Pages;
-using ALLALIO.RCLComponent.Pages.Account;
 using ALLALIO.RCLComponent.Pages.Administration.GeneralSetupPages;
-using Couchbase.Lite;
-using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.DependencyInjection.Extensions;
 
 namespace ALLALIO.Tests;
 
@@ -57,46 +48,5 @@ public class JobsAdminTests : LocalAppTest
 
         // The browser refuses a number input's decimals unless its step allows them.
         Assert.All(page.FindAll("#kt_modal_add_geolocation input[type=number]"), i => Assert.Equal("any", i.GetAttribute("step")));
-    }
-}
-
-/// <summary>The administrator's forced password change, through the sign-in and reset pages against stubs/Servers.</summary>
-[Collection(ServersFixture.Collection)]
-public sealed class JobsAdminServerTests
-{
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
-
-    [Fact]
-    public async Task A_forced_password_change_sends_the_user_from_sign_in_to_set_a_new_password_that_then_signs_in()
-    {
-        await using var start = new StartApp();
-        await using var ctx = new BunitContext();
-        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        ctx.Services.RemoveAll<AuthenticationStateProvider>();
-        ctx.Services.AddFallbackServiceProvider(start.App.Services);
-        var nav = ctx.Services.GetRequiredService<NavigationManager>();
-        var users = ctx.Services.GetRequiredService<IUserService>();
-        var email = $"e{Guid.NewGuid():N}@test.example";
-        var user = await users.CreateUser("_default", email, "First#2026");
-        Assert.True(await users.CreateCustomUserData("_default", user, new EmployeeDoc { EmployeeNo = "E1", FirstName = "Kofi", LastName = "Boateng" }));
-        // What the Users tab's Update Password does with "Force User Password Change" ticked.
-        Assert.True(await users.UpdateUser("_default", new CBUser { Id = user.Id, UserName = email, Password = "Temp#2026", ResetPassword = true }));
-
-        var login = ctx.Render<Login2>();
-        await login.InvokeAsync(() => login.Find("input[name=email]").Change(email));
-        await login.InvokeAsync(() => login.Find("input[name=password]").Change("Temp#2026"));
-        await login.InvokeAsync(() => login.FindAll("form")[0].Submit());
-        login.WaitForAssertion(() => Assert.EndsWith($"/resetpassword/{user.Id}/{email}", nav.Uri), Wait);
-
-        var reset = ctx.Render<ResetPassword>(ps => ps.Add(p => p.Id, user.Id).Add(p => p.Username, email));
-        await reset.InvokeAsync(() => reset.Find("#password").Change("Second#2026"));
-        await reset.InvokeAsync(() => reset.Find("#confirmPassword").Change("Second#2026"));
-        await reset.InvokeAsync(() => reset.Find("form").Submit());
-        reset.WaitForAssertion(() => Assert.EndsWith("/login2", nav.Uri), Wait);
-
-        var auth = ctx.Services.GetRequiredService<IAuthenticationService>();
-        var signedIn = await auth.Login(new CBUser { UserName = email, Password = "Second#2026" });
-        Assert.True(signedIn.IsAuthSuccessful, signedIn.ErrorMessage);
-        await auth.Logout();
     }
 }

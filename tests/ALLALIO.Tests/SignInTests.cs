@@ -186,4 +186,35 @@ public sealed class SignInTests
         page.WaitForAssertion(() => Assert.Equal(before + 1, Directory.GetFiles(_servers.MailFolder, "*.eml").Length), Wait);
         Assert.Contains("The catalogue does not load.", File.ReadAllText(Directory.GetFiles(_servers.MailFolder, "*.eml").OrderBy(File.GetLastWriteTimeUtc).Last()));
     }
+
+    [Fact]
+    public async Task A_forced_password_change_sends_the_user_from_sign_in_to_set_a_new_password_that_then_signs_in()
+    {
+        await using var start = new StartApp();
+        await using var ctx = NewContext(start);
+        var nav = ctx.Services.GetRequiredService<NavigationManager>();
+        var users = ctx.Services.GetRequiredService<IUserService>();
+        var email = $"e{Guid.NewGuid():N}@test.example";
+        var user = await users.CreateUser("_default", email, "First#2026");
+        Assert.True(await users.CreateCustomUserData("_default", user, new EmployeeDoc { EmployeeNo = "E1", FirstName = "Kofi", LastName = "Boateng" }));
+        // What the Users tab's Update Password does with "Force User Password Change" ticked.
+        Assert.True(await users.UpdateUser("_default", new CBUser { Id = user.Id, UserName = email, Password = "Temp#2026", ResetPassword = true }));
+
+        var login = ctx.Render<Login2>();
+        await Act(login, "input[name=email]", e => e.Change(email));
+        await Act(login, "input[name=password]", e => e.Change("Temp#2026"));
+        await login.InvokeAsync(() => login.FindAll("form")[0].Submit());
+        login.WaitForAssertion(() => Assert.EndsWith($"/resetpassword/{user.Id}/{email}", nav.Uri), Wait);
+
+        var reset = ctx.Render<ResetPassword>(ps => ps.Add(p => p.Id, user.Id).Add(p => p.Username, email));
+        await Act(reset, "#password", e => e.Change("Second#2026"));
+        await Act(reset, "#confirmPassword", e => e.Change("Second#2026"));
+        await Act(reset, "form", e => e.Submit());
+        reset.WaitForAssertion(() => Assert.EndsWith("/login2", nav.Uri), Wait);
+
+        var auth = ctx.Services.GetRequiredService<IAuthenticationService>();
+        var signedIn = await auth.Login(new CBUser { UserName = email, Password = "Second#2026" });
+        Assert.True(signedIn.IsAuthSuccessful, signedIn.ErrorMessage);
+        await auth.Logout();
+    }
 }
