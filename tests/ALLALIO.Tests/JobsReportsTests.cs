@@ -130,6 +130,31 @@ public class JobsReportsTests : LocalAppTest
     }
 
     [Fact]
+    public async Task Sales_by_products_filter_excludes_a_product_and_then_includes_it_alone()
+    {
+        var page = _ctx.Render<ALLALIO.RCLComponent.Pages.Reports.Sales.SalesOrdersByProduct>();
+        string[] Products() => page.FindAll("table.e-pivot-table tbody th").Select(th => th.TextContent.TrimStart('+', '\u2212')).ToArray();
+        page.WaitForAssertion(() => Assert.Equal(new[] { "Lemon", "Pear", "Grand Total" }, Products()), TimeSpan.FromSeconds(10));
+
+        async Task Choose(string dropDown, string item)
+        {
+            await page.InvokeAsync(() => page.FindAll(".sf-dd-value").First(d => d.TextContent.Trim() == dropDown).Click());
+            await page.InvokeAsync(() => page.FindAll("li.sf-item").First(li => li.TextContent.Trim() == item).MouseDown());
+        }
+        Task Apply() => page.InvokeAsync(() => page.FindAll("button").Single(b => b.TextContent == "Apply").Click());
+
+        // Fields: Product (the Fields list's placeholder reads Country), its member Pear; the type left at Exclude.
+        await Choose("Country", "Product");
+        await Choose("Select Members", "Pear");
+        await Apply();
+        Assert.Equal(new[] { "Lemon", "Grand Total" }, Products());
+
+        await Choose("Exclude", "Include");
+        await Apply();
+        Assert.Equal(new[] { "Pear", "Grand Total" }, Products());
+    }
+
+    [Fact]
     public async Task Stock_history_opens_on_this_years_adjustments_by_month()
     {
         // Stock as ProductForm's Adjust Stock writes it: an inventory document per batch and a Manual adjustment.

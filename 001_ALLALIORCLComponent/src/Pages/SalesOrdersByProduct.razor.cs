@@ -63,7 +63,10 @@ namespace ALLALIO.RCLComponent.Pages
             /// <summary>
             /// Filter slots by position: 0 is the product filter, 1 is the size filter.
             /// </summary>
-            public List<PivotViewFilterSetting> FilterSettings = [];
+            public List<PivotViewFilterSetting> FilterSettings = [
+                new PivotViewFilterSetting { Name = "Product", Type = FilterType.Exclude, Items = [] },
+                new PivotViewFilterSetting { Name = "Size", Type = FilterType.Exclude, Items = [] }
+            ];
 
             private Collection? OrderCollection { get; set; }
             private string collectionName = "order";

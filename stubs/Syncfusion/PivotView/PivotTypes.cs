@@ -21,7 +21,7 @@ namespace Syncfusion.Blazor.PivotView
     public enum PivotCellSelectionMode { Box }
     public enum PivotTableSelectionType { Single }
 
-    /// <summary>Keeps (Include) or drops (Exclude) the records whose member of field Name is one of Items.</summary>
+    /// <summary>Keeps (Include) or drops (Exclude) the records whose member of field Name is one of Items; no Items, no filter.</summary>
     public class PivotFilterSetting
     {
         public string Name { get; set; }

@@ -147,7 +147,7 @@ namespace Syncfusion.Blazor.PivotView
         {
             foreach (var f in filters)
             {
-                if (f?.Items == null || f.Name == null) continue;
+                if (f?.Items == null || f.Items.Length == 0 || f.Name == null) continue;
                 var member = Member(ChartPainter.Read(record, f.Name), FormatOf(f.Name));
                 var listed = f.Items.Contains(member);
                 if (f.Type == FilterType.Include ? !listed : listed) return false;

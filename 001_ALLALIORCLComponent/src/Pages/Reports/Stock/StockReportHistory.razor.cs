@@ -45,7 +45,10 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Stock
         private List<string> memberData = new();
         private List<string> sizeData = new();
 
-        public List<PivotViewFilterSetting> FilterSettings = new List<PivotViewFilterSetting>();
+        public List<PivotViewFilterSetting> FilterSettings = new List<PivotViewFilterSetting> {
+                          new PivotViewFilterSetting { Name = "ProductName", Type = FilterType.Exclude, Items = new string[] {}},
+                          new PivotViewFilterSetting { Name = "Size", Type = FilterType.Exclude, Items = new string[] {} }
+      };
 
         private string collectionName = PVdb.Product.Name;
 
