@@ -77,6 +77,34 @@ public class JobsReportsTests : LocalAppTest
         Assert.Contains("Qty Ordered3Qty", Text());
     }
 
+    [Fact]
+    public async Task The_ambassador_dashboard_shows_the_signed_in_ambassadors_sales_of_the_assigned_products()
+    {
+        // Without an assignment the page has no figures, and Refresh works.
+        var page = _ctx.Render<AmbassadorDashboard>();
+        string[][] Rows() => page.FindAll("#kt_content_container table tbody tr").Select(tr => tr.QuerySelectorAll("td").Select(td => td.TextContent.Trim()).ToArray()).ToArray();
+        page.WaitForAssertion(() => Assert.NotNull(page.Find("#kt_content_container table")), TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.FindAll("button").Single(b => b.TextContent.Contains("Refresh")).Click());
+        Assert.Empty(Rows());
+
+        // The signed-in user's employee (E1), in Ghana, assigned Pear as the Brand Ambassadors list saves it.
+        await Save("employee", "E1", new Employee { EmployeeNo = "E1", FirstName = "Kojo", LastName = "Asante", Country = "Ghana" }.ToJson());
+        await Save("brandAmbassador", "BA1", new BrandAmbassador { Id = "BA1", EmployeeId = "E1", Products = new List<AmbassadorProduct> { new() { ProductCode = "P01" } },
+            StartDate = new DateTimeOffset(new DateTime(Year, 1, 1)), EndDate = new DateTimeOffset(new DateTime(Year, 12, 31)) }.ToJson());
+        page = _ctx.Render<AmbassadorDashboard>();
+        page.WaitForAssertion(() => Assert.Equal(new[] { "PearAlvaro", "25G", "10", 1000.0.ToString("N") }, Assert.Single(Rows())), TimeSpan.FromSeconds(10));
+
+        void Preset(string label)
+        {
+            var presets = page.Find("select.sf-presets");
+            presets.Change(presets.QuerySelectorAll("option").Single(o => o.TextContent == label).GetAttribute("value"));
+        }
+        Preset("Last Year");
+        page.WaitForAssertion(() => Assert.Equal(new[] { "PearAlvaro", "25G", "3", 300.0.ToString("N") }, Assert.Single(Rows())));
+        Preset("Today");
+        page.WaitForAssertion(() => Assert.Empty(Rows()));
+    }
+
     // A body row of a pivot: its cells.
     static string[] Row<T>(IRenderedComponent<T> page, string header) where T : Microsoft.AspNetCore.Components.IComponent =>
         page.FindAll("table.e-pivot-table tbody tr").Single(tr => tr.QuerySelector("th")!.TextContent.TrimStart('+', '\u2212') == header)

@@ -153,8 +153,8 @@ public class AmbassadorDashboard : PageBase, IDisposable
     IList<SalesByMarket> SalesByMarkets { get; set; }
 
 
-    public DateTimeOffset? StartValue { get; set; }
-    public DateTimeOffset? EndValue { get; set; }
+    public DateTimeOffset? StartValue { get; set; } = new DateTime(DateTime.Now.Year, 01, 01);
+    public DateTimeOffset? EndValue { get; set; } = new DateTime(DateTime.Now.Year, 12, 31);
     public DateTime MinDate { get; set; }
     public DateTime MaxDate { get; set; }
 
@@ -164,6 +164,38 @@ public class AmbassadorDashboard : PageBase, IDisposable
 
     protected override async Task OnInitializedAsync()
     {
+        InitPredifinedDateRange();
+        // The picker's whole range: every preset and any typed date lies within it.
+        MinDate = new DateTime(1900, 01, 01);
+        MaxDate = new DateTime(2099, 12, 31);
+        Database = await Task.Run(() => CouchbaseService.GetDatabase());
+        var orderCollection = await Task.Run(() => CouchbaseService.GetCollection("order")!);
+        var ambassadorCollection = await Task.Run(() => CouchbaseService.GetCollection("brandAmbassador")!);
+        await Task.Run(() => CouchbaseService.StartReplication(new List<Collection> { orderCollection, ambassadorCollection }));
+
+        // The signed-in user's assignment, with its employee joined as the Brand Ambassadors list joins it.
+        var ambassadorQuery = ambassadorCollection.CreateQuery("select a.id,a.ambassador,a.products,a.startDate,a.endDate,b.* as employee from _.brandAmbassador a left outer join _.employee b on a.ambassador=b.id where a.ambassador=$employeeNo");
+        ambassadorQuery.Parameters.SetString("employeeNo", CurrentUserProfile?.EmployeeNo);
+        BrandAmbassador = ambassadorQuery.Execute().AllResults()?.ToCObjects<BrandAmbassador>().FirstOrDefault();
+        ProductCodes = BrandAmbassador?.Products?.Select(x => x.ProductCode).ToList() ?? new List<string>();
+
+        // Orders with their market, and their product joined with its lookups (sizes and brands are read from it).
+        // A user with no assignment has no orders to show, so the page stays without figures.
+        var orders = new List<Order>();
+        if (BrandAmbassador != null)
+        {
+            var orderResults = orderCollection.CreateQuery("select o.id,o.orderNo,o.orderDate,o.product,o.customer,o.salesRep,o.market,o.price,o.qty,o.qtyDelivered,o.discount,o.discountApplied,o.total,o.status,o.Remarks,o.owner_id,o.createdDate,o.updatedBy,o.updatedDate,o.saleType,o.itemStatus,o.paymentStatus,o.approvalStatus,o.shipmentStatus,o.qtyReturned,p as productData,c as customerData,e as salesRepData,m as marketData from _.`order` as o left outer join _.product p on o.product=p.id left outer join _.customer c on o.customer=c.id left outer join _.employee e on o.salesRep=e.id left outer join _.market m on o.market=m.id").Execute().AllResults();
+            orders = orderResults.Count > 0 ? orderResults.ToCObjects<Order>().ToList() : orders;
+            var productResults = orderCollection.CreateQuery("select a.id,a.name,a.description,a.imageUrl,a.price,a.qty,sum(i.qty) as inventoryQty,a.qtyOnSelf,a.status,a.brand,a.category,a.size,a.unit,a.owner_id,a.createdDate,a.updatedDate,a.updatedBy,b.* as productBrand,c.* as productCategory,s.* as productSize,u.* as productUom from _.product a inner join _.productBrand b on a.brand=b.id inner join productSize s on a.size=s.id inner join productCategory c on a.category=c.id inner join uom u on a.unit=u.id left join _.inventory i on a.id=i.productCode group by a.id").Execute().AllResults();
+            var products = productResults.Count > 0 ? productResults.ToCObjects<Product>().ToList() : new List<Product>();
+            foreach (var order in orders)
+            {
+                order.Product = products.FirstOrDefault(x => x.Code == order.ProductCode);
+            }
+        }
+        Orders = orders.AsQueryable();
+
+        await RefreshChart();
         await base.OnInitializedAsync();
     }
 
@@ -331,8 +363,7 @@ public class AmbassadorDashboard : PageBase, IDisposable
         builder.AddAttribute(18, "class", "d-flex d-flex-row justify-content-end gap-5 mb-10");
         builder.OpenElement(19, "div");
         builder.AddAttribute(20, "class", "w-100 w-sm-50 w-xl-25 e-bigger");
-        // StrictMode keeps the typed value within Min and Max. MinDate and MaxDate are never set
-        // in this class, so unless something else sets them both stay at DateTime.MinValue.
+        // StrictMode keeps the typed value within Min and Max, which OnInitializedAsync sets.
         builder.OpenComponent<SfDateRangePicker<DateTimeOffset?>>(21);
         builder.AddComponentParameter(22, "Placeholder", "Choose a Range");
         builder.AddComponentParameter(23, "StrictMode", true);
