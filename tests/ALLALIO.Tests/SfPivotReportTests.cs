@@ -96,17 +96,17 @@ public class SfPivotReportTests : LocalAppTest
         }
 
         page.FindAll("a.dropdown-item").Single(a => a.TextContent == "Export as PDF").Click();
-        page.WaitForAssertion(() => Assert.True(File.Exists(Path.Combine(saved, "Report.pdf"))));
-        using (var pdf = PdfDocument.Open(Path.Combine(saved, "Report.pdf")))
+        // The file shows as soon as the save starts; it is read once the save has closed it.
+        page.WaitForAssertion(() =>
         {
+            using var pdf = PdfDocument.Open(Path.Combine(saved, "Report.pdf"));
             var text = string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
             Assert.StartsWith("Report Juice Water Grand Total", text);
             Assert.Contains("Greater Accra 6 " + C(15) + " 3 " + C(3) + " 9 " + C(18), text);
-        }
+        });
 
         page.FindAll("a.dropdown-item").Single(a => a.TextContent == "Export Chart").Click();
-        page.WaitForAssertion(() => Assert.True(File.Exists(Path.Combine(saved, "Chart.png"))));
-        Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(Path.Combine(saved, "Chart.png")).Take(4));
+        page.WaitForAssertion(() => Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(Path.Combine(saved, "Chart.png")).Take(4)));
     }
 
     [Fact]
