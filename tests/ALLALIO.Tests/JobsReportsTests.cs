@@ -70,8 +70,7 @@ public class JobsReportsTests : LocalAppTest
         Assert.Contains("Qty Ordered35Qty", Text());
 
         // The presets are DateTime? ranges, as the page's picker is typed.
-        var presets = page.Find("select.sf-presets");
-        presets.Change(presets.QuerySelectorAll("option").Single(o => o.TextContent == "Last Year").GetAttribute("value"));
+        ChoosePreset(page, "Last Year");
 
         page.WaitForAssertion(() => Assert.Contains("300.00Total Sales", Text()));
         Assert.Contains("Qty Ordered3Qty", Text());
@@ -94,15 +93,17 @@ public class JobsReportsTests : LocalAppTest
         page = _ctx.Render<AmbassadorDashboard>();
         page.WaitForAssertion(() => Assert.Equal(new[] { "PearAlvaro", "25G", "10", 1000.0.ToString("N") }, Assert.Single(Rows())), TimeSpan.FromSeconds(10));
 
-        void Preset(string label)
-        {
-            var presets = page.Find("select.sf-presets");
-            presets.Change(presets.QuerySelectorAll("option").Single(o => o.TextContent == label).GetAttribute("value"));
-        }
-        Preset("Last Year");
+        ChoosePreset(page, "Last Year");
         page.WaitForAssertion(() => Assert.Equal(new[] { "PearAlvaro", "25G", "3", 300.0.ToString("N") }, Assert.Single(Rows())));
-        Preset("Today");
+        ChoosePreset(page, "Today");
         page.WaitForAssertion(() => Assert.Empty(Rows()));
+    }
+
+    // Chooses a preset of the page's date-range picker.
+    static void ChoosePreset<T>(IRenderedComponent<T> page, string label) where T : Microsoft.AspNetCore.Components.IComponent
+    {
+        var presets = page.Find("select.sf-presets");
+        presets.Change(presets.QuerySelectorAll("option").Single(o => o.TextContent == label).GetAttribute("value"));
     }
 
     // A body row of a pivot: its cells.
