@@ -158,29 +158,51 @@ public class JobsReportsTests : LocalAppTest
         Assert.EndsWith("1,720.00", Row(page, "Grand Total")[1]);
     }
 
+    // The pivot's row headers, without their expand/collapse signs.
+    static string[] RowHeaders<T>(IRenderedComponent<T> page) where T : Microsoft.AspNetCore.Components.IComponent =>
+        page.FindAll("table.e-pivot-table tbody th").Select(th => th.TextContent.TrimStart('+', '\u2212')).ToArray();
+
+    // Chooses an item of one of the Filter menu's lists, found by its placeholder or value.
+    static async Task Choose<T>(IRenderedComponent<T> page, string dropDown, string item) where T : Microsoft.AspNetCore.Components.IComponent
+    {
+        await page.InvokeAsync(() => page.FindAll(".sf-dd-value").First(d => d.TextContent.Trim() == dropDown).Click());
+        await page.InvokeAsync(() => page.FindAll("li.sf-item").First(li => li.TextContent.Trim() == item).MouseDown());
+    }
+
+    static Task Apply<T>(IRenderedComponent<T> page) where T : Microsoft.AspNetCore.Components.IComponent =>
+        page.InvokeAsync(() => page.FindAll("button").Single(b => b.TextContent == "Apply").Click());
+
     [Fact]
     public async Task Sales_by_products_filter_excludes_a_product_and_then_includes_it_alone()
     {
         var page = _ctx.Render<ALLALIO.RCLComponent.Pages.Reports.Sales.SalesOrdersByProduct>();
-        string[] Products() => page.FindAll("table.e-pivot-table tbody th").Select(th => th.TextContent.TrimStart('+', '\u2212')).ToArray();
-        page.WaitForAssertion(() => Assert.Equal(new[] { "Lemon", "Pear", "Grand Total" }, Products()), TimeSpan.FromSeconds(10));
-
-        async Task Choose(string dropDown, string item)
-        {
-            await page.InvokeAsync(() => page.FindAll(".sf-dd-value").First(d => d.TextContent.Trim() == dropDown).Click());
-            await page.InvokeAsync(() => page.FindAll("li.sf-item").First(li => li.TextContent.Trim() == item).MouseDown());
-        }
-        Task Apply() => page.InvokeAsync(() => page.FindAll("button").Single(b => b.TextContent == "Apply").Click());
+        page.WaitForAssertion(() => Assert.Equal(new[] { "Lemon", "Pear", "Grand Total" }, RowHeaders(page)), TimeSpan.FromSeconds(10));
 
         // Fields: Product (the Fields list's placeholder reads Country), its member Pear; the type left at Exclude.
-        await Choose("Country", "Product");
-        await Choose("Select Members", "Pear");
-        await Apply();
-        Assert.Equal(new[] { "Lemon", "Grand Total" }, Products());
+        await Choose(page, "Country", "Product");
+        await Choose(page, "Select Members", "Pear");
+        await Apply(page);
+        Assert.Equal(new[] { "Lemon", "Grand Total" }, RowHeaders(page));
 
-        await Choose("Exclude", "Include");
-        await Apply();
-        Assert.Equal(new[] { "Pear", "Grand Total" }, Products());
+        await Choose(page, "Exclude", "Include");
+        await Apply(page);
+        Assert.Equal(new[] { "Pear", "Grand Total" }, RowHeaders(page));
+    }
+
+    [Fact]
+    public async Task Sales_by_customers_filter_excludes_a_customer_and_then_includes_it_alone()
+    {
+        var page = _ctx.Render<ALLALIO.RCLComponent.Pages.Reports.Sales.SalesOrdersByCustomer>();
+        page.WaitForAssertion(() => Assert.Equal(new[] { "Adom Stores", "Kumasi Traders", "Grand Total" }, RowHeaders(page)), TimeSpan.FromSeconds(10));
+
+        // The members list opens on the default field, Customer.
+        await Choose(page, "Select Members", "Adom Stores");
+        await Apply(page);
+        Assert.Equal(new[] { "Kumasi Traders", "Grand Total" }, RowHeaders(page));
+
+        await Choose(page, "Exclude", "Include");
+        await Apply(page);
+        Assert.Equal(new[] { "Adom Stores", "Grand Total" }, RowHeaders(page));
     }
 
     [Fact]

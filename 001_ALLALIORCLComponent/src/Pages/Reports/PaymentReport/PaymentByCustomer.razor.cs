@@ -34,8 +34,8 @@ public partial class PaymentByCustomer : PageBase
 
     #region Collections
 
-    private List<string> dropDownData;
-    private List<string> typeData;
+    private List<string> dropDownData = new List<string> { "Customer", "PaymentMode" };
+    private List<string> typeData = new List<string> { "Include", "Exclude" };
     private List<string> memberData;
     private List<string> customerData;
     private List<string> paymentModeData;
@@ -43,7 +43,11 @@ public partial class PaymentByCustomer : PageBase
     #endregion
     #region Public Properties
 
-    public List<PivotViewFilterSetting> FilterSettings;
+    public List<PivotViewFilterSetting> FilterSettings = new List<PivotViewFilterSetting>
+    {
+        new PivotViewFilterSetting { Name = "Customer", Type = FilterType.Exclude, Items = new string[0] },
+        new PivotViewFilterSetting { Name = "PaymentMode", Type = FilterType.Exclude, Items = new string[0] }
+    };
 
     string collectionName = "payment";
     public List<PdfHeaderFooterContent> HeaderContent;

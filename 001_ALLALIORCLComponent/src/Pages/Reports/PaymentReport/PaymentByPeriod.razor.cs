@@ -30,10 +30,14 @@ namespace ALLALIO.RCLComponent.Pages.Reports.PaymentReport
         private int selectedIndex;
         private bool disabled;
         private List<string> dropDownData;
-        private List<string> typeData;
+        private List<string> typeData = new List<string> { "Include", "Exclude" };
         private List<string> memberData;
         private List<string> paymentModeData;
-        public List<PivotViewFilterSetting> FilterSettings;
+        public List<PivotViewFilterSetting> FilterSettings = new List<PivotViewFilterSetting>
+        {
+            new PivotViewFilterSetting { Name = "PaymentMode", Type = FilterType.Exclude, Items = new string[0] },
+            new PivotViewFilterSetting { Type = FilterType.Exclude, Items = new string[0] }
+        };
         private string collectionName = "payment";
         private Collection PaymentCollection { get; set; }
         public List<PdfHeaderFooterContent> HeaderContent;

@@ -36,13 +36,18 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Sales
 		private string selectedType;
 		private int selectedIndex;
 		private bool disabled = false;
-		private List<string> dropDownData = new List<string>();
-		private List<string> typeData = new List<string>();
+		private List<string> dropDownData = new List<string> { "Customer", "Product", "Size" };
+		private List<string> typeData = new List<string> { "Include", "Exclude" };
 		private List<string> memberData = new List<string>();
 		private List<string> customerData = new List<string>();
 		private List<string> productData = new List<string>();
 		private List<string> sizeData = new List<string>();
-		public List<PivotViewFilterSetting> FilterSettings = new List<PivotViewFilterSetting>();
+		public List<PivotViewFilterSetting> FilterSettings = new List<PivotViewFilterSetting>
+		{
+			new PivotViewFilterSetting { Name = "Customer", Type = Syncfusion.Blazor.PivotView.FilterType.Exclude, Items = new string[0] },
+			new PivotViewFilterSetting { Name = "Product", Type = Syncfusion.Blazor.PivotView.FilterType.Exclude, Items = new string[0] },
+			new PivotViewFilterSetting { Name = "Size", Type = Syncfusion.Blazor.PivotView.FilterType.Exclude, Items = new string[0] }
+		};
 		private string collectionName = "order";
 		private SfPivotView<PivotOrdersByCustomer> PivotView { get; set; }
 		public IList<Order> Orders { get; set; }

@@ -27,8 +27,8 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Sales
 		private int selectedIndex = 0;
 
 		private bool disabled = false;
-		private List<string> dropDownData = null!;
-		private List<string> typeData = null!;
+		private List<string> dropDownData = new List<string> { "Employee", "Product", "Size" };
+		private List<string> typeData = new List<string> { "Include", "Exclude" };
 		private List<string> memberData = null!;
 		private List<string> employeeData = null!;
 		private List<string> productData = null!;
@@ -37,7 +37,12 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Sales
 		#endregion
 
 		#region SfPivotView
-		public List<PivotViewFilterSetting> FilterSettings = null!;
+		public List<PivotViewFilterSetting> FilterSettings = new List<PivotViewFilterSetting>
+		{
+			new PivotViewFilterSetting { Name = "SalesRep", Type = FilterType.Exclude, Items = new string[0] },
+			new PivotViewFilterSetting { Name = "Product", Type = FilterType.Exclude, Items = new string[0] },
+			new PivotViewFilterSetting { Name = "Size", Type = FilterType.Exclude, Items = new string[0] }
+		};
 
 		private string collectionName = "order";
 

@@ -49,15 +49,22 @@ public class SalesOrdersByMarket : PageBase
     /// </summary>
     private bool disabled;
 
-    private List<string> dropDownData;
-    private List<string> typeData;
+    private List<string> dropDownData = new List<string> { "Country", "Region", "Market", "Product", "Size" };
+    private List<string> typeData = new List<string> { "Include", "Exclude" };
     private List<string> memberData;
     private List<string> countryData;
     private List<string> regionData;
     private List<string> marketData;
     private List<string> productData;
     private List<string> sizeData;
-    public List<PivotViewFilterSetting> FilterSettings;
+    public List<PivotViewFilterSetting> FilterSettings = new List<PivotViewFilterSetting>
+    {
+        new PivotViewFilterSetting { Name = "Country", Type = FilterType.Exclude, Items = new string[0] },
+        new PivotViewFilterSetting { Name = "Region", Type = FilterType.Exclude, Items = new string[0] },
+        new PivotViewFilterSetting { Name = "Market", Type = FilterType.Exclude, Items = new string[0] },
+        new PivotViewFilterSetting { Name = "Product", Type = FilterType.Exclude, Items = new string[0] },
+        new PivotViewFilterSetting { Name = "Size", Type = FilterType.Exclude, Items = new string[0] }
+    };
     private string collectionName;
     public IList<Order> Orders { get; set; }
     public IList<PivotOrdersByMarket> OrderVMs { get; set; }

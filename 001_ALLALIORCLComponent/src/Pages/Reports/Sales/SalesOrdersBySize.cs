@@ -334,14 +334,18 @@ public class SalesOrdersBySize: PageBase
 
 
     List<string> dropDownData;
-    List<string> typeData;
+    List<string> typeData = new List<string> { "Include", "Exclude" };
     List<string> memberData;
     List<string> productData;
     List<string> sizeData;
 
 
 
-    public List<PivotViewFilterSetting> FilterSettings = new List<PivotViewFilterSetting>();
+    public List<PivotViewFilterSetting> FilterSettings = new List<PivotViewFilterSetting>
+    {
+        new PivotViewFilterSetting { Name = "Size", Type = FilterType.Exclude, Items = new string[0] },
+        new PivotViewFilterSetting { Type = FilterType.Exclude, Items = new string[0] }
+    };
 
     private string collectionName;
 
