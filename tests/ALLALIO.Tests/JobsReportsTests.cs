@@ -169,8 +169,18 @@ public class JobsReportsTests : LocalAppTest
         await page.InvokeAsync(() => page.FindAll("li.sf-item").First(li => li.TextContent.Trim() == item).MouseDown());
     }
 
-    static Task Apply<T>(IRenderedComponent<T> page) where T : Microsoft.AspNetCore.Components.IComponent =>
-        page.InvokeAsync(() => page.FindAll("button").Single(b => b.TextContent == "Apply").Click());
+    // Filter → Members → member → Apply (the type left at Exclude) leaves the others; Filter Type → Include → Apply leaves it alone.
+    static async Task ExcludeThenInclude<T>(IRenderedComponent<T> page, string member, string[] others, string[] alone) where T : Microsoft.AspNetCore.Components.IComponent
+    {
+        Task Apply() => page.InvokeAsync(() => page.FindAll("button").Single(b => b.TextContent == "Apply").Click());
+        await Choose(page, "Select Members", member);
+        await Apply();
+        Assert.Equal(others, RowHeaders(page));
+
+        await Choose(page, "Exclude", "Include");
+        await Apply();
+        Assert.Equal(alone, RowHeaders(page));
+    }
 
     [Fact]
     public async Task Sales_by_products_filter_excludes_a_product_and_then_includes_it_alone()
@@ -178,15 +188,9 @@ public class JobsReportsTests : LocalAppTest
         var page = _ctx.Render<ALLALIO.RCLComponent.Pages.Reports.Sales.SalesOrdersByProduct>();
         page.WaitForAssertion(() => Assert.Equal(new[] { "Lemon", "Pear", "Grand Total" }, RowHeaders(page)), TimeSpan.FromSeconds(10));
 
-        // Fields: Product (the Fields list's placeholder reads Country), its member Pear; the type left at Exclude.
+        // Fields: Product (the Fields list's placeholder reads Country), its member Pear.
         await Choose(page, "Country", "Product");
-        await Choose(page, "Select Members", "Pear");
-        await Apply(page);
-        Assert.Equal(new[] { "Lemon", "Grand Total" }, RowHeaders(page));
-
-        await Choose(page, "Exclude", "Include");
-        await Apply(page);
-        Assert.Equal(new[] { "Pear", "Grand Total" }, RowHeaders(page));
+        await ExcludeThenInclude(page, "Pear", new[] { "Lemon", "Grand Total" }, new[] { "Pear", "Grand Total" });
     }
 
     [Fact]
@@ -196,13 +200,7 @@ public class JobsReportsTests : LocalAppTest
         page.WaitForAssertion(() => Assert.Equal(new[] { "Adom Stores", "Kumasi Traders", "Grand Total" }, RowHeaders(page)), TimeSpan.FromSeconds(10));
 
         // The members list opens on the default field, Customer.
-        await Choose(page, "Select Members", "Adom Stores");
-        await Apply(page);
-        Assert.Equal(new[] { "Kumasi Traders", "Grand Total" }, RowHeaders(page));
-
-        await Choose(page, "Exclude", "Include");
-        await Apply(page);
-        Assert.Equal(new[] { "Adom Stores", "Grand Total" }, RowHeaders(page));
+        await ExcludeThenInclude(page, "Adom Stores", new[] { "Kumasi Traders", "Grand Total" }, new[] { "Adom Stores", "Grand Total" });
     }
 
     [Fact]
