@@ -23,14 +23,14 @@ namespace ALLALIO.RCLComponent.Data
         public ICouchbaseCollection Collection { get; private set; }
 
         /// <summary>
-        /// Connects only while Cluster is null, so later calls reuse the open bucket. Two callers
+        /// Connects only while Bucket is null, so later calls reuse the open bucket. Two callers
         /// that arrive together can both connect.
         /// </summary>
         public async Task InitDB()
         {
             try
             {
-                if (Cluster == null)
+                if (Bucket == null)
                 {
                     Cluster = await _clusterProvider.GetClusterAsync(); 
                     Bucket = await Cluster.BucketAsync(CouchbaseAppConfig.BucketName);
@@ -47,7 +47,7 @@ namespace ALLALIO.RCLComponent.Data
         /// </summary>
         public async Task<ICouchbaseCollection> TenantCollection(string scope, string collection)
         {
-            if (Cluster == null)
+            if (Bucket == null)
             {
                 await InitDB();
             }
