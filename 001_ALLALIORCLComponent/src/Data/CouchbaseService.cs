@@ -143,6 +143,9 @@ public class CouchbaseService : IDatabaseService {
       // Credentials come from AccessTokenInfo when no login has set CurrentUser yet; either value
       // may be null at this point.
       if (CurrentUser == null) {
+        if (AccessTokenInfo.User?.UserName == null) {
+          throw new InvalidOperationException("No signed-in user; the database can't be opened yet.");
+        }
         CurrentUser = new AppUser(
             AccessTokenInfo.User?.UserName,
             AccessTokenInfo.User?.Password);
@@ -588,11 +591,11 @@ public class CouchbaseService : IDatabaseService {
 
       // The listener is removed first, then the replicator is stopped before the database it
       // writes to is closed.
-      _replicator.Stop();
-      _replicator.Dispose();
+      _replicator?.Stop();
+      _replicator?.Dispose();
       _replicator = null;
-      _database.Close();
-      _database.Dispose();
+      _database?.Close();
+      _database?.Dispose();
       _database = null;
 
       // Resetting the flag lets the next login open the new user's database and start replication
@@ -607,14 +610,14 @@ public class CouchbaseService : IDatabaseService {
     public void PauseSync() {
       // Stop and Start reuse the same replicator and configuration, so the user and collections do
       // not change.
-      _replicator.Stop();
+      _replicator?.Stop();
     }
 
     /// <summary>
     /// Starts the sync process.
     /// </summary>
     public void ResumeSync() {
-      _replicator.Start();
+      _replicator?.Start();
     }
 
     /// <summary>
