@@ -202,8 +202,10 @@ namespace Syncfusion.Pdf.Graphics
 
     public class PdfLayoutResult
     {
-        public PdfLayoutResult(RectangleF bounds) => Bounds = bounds;
+        public PdfLayoutResult(RectangleF bounds, PdfPage page = null) { Bounds = bounds; Page = page; }
         public RectangleF Bounds { get; }
+        /// <summary>The page the element ended on.</summary>
+        public PdfPage Page { get; }
     }
 
     /// <summary>A piece of text drawn once on a page. At a point it starts there (right-aligned: ends there) and wraps at
@@ -228,11 +230,11 @@ namespace Syncfusion.Pdf.Graphics
                 PdfTextAlignment.Center => new RectangleF(0, location.Y, 2 * location.X, 0),
                 _ => new RectangleF(location.X, location.Y, width - location.X, 0)
             };
-            return new PdfLayoutResult(page.Graphics.DrawString(Text, Font, Brush, area, align, PdfVerticalAlignment.Top));
+            return new PdfLayoutResult(page.Graphics.DrawString(Text, Font, Brush, area, align, PdfVerticalAlignment.Top), page);
         }
 
         public PdfLayoutResult Draw(PdfPage page, RectangleF layoutRectangle) =>
             new(page.Graphics.DrawString(Text, Font, Brush, layoutRectangle, StringFormat?.Alignment ?? PdfTextAlignment.Left,
-                StringFormat?.LineAlignment ?? PdfVerticalAlignment.Top));
+                StringFormat?.LineAlignment ?? PdfVerticalAlignment.Top), page);
     }
 }

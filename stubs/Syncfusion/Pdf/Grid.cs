@@ -95,7 +95,7 @@ namespace Syncfusion.Pdf.Grid
 
             foreach (var header in Headers) DrawRow(header, true, 0);
             for (int r = 0; r < Rows.Count; r++) DrawRow(Rows[r], false, r);
-            return new PdfGridLayoutResult(new RectangleF(x, top, widths.Sum(), y - top));
+            return new PdfGridLayoutResult(new RectangleF(x, top, widths.Sum(), y - top), page);
         }
 
         /// <summary>Columns without a width share what the set widths leave; when they don't fit, all shrink alike.</summary>
@@ -192,6 +192,6 @@ namespace Syncfusion.Pdf.Grid
 
     public class PdfGridLayoutResult : PdfLayoutResult
     {
-        public PdfGridLayoutResult(RectangleF bounds) : base(bounds) { }
+        public PdfGridLayoutResult(RectangleF bounds, PdfPage page) : base(bounds, page) { }
     }
 }

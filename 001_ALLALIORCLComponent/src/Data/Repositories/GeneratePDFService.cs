@@ -204,6 +204,7 @@ namespace ALLALIO.RCLComponent.Data.Repositories
             // The grid width is the client width minus 35: 14 points of left offset plus a
             // 21-point gap on the right.
             result = grid.Draw(page, 14, result.Bounds.Bottom + 30, clientSize.Width - 35, format);
+            page = result.Page;
 
 
             // The totals block is placed relative to the grid's final bounds. Each label box is
