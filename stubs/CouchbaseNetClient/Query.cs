@@ -10,7 +10,12 @@ public class QueryOptions
         Parameters[name] = value;
         return this;
     }
+
+    /// <summary>The server stand-in queries its store directly, so every query already sees every write.</summary>
+    public QueryOptions ScanConsistency(QueryScanConsistency scanConsistency) => this;
 }
+
+public enum QueryScanConsistency { NotBounded, RequestPlus }
 
 public enum QueryStatus { Running, Success, Errors, Completed, Stopped, Closed, Unknown }
 

@@ -40,12 +40,9 @@ namespace ALLALIO.RCLComponent.Data.Repositories
 
         public async Task<bool> UserExists(string tenant, string username)
         {
-            // Document keys here have the form "user::{username}", e.g. "user::alice".
-            var userCollection = await _couchbaseServerService.TenantCollection(tenant, "user");
-            var key = "user::" + username;
-
-            var exists = await userCollection.ExistsAsync(key);
-            return exists.Exists;
+            // Document keys are GUIDs, so the lookup goes by the stored username field.
+            var existing = await GetUserByUsername(tenant, username);
+            return existing != null;
         }
 
         public async Task<CBUser> CreateUser(string tenant, string username, string password)
@@ -270,7 +267,7 @@ namespace ALLALIO.RCLComponent.Data.Repositories
                         {
                             options.Transcoder(new RawJsonTranscoder());
                         });
-                    var idOptions = new QueryOptions().Parameter("docId", documentID);
+                    var idOptions = new QueryOptions().Parameter("docId", documentID).ScanConsistency(QueryScanConsistency.RequestPlus);
                     // Reads the new profile back through the same join so that the result has the
                     // same shape as an existing match.
                     var resultUser = await userScope.QueryAsync<CustomUserData>("SELECT u.id,u.AppPermissions,u.Customer as CustomerNo,u.Employee as EmployeeNo,u.IsActivated,u.Name,u.Preferences,u.`Roles`,u.Username, e as Employee,c as Customer FROM customUserData u left outer join employee e on u.Employee=e.id left outer join customer c on u.Customer=c.id WHERE u.id = $docId LIMIT 1", idOptions);
