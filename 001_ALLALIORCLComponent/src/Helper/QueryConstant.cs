@@ -77,10 +77,11 @@ namespace ALLALIO.RCLComponent.Helper
         public const string LocationQuery = "select " +
             "a.id,a.latitude,a.longitude,a.owner_id,a.salesRep,a.updatedDate,e as employee from _.geoTracking a left outer join _.employee e on a.salesRep=e.id";
         /// <summary>
-        /// p is selected but no join defines it in this statement, so the product field depends on
-        /// how the query engine resolves an unbound alias.
+        /// p is the product joined on productCode; an inventory row with no matching product still
+        /// returns with product absent.
         /// </summary>
         public const string InventoryQuery = "select " +
-            "a.id,a.productCode,a.batchNo,a.qty,a.qtyOnShelf,a.updatedBy,a.updatedDate,p as product from _.inventory a";
+            "a.id,a.productCode,a.batchNo,a.qty,a.qtyOnShelf,a.updatedBy,a.updatedDate,p as product from _.inventory a " +
+            "left outer join _.product p on a.productCode=p.id";
     }
 }
