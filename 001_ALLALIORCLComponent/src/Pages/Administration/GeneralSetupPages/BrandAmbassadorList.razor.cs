@@ -200,7 +200,7 @@ namespace ALLALIO.RCLComponent.Pages.Administration.GeneralSetupPages
 		private async Task DeleteRecord(BrandAmbassador record)
 		{
 			try{
-				if(await ConfirmDeleteDialog(record.Employee.EmployeeName))
+				if(await ConfirmDeleteDialog(record.Employee?.EmployeeName))
 				{
 					var document = BrandAmbassadorCollection.GetDocument(record.Id);
 					// If the document is already gone, nothing is deleted, but the success toast
