@@ -153,7 +153,7 @@ namespace ALLALIO.RCLComponent.Pages.Administration.GeneralSetupPages
         {
             try
             {
-                if (await ConfirmDeleteDialog(record.SalesRep.EmployeeName))
+                if (await ConfirmDeleteDialog(record.SalesRep?.EmployeeName ?? string.Empty))
                 {
                     // GetDocument returns null when the document is already gone. Nothing is
                     // deleted then, yet the success toast is still shown.
