@@ -78,7 +78,7 @@ namespace ALLALIO.RCLComponent.Pages.Administration.GeneralSetupPages
 			// The left outer join keeps markets that have no sales rep. In that case the employee
 			// fields from b come back empty.
 			var Statement = MarketCollection
-			.CreateQuery("select a.id,a.name,a.region,a.country,a.salesRep,b.* as employee from _.market a left outer join _.employee b on a.salesRep=b.id");
+			.CreateQuery("select a.id,a.name,a.region,a.country,a.salesRep,b.* as employee from _.market a left outer join _.employee b on a.salesRep=b.employeeNo");
 
 			// This registers a live query. UpdateRecord runs with the full result list each time
 			// the joined market/employee data changes, and that includes changes arriving through
@@ -88,7 +88,7 @@ namespace ALLALIO.RCLComponent.Pages.Administration.GeneralSetupPages
 			#region retrieve employees
 			// This query runs once at initialization and is not live, so employees added later
 			// appear only after the page is reloaded.
-			var extention = MarketCollection.CreateQuery("select a.id,a.firstName,a.lastName,b.positionName from _.employee a left outer join _.position b on a.position=b.id");
+			var extention = MarketCollection.CreateQuery("select a.id,a.employeeNo,a.firstName,a.lastName,b.positionName from _.employee a left outer join _.position b on a.position=b.id");
 			// The null-conditional operator here applies only when AllResults returns null, and in
 			// that case Employees is left null.
 			Employees = extention.Execute().AllResults()?.ToCObjects<Employee>().ToList();
