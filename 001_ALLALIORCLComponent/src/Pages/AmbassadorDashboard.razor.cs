@@ -203,9 +203,9 @@ public class AmbassadorDashboard : PageBase, IDisposable
     private async Task RefreshChart()
     {
         // Orders is materialized with ToList before filtering, so every order is loaded and the
-        // predicate runs in memory. A null Market or Product on any order throws here, before the
-        // null checks in the projection can help.
-        OrderList = Orders.ToList().Where(w => w.Market.Country.Contains(BrandAmbassador.Employee.Country) &&
+        // predicate runs in memory. A null Product on any order throws here, and orders with no
+        // Market are left out.
+        OrderList = Orders.ToList().Where(w => w.Market != null && w.Market.Country == BrandAmbassador.Employee.Country &&
         this.ProductCodes.Contains(w.Product.Code) &&
                                                (StartValue.HasValue && w.OrderDate.DateTime >= StartValue.Value) &&
                                                (EndValue.HasValue && w.OrderDate.DateTime <= EndValue.Value))
@@ -245,8 +245,6 @@ public class AmbassadorDashboard : PageBase, IDisposable
         })
                        .Select(s => new SalesByRegion { Region = s.Key.Region, Total = s.Sum(x => x.Total).Value }).ToList());
 
-        // Orders with no Market were projected with empty Country, Region and Market strings, so
-        // they fall together into one group with an empty label in each of these three breakdowns.
         SalesByMarkets = await Task.Run(() => OrderList.GroupBy(g => new
         {
             g.Market
@@ -274,7 +272,7 @@ public class AmbassadorDashboard : PageBase, IDisposable
         {
             g.Code
         })
-                             .Select(s => new ProductStat { Code = s.Key.Code, Name = s.FirstOrDefault().Product, Brand = s.FirstOrDefault().Brand, Size = s.FirstOrDefault().Size, ImageUrl = s.FirstOrDefault().ImageUrl, Total = s.Sum(x => x.Total).Value, Qty = s.FirstOrDefault().Qty }).ToList());
+                             .Select(s => new ProductStat { Code = s.Key.Code, Name = s.FirstOrDefault().Product, Brand = s.FirstOrDefault().Brand, Size = s.FirstOrDefault().Size, ImageUrl = s.FirstOrDefault().ImageUrl, Total = s.Sum(x => x.Total).Value, Qty = s.Sum(x => x.Qty) }).ToList());
 
         // Grouped by calendar month, year and size, so the same month in two years stays separate.
         // Period is pinned to the first of the month so each point sits on one x-axis category per
