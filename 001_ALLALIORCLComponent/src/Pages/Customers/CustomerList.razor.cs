@@ -82,11 +82,9 @@ namespace ALLALIO.RCLComponent.Pages.Customers
         }
         public async Task AddRecord(Data.Models.Customer record)
         {
-            // Customer numbers are built from the local clock at minute resolution plus
-            // milliseconds, e.g. 14:05:07.123 on 3 March 2025 gives "C2503031405123". The seconds
-            // are left out, so two adds in the same minute with the same millisecond value produce
-            // the same number.
-            var CustomerNo = $"C{DateTime.Now.ToString("yyMMddHHmmfff")}";
+            // Customer numbers are built from the local clock down to the millisecond,
+            // e.g. 14:05:07.123 on 3 March 2025 gives "C250303140507123".
+            var CustomerNo = $"C{DateTime.Now.ToString("yyMMddHHmmssfff")}";
             
             // New customers always start as "Inactive", whatever Status the incoming record
             // carries. SalesRepId is not copied here, so the rep must be chosen in the form.
@@ -233,11 +231,11 @@ namespace ALLALIO.RCLComponent.Pages.Customers
 
         public void OnStatusChanged(Syncfusion.Blazor.DropDowns.ChangeEventArgs<string, string> args)
         {
-            // Clearing the status falls through and filters on Status equal to null. That shows
-            // only customers with no status.
+            // Clearing the status removes the filter and shows all customers.
             if (args.Value == null)
             {
                 SearchQuery = new();
+                return;
             }
 
             this.Predicate = new List<Syncfusion.Blazor.Data.WhereFilter>() {
