@@ -79,9 +79,9 @@ namespace ALLALIO.RCLComponent.Pages.Employees
         public async Task AddRecord(Employee record)
         {
             // Employee numbers come from the local clock down to milliseconds, for example 25 03
-            // 14 09 30 and 123 ms giving "E2503140930123"; two adds in the same millisecond would
+            // 14 09 30 45 and 123 ms giving "E250314093045123"; two adds in the same millisecond would
             // produce the same id and the second save would replace the first.
-            string EmpNo = $"E{DateTime.Now:yyMMddHHmmfff}";
+            string EmpNo = $"E{DateTime.Now:yyMMddHHmmssfff}";
             model = new EmployeeVM { EmployeeNo = EmpNo, FirstName = record.FirstName, LastName = record.LastName, DateOfBirth = record.DateOfBirth, Email = record.Email, Phone = record.Phone, AddressLine1 = record.AddressLine1, AddressLine2 = record.AddressLine2, CodeName = record.CodeName, City = record.City, Status = record.Status, Region = record.Region, Country = record.Country, CreatedBy = PageBase.CurrentUserProfile.id, CreatedDate = DateTimeOffset.Now };
             await OpenModal("kt_modal_employee");
 
