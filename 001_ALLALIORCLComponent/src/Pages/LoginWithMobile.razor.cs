@@ -209,6 +209,8 @@ namespace ALLALIO.RCLComponent.Pages
                     else
                     {
                         var deserializeResponse = JsonSerializer.Deserialize<VerifyResponse>(responseBody, new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+                        Error = deserializeResponse?.Message ?? "Invalid Code";
+                        LoginFailureHidden = false;
 
                         await OffIndicator("kt_sign_in_submit");
                         return;
