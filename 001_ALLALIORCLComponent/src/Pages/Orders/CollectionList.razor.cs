@@ -186,9 +186,9 @@ namespace ALLALIO.RCLComponent.Pages.Orders
             try
             {
 
-                // Guid format "N" gives 32 hex digits with no hyphens. EmployeeNo is always taken
-                // from the signed-in user, so editing a record reassigns the receiver to the
-                // person saving it. A null EmployeeNo is stored as an empty string.
+                // Guid format "N" gives 32 hex digits with no hyphens. An edited record keeps the
+                // EmployeeNo of its listed row; a new record takes it from the signed-in user. A
+                // null EmployeeNo is stored as an empty string.
                 var doc = new PaymentCollection
                 {
                     Id = model.Id ?? Guid.NewGuid().ToString("N"),
@@ -201,7 +201,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                     CreatedDate = model.CreatedDate,
                     UpdatedBy = model.UpdatedBy,
                     UpdatedDate = model.UpdatedDate,
-                    EmployeeNo = CurrentUserProfile.EmployeeNo ?? "",
+                    EmployeeNo = PaymentCollections?.FirstOrDefault(x => model.Id != null && x.Id.ToString() == model.Id)?.EmployeeNo ?? CurrentUserProfile.EmployeeNo ?? "",
                     PaymentMode = model.PaymentMode
                 };
 
@@ -271,15 +271,15 @@ namespace ALLALIO.RCLComponent.Pages.Orders
         public string[] InitSearch = { "CollectionDate" };
 
         /// <summary>
-        /// All conditions are combined with AND. Both comparisons are strict, so a record whose
-        /// CollectionDate equals StartValue or EndValue exactly is not included. IgnoreCase has no
+        /// All conditions are combined with AND. The range runs from StartValue through the whole
+        /// day of EndValue, so records on both boundary days are included. IgnoreCase has no
         /// effect on date comparisons.
         /// </summary>
         private async Task Applyfilter()
         {
             Predicate = new() {
-            new WhereFilter() { Field = "CollectionDate", value = StartValue, Operator = "greaterThan", IgnoreCase = true },
-            new WhereFilter() { Field = "CollectionDate", value = EndValue, Operator = "lessThan", IgnoreCase = true }
+            new WhereFilter() { Field = "CollectionDate", value = StartValue, Operator = "greaterThanOrEqual", IgnoreCase = true },
+            new WhereFilter() { Field = "CollectionDate", value = EndValue?.AddDays(1), Operator = "lessThan", IgnoreCase = true }
             };
             // The customer condition is added only when a customer is chosen. The dropdown's value
             // field is CustomerName, so this compares names and not customer numbers.
@@ -923,9 +923,8 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                 formBuilder.OpenComponent<AuthorizeView>(350);
                 formBuilder.AddAttribute(351, "Authorized", (RenderFragment<AuthenticationState>)(uContext => footerBuilder =>
                 {
-                    // Only users with the Create claim get the Submit button. A user with Update
-                    // but not Create can open Edit and change fields but cannot save them.
-                    if (uContext.User.HasClaim("Permission", "Permission.PaymentCollection.Create"))
+                    // Only users with the Create or Update claim get the Submit button.
+                    if (uContext.User.HasClaim("Permission", "Permission.PaymentCollection.Create") || uContext.User.HasClaim("Permission", "Permission.PaymentCollection.Update"))
                     {
                         footerBuilder.AddMarkupContent(352,
                             "<div class=\"modal-footer flex-center\">" +
