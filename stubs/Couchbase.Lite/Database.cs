@@ -84,6 +84,9 @@ public class Document
     internal JsonObject Body { get; }
 
     public MutableDocument ToMutable() => new(Id, (JsonObject)Body.DeepClone());
+
+    public bool Contains(string key) => Body.ContainsKey(key);
+    public object? GetValue(string key) => Body[key]?.DeepClone();
 }
 
 public sealed class MutableDocument : Document
@@ -96,6 +99,7 @@ public sealed class MutableDocument : Document
     public MutableDocument SetInt(string key, int value) { Body[key] = value; return this; }
     public MutableDocument SetDouble(string key, double value) { Body[key] = value; return this; }
     public MutableDocument SetDate(string key, DateTimeOffset value) { Body[key] = value.ToString("o"); return this; }
+    public MutableDocument SetValue(string key, object? value) { Body[key] = System.Text.Json.JsonSerializer.SerializeToNode(value); return this; }
 
     /// <summary>0 when the key is missing or does not hold a number.</summary>
     public int GetInt(string key) =>

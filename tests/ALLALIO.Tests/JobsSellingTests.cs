@@ -68,6 +68,27 @@ public class JobsSellingTests : LocalAppTest
     }
 
     [Fact]
+    public async Task Saving_an_existing_order_keeps_each_lines_payment_approval_returned_quantity_and_item_status()
+    {
+        await Save("product", "P02", new Product { Code = "P02", Name = "Lemon", BrandId = "B1", CategoryId = "K1", SizeId = "S25", UomId = "U1", Price = 50, Status = "Active" }.ToJson());
+        Order Line(string id, string product, string itemStatus) => new Order { Id = id, OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = product, CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1",
+            Price = 100, Qty = 2, Total = 200, Status = "Draft", ItemStatus = itemStatus, PaymentStatus = "Paid", ApprovalStatus = "Approved", QtyReturned = 1 };
+        await Save("order", "L1", Line("L1", "P01", "Fulfilled").ToJson());
+        await Save("order", "L2", Line("L2", "P02", "Pending").ToJson());
+        _ctx.Render<SfDialogProvider>();
+
+        var page = _ctx.Render<OrderForm>(ps => ps.Add(p => p.OrderNo, "O1"));
+        page.WaitForAssertion(() => Assert.Contains("Lemon", page.Find("table").TextContent), Wait);
+        await page.InvokeAsync(() => page.Find("form").Submit());
+
+        page.WaitForAssertion(() => Assert.All(Docs("order").Result, line => Assert.NotNull(line["updatedBy"])), Wait);
+        var lines = (await Docs("order")).ToDictionary(line => (string)line["id"]!);
+        Assert.All(lines.Values, line => Assert.Equal(("Paid", "Approved", 1), ((string?)line["paymentStatus"], (string?)line["approvalStatus"], (int)line["qtyReturned"]!)));
+        Assert.Equal("Fulfilled", (string?)lines["L1"]["itemStatus"]);
+        Assert.Equal("Pending", (string?)lines["L2"]["itemStatus"]);
+    }
+
+    [Fact]
     public async Task A_return_approved_then_received_puts_the_quantity_back_in_stock()
     {
         await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());

@@ -116,6 +116,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                         Id = item.Id.ToString(),
                         Product = productVM,
                         Discount = item.Discount,
+                        DiscountApplied = item.DiscountApplied,
                         Price = item.Price,
                         Qty = item.Qty,
                         Total = item.Total,
@@ -219,7 +220,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                     Employees = Employees.Where(x => x.EmployeeNo == customUserData.EmployeeNo).ToList();
                 }
 
-                model = Orders.FirstOrDefault();
+                model = Orders.FirstOrDefault() ?? new OrderVM();
                 // Defaults the sales rep to the first employee. After the Manager filter above,
                 // that is the manager.
                 model.EmployeeId = Employees?.Count > 0 ? Employees.FirstOrDefault().EmployeeNo : "";
@@ -349,8 +350,8 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                 if (model.OrderNo == null)
                 {
                     // Builds the order number from "O" and the current time to the millisecond,
-                    // giving "O" followed by 13 digits. All rows in this save share that number.
-                    model.OrderNo = $"O{DateTime.Now:yyMMddHHmmfff}";
+                    // giving "O" followed by 15 digits. All rows in this save share that number.
+                    model.OrderNo = $"O{DateTime.Now:yyMMddHHmmssfff}";
                     foreach (var item in Orders)
                     {
                         eachOrder.Add(new Order
@@ -364,7 +365,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                             MarketNo = model.MarketId,
                             Price = item.Price,
                             Qty = item.Qty,
-                            Discount = model.Discount,
+                            Discount = item.Discount,
                             DiscountApplied = model.DiscountApplied,
                             QtyDelivered = item.QtyDelivered,
                             Total = item.Total,
@@ -394,7 +395,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                             MarketNo = model.MarketId,
                             Price = item.Price,
                             Qty = item.Qty,
-                            Discount = model.Discount,
+                            Discount = item.Discount,
                             DiscountApplied = model.DiscountApplied,
                             QtyDelivered = item.QtyDelivered,
                             Total = item.Total,
@@ -403,7 +404,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                             Remarks = model.Remarks,
                             Status = model.Status,
                             SaleType = model.SaleType,
-                            ItemStatus = model.ItemStatus,
+                            ItemStatus = item.ItemStatus,
                             UpdatedBy = CurrentUserProfile.id,
                             UpdatedDate = DateTimeOffset.Now,
                             ShipmentStatus = model.ShipmentStatus
@@ -419,6 +420,14 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                     // Each line is keyed by its own Id. Saving an existing order replaces the same
                     // documents instead of adding new ones.
                     MutableDocument doc = new MutableDocument(item.Id, jsonDef);
+                    var stored = OrderCollection.GetDocument(item.Id);
+                    if (stored != null)
+                    {
+                        foreach (var key in new[] { "paymentStatus", "approvalStatus", "qtyReturned" })
+                        {
+                            if (stored.Contains(key)) doc.SetValue(key, stored.GetValue(key));
+                        }
+                    }
                     OrderCollection.Save(doc);
                 }
 
@@ -511,14 +520,14 @@ namespace ALLALIO.RCLComponent.Pages.Orders
             var customerDetails = Customers.FirstOrDefault(x => x.CustomerNo == customerNo);
 
             ///calculate credit
-            var paymentsQuery = OrderCollection.CreateQuery("select * from _.payment where a.customerNo=$customerNo");
+            var paymentsQuery = OrderCollection.CreateQuery("select * from _.payment where customerNo=$customerNo");
             paymentsQuery.Parameters.SetString("customerNo", customerNo);
             var result = paymentsQuery?.Execute().AllResults();
             var payments = result?.ToCObjects<Payment>("payment")?.ToList();
 
-            var QueryResult = OrderCollection.CreateQuery("select o.* from _.`order` as o where o.customerNo=$customerNo");
+            var QueryResult = OrderCollection.CreateQuery("select o.* from _.`order` as o where o.customer=$customerNo");
             QueryResult.Parameters.SetString("customerNo", customerDetails.CustomerNo);
-            var orders = QueryResult.Execute().AllResults()?.ToCObjects<Order>("o")?.ToList();
+            var orders = QueryResult.Execute().AllResults()?.ToCObjects<Order>()?.ToList();
             // With no orders or no payments, the sums fall back to 0 instead of summing an empty
             // or null list.
             var totalOrdersCost = (orders?.Count ?? 0) > 0 ? orders.Sum(x => x.Total) : 0;
