@@ -99,13 +99,6 @@ public class JobsReportsTests : LocalAppTest
         page.WaitForAssertion(() => Assert.Empty(Rows()));
     }
 
-    // Chooses a preset of the page's date-range picker.
-    static void ChoosePreset<T>(IRenderedComponent<T> page, string label) where T : Microsoft.AspNetCore.Components.IComponent
-    {
-        var presets = page.Find("select.sf-presets");
-        presets.Change(presets.QuerySelectorAll("option").Single(o => o.TextContent == label).GetAttribute("value"));
-    }
-
     // A body row of a pivot: its cells.
     static string[] Row<T>(IRenderedComponent<T> page, string header) where T : Microsoft.AspNetCore.Components.IComponent =>
         page.FindAll("table.e-pivot-table tbody tr").Single(tr => tr.QuerySelector("th")!.TextContent.TrimStart('+', '\u2212') == header)

@@ -89,6 +89,20 @@ public class JobsSellingTests : LocalAppTest
     }
 
     [Fact]
+    public async Task The_order_lists_Today_filter_shows_the_orders_placed_today()
+    {
+        _ctx.JSInterop.Setup<string>("isDevice").SetResult("desktop");
+        foreach (var (id, date) in new[] { ("O1", DateTimeOffset.Now), ("O2", DateTimeOffset.Now.AddDays(-1)) })
+            await Save("order", id, new Order { Id = id, OrderNo = id, OrderDate = date, ProductCode = "P01", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 1, Total = 100, Status = "Draft" }.ToJson());
+        var page = _ctx.Render<OrderList>();
+        page.WaitForAssertion(() => Assert.NotEmpty(page.FindAll("tr.e-row")), Wait);
+
+        ChoosePreset(page, "Today");
+        await page.InvokeAsync(() => page.FindAll("button").Single(b => b.TextContent == "Apply").Click());
+        page.WaitForAssertion(() => Assert.Equal(new[] { "O1" }, page.FindAll("tr.e-row").Select(r => r.QuerySelector("td")!.TextContent.Trim())), Wait);
+    }
+
+    [Fact]
     public async Task A_return_approved_then_received_puts_the_quantity_back_in_stock()
     {
         await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());

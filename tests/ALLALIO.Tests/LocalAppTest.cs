@@ -60,6 +60,13 @@ public abstract class LocalAppTest : IAsyncLifetime
     protected async Task Save(string collection, string id, string json) =>
         (await _db.GetCollection(collection)).Save(new MutableDocument(id, json));
 
+    // Chooses a preset of the page's date-range picker.
+    protected static void ChoosePreset<T>(IRenderedComponent<T> page, string label) where T : Microsoft.AspNetCore.Components.IComponent
+    {
+        var presets = page.Find("select.sf-presets");
+        presets.Change(presets.QuerySelectorAll("option").Single(o => o.TextContent == label).GetAttribute("value"));
+    }
+
     /// <summary>The documents of a collection as stored.</summary>
     protected async Task<List<JsonObject>> Docs(string collection) =>
         (await _db.GetCollection(collection)).CreateQuery($"select * from _.`{collection}`").Execute().AllResults()

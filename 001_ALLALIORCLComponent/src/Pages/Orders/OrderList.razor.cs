@@ -128,7 +128,7 @@ public class OrderList : PageBase, IDisposable
         }
         catch (Exception ex)
         {
-
+            await ShowToast(ToastLevel.Error, "Error", "An error as occured");
         }
         await base.OnInitializedAsync();
     }
@@ -203,10 +203,10 @@ public class OrderList : PageBase, IDisposable
     private async Task Applyfilter()
     {
         Predicate = new List<WhereFilter>(2){new WhereFilter(){
- Field= "OrderDate",  value= StartValue,  Operator= "greaterThan",  IgnoreCase= true
+ Field= "OrderDate",  value= StartValue,  Operator= "greaterThanOrEqual",  IgnoreCase= true
 },
    new WhereFilter(){
- Field= "OrderDate",  value= EndValue,  Operator= "lessThan",  IgnoreCase= true
+ Field= "OrderDate",  value= EndValue?.AddDays(1),  Operator= "lessThan",  IgnoreCase= true
 }};
 
         if (!String.IsNullOrEmpty(Status))
@@ -324,7 +324,7 @@ public class OrderList : PageBase, IDisposable
 
     private async Task Reload()
     {
-        await base.OnInitializedAsync();
+        await OnInitializedAsync();
     }
 
     protected override async Task OnAfterRenderAsync(bool firstRender)
