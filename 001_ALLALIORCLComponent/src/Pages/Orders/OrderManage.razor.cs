@@ -156,7 +156,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                     Id = x.Id.ToString(),
                     OrderNo = x.OrderNo,
                     OrderDate = x.OrderDate,
-                    Product = new ProductVM
+                    Product = x.Product == null ? new ProductVM() : new ProductVM
                     {
                         Code = x.Product.Code,
                         Name = x.Product.Name,
@@ -246,7 +246,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                 // lines. For example, lines totalling 1000 with a discount of 10 give 1000 - 100 =
                 // 900 brought forward.
                 double total = Orders.Sum(x => x.Total);
-                double discount = Orders.FirstOrDefault().Discount.Value;
+                double discount = Orders.FirstOrDefault().Discount ?? 0;
                 total = total - (total * (discount / 100));
                 balanceBF = total;
             }
@@ -315,6 +315,18 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                 // Reloading after the save keeps Payments sorted by date, so the next AddPayment
                 // reads the correct latest balance.
                 await LoadPayment();
+                // Each later payment brings forward the balance of the one before it.
+                for (int i = 1; i < Payments.Count; i++)
+                {
+                    var prev = Payments[i - 1];
+                    var next = Payments[i];
+                    if (next.BalanceBF != prev.Balance)
+                    {
+                        next.BalanceBF = prev.Balance;
+                        next.Balance = next.BalanceBF - next.AmountPaid;
+                        PayCollection.Save(new MutableDocument(next.Id, next.ToJson()));
+                    }
+                }
                 StateHasChanged();
             }
             catch (Exception ex)
