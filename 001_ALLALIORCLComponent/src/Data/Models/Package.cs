@@ -62,10 +62,10 @@ public class Package{
     public string Type { get => "package";}
 
     /// <summary>
-    /// Null when Qty is null; throws when Order is not attached.
+    /// Null when Qty is null or when Order is not attached.
     /// </summary>
     [JsonIgnore]
-    public double? Total { get=>Qty * Order.Price; }
+    public double? Total { get=>Qty * Order?.Price; }
 
     /// <summary>
     /// Throws when no Customer is attached.

@@ -87,9 +87,9 @@ namespace ALLALIO.RCLComponent.Pages.Orders
             foreach (var item in root)
             {
                 // Matches by product code against the product query above. If no code matches,
-                // Product stays null. The loop also assumes every package joined to an order,
-                // since Order is read without a check.
-                item.Order.Product = Products.FirstOrDefault(x => x.Code == item.Order.ProductCode);
+                // Product stays null. Packages that did not join to an order are skipped.
+                if (item.Order != null)
+                    item.Order.Product = Products.FirstOrDefault(x => x.Code == item.Order.ProductCode);
             }
             #endregion
 
@@ -121,7 +121,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                 PackageCount = s.Sum(c => c.Qty),
                 Total = s.Sum(x => x.Total),
                 CustomerName = s.FirstOrDefault().CustomerName,
-                Unit  =s.FirstOrDefault().Order.Product.UnitName,
+                Unit  =s.FirstOrDefault().Order?.Product?.UnitName,
                 ShipmentVM = shipment.Where(x => x.Packages.Select(a => a.PackageSlipNo).Contains(s.Key.PackageSlipNo)).Select(x => new ShipmentVM
                 {
                     ShipmentDate = x.ShipmentDate,
@@ -175,16 +175,16 @@ namespace ALLALIO.RCLComponent.Pages.Orders
             EndValue = args.EndDate;
         }
         /// <summary>
-        /// Both date bounds are strict, so packages dated exactly on the start or end value are
-        /// excluded. Status is added only when one is selected, and all conditions must hold
+        /// The range runs from the start value through the whole day of the end value, so packages
+        /// on both boundary days are included. Status is added only when one is selected, and all conditions must hold
         /// together.
         /// </summary>
         private async Task Applyfilter()
         {
             Predicate = new()
             {
-                new WhereFilter() { Field = "PackageDate", value = StartValue, Operator = "greaterThan", IgnoreCase = true },
-                new WhereFilter() { Field = "PackageDate", value = EndValue, Operator = "lessThan", IgnoreCase = true },
+                new WhereFilter() { Field = "PackageDate", value = StartValue, Operator = "greaterThanOrEqual", IgnoreCase = true },
+                new WhereFilter() { Field = "PackageDate", value = EndValue?.AddDays(1), Operator = "lessThan", IgnoreCase = true },
             };
             if (!string.IsNullOrEmpty(Status))
             {
