@@ -117,10 +117,11 @@ public class ReturnList:PageBase
         var incomplete = getProduct!= null ? getProduct.ToCObjects<Data.Models.Product>().ToList() : null;
 
 
-        // Every return must have a non-null Order, and the product list must not be null. Each
+        // Returns without an Order are skipped, and the product list must not be null. Each
         // order's Product is set to null when no product shares its ProductCode.
         foreach (var ret in Returns)
         {
+            if (ret.Order == null) continue;
             ret.Order.Product = incomplete!.FirstOrDefault(p => p.Code == ret.Order.ProductCode);
         }
 
@@ -196,8 +197,8 @@ public class ReturnList:PageBase
 
         Predicate = new List<WhereFilter>()
         {
-            new WhereFilter(){ Field="ReturnDate",value=StartValue,Operator="greaterThan",IgnoreCase=true},
-            new WhereFilter(){ Field="ReturnDate",value=EndValue,Operator="lessThan",IgnoreCase=true},
+            new WhereFilter(){ Field="ReturnDate",value=StartValue,Operator="greaterThanOrEqual",IgnoreCase=true},
+            new WhereFilter(){ Field="ReturnDate",value=EndValue?.AddDays(1).Subtract(EndValue.Value.TimeOfDay),Operator="lessThan",IgnoreCase=true},
         };
 
 
