@@ -1,5 +1,6 @@
 using Couchbase.Lite;
 using Couchbase.Lite.Query;
+using ALLALIO.RCLComponent.Data.Constants;
 using ALLALIO.RCLComponent.Data.Models;
 using ALLALIO.RCLComponent.Data.Repositories;
 using ALLALIO.RCLComponent.Data.ViewModel;
@@ -106,7 +107,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
         }
         catch (Exception)
         {
-
+            await ShowToast(ToastLevel.Error, "Error", "An error as occured");
         }
     }
 
@@ -146,7 +147,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
     private async Task Applyfilter()
     {
 
-        Predicate = new() { new() { Field = "ShipmentDate", value = (object)StartValue, Operator = "greaterThan", IgnoreCase = true }, new() { Field = "ShipmentDate", value = (object)EndValue, Operator = "lessThan", IgnoreCase = true } };
+        Predicate = new() { new() { Field = "ShipmentDate", value = (object)StartValue, Operator = "greaterThanOrEqual", IgnoreCase = true }, new() { Field = "ShipmentDate", value = (object)EndValue?.AddDays(1), Operator = "lessThan", IgnoreCase = true } };
         if (!String.IsNullOrEmpty(Status))
             Predicate.Add(new() { Field = "Status", value = (object)Status, Operator = "equal", IgnoreCase = true });
 
@@ -202,13 +203,13 @@ namespace ALLALIO.RCLComponent.Pages.Orders
         }
         catch (Exception)
         {
-
+            await ShowToast(ToastLevel.Error, "Error", "An error as occured");
         }
     }
 
     private async Task Reload()
     {
-        await base.OnInitializedAsync();
+        await OnInitializedAsync();
     }
 
 
