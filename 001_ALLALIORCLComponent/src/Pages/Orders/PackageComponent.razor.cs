@@ -508,7 +508,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                         {
                             Id = Guid.NewGuid().ToString("N"),
                             AdjustmentDate = model.PackageDate,
-                            RefNo = $"R{DateTime.Now.ToString("yyMMddHHmmfff")}",
+                            RefNo = $"R{DateTime.Now.ToString("yyMMddHHmmssfff")}",
                             ProductCode = package.PackageProductCode,
                             BatchNo = package.BatchNo,
                             Reason = "Package Created",
@@ -636,7 +636,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
 						{
 							Id = Guid.NewGuid().ToString("N"),
 							AdjustmentDate = DateTime.Now,
-							RefNo = $"R{DateTime.Now.ToString("yyMMddHHmmfff")}",
+							RefNo = $"R{DateTime.Now.ToString("yyMMddHHmmssfff")}",
 							ProductCode = item.Order.ProductCode,
 							BatchNo = item.BatchNo,
 							Reason = "Package Deleted",

@@ -481,7 +481,7 @@ public class ReturnComponent : PageBase, IDisposable
 					{
 						Id = Guid.NewGuid().ToString("N"),
 						AdjustmentDate = DateTimeOffset.Now,
-						RefNo = $"R{DateTime.Now:yyMMddHHmmfff}",
+						RefNo = $"R{DateTime.Now:yyMMddHHmmssfff}",
 						ProductCode = item.Order.Product.Code,
 						Reason = "Return Order",
 						Description = string.Empty,

@@ -207,7 +207,7 @@ namespace ALLALIO.RCLComponent.Pages.Products
 				}
 
 				// Insert Data
-				model.RefNo = $"R{DateTime.Now:yyMMddHHmmfff}";
+				model.RefNo = $"R{DateTime.Now:yyMMddHHmmssfff}";
 
 				foreach (var item in Items)
 				{
@@ -304,7 +304,7 @@ namespace ALLALIO.RCLComponent.Pages.Products
 				var resultI = queryI.Execute().AllResults();
 				var dataI = resultI?.ToCObjects<InventoryAdjustment>("inventoryAdjustment").LastOrDefault();
 
-				// Ordering is by the refNo string. Generated numbers are "R" plus yyMMddHHmmfff,
+				// Ordering is by the refNo string. Generated numbers are "R" plus yyMMddHHmmssfff,
 				// so string order follows creation time within one century; the last row decides
 				// whether this adjustment may be deleted.
 				return dataI.RefNo == model.RefNo ? true : false;

@@ -456,9 +456,9 @@ namespace ALLALIO.RCLComponent.Pages.Products
                 {
                     await OnIndicator("kt_modal_add_adjust_submit");
 
-                    // RefNo is "R" plus yyMMddHHmm plus milliseconds. These are fixed-width
+                    // RefNo is "R" plus yyMMddHHmmss plus milliseconds. These are fixed-width
                     // digits, so string order follows creation time, which CheckIfLast relies on.
-                    adjustModel.RefNo = $"R{DateTime.Now:yyMMddHHmmfff}";
+                    adjustModel.RefNo = $"R{DateTime.Now:yyMMddHHmmssfff}";
 
                     InventoryAdjustment InventoryAdjustmentDto = new InventoryAdjustment
                     {
