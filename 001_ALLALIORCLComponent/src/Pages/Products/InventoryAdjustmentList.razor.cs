@@ -1,5 +1,6 @@
 using System.IO;
 using System.Threading;
+using ALLALIO.RCLComponent.Data.Constants;
 using ALLALIO.RCLComponent.Data.Models;
 using ALLALIO.RCLComponent.Shared;
 using Couchbase.Lite;
@@ -80,7 +81,7 @@ namespace ALLALIO.RCLComponent.Pages.Products
             }
             catch (Exception)
             {
-
+                await ShowToast(ToastLevel.Error, "Error", "An error as occured");
             }
 
 
@@ -161,23 +162,22 @@ namespace ALLALIO.RCLComponent.Pages.Products
         {
 
 
-            // The bounds use greaterThan and lessThan, so both are strict. An adjustment stamped
-            // exactly at StartValue or EndValue falls outside the range. With the default range of
-            // 1 Jan to 31 Dec at midnight, anything later on 31 Dec is excluded.
+            // The range runs from StartValue through the whole day of EndValue, so with the default
+            // range of 1 Jan to 31 Dec every adjustment of the year is included.
             Predicate = new()
             {
                 new WhereFilter()
                 {
                     Field = "AdjustmentDate",
                     value = StartValue,
-                    Operator = "greaterThan",
+                    Operator = "greaterThanOrEqual",
                     IgnoreCase = true
                 },
 
                  new WhereFilter()
                 {
                     Field = "AdjustmentDate",
-                    value = EndValue,
+                    value = EndValue?.AddDays(1),
                     Operator = "lessThan",
                     IgnoreCase = true
                 },
@@ -222,14 +222,14 @@ namespace ALLALIO.RCLComponent.Pages.Products
                 {
                     Field = "AdjustmentDate",
                     value = StartValue,
-                    Operator = "greaterThan",
+                    Operator = "greaterThanOrEqual",
                     IgnoreCase = true
                 },
 
                  new WhereFilter()
                 {
                     Field = "AdjustmentDate",
-                    value = EndValue,
+                    value = EndValue?.AddDays(1),
                     Operator = "lessThan",
                     IgnoreCase = true
                 },
