@@ -1,6 +1,7 @@
 using System.IO;
 using Couchbase.Lite;
 using Couchbase.Lite.Query;
+using ALLALIO.RCLComponent.Data.Constants;
 using ALLALIO.RCLComponent.Data.Repositories;
 using ALLALIO.RCLComponent.Shared;
 using Microsoft.AspNetCore.Authorization;
@@ -59,7 +60,7 @@ namespace ALLALIO.RCLComponent.Pages.Products
             }
             catch (Exception)
             {
-
+                await ShowToast(ToastLevel.Error, "Error", "An error as occured");
             }
 
         }
@@ -203,7 +204,7 @@ namespace ALLALIO.RCLComponent.Pages.Products
             }
             catch (Exception)
             {
-
+                await ShowToast(ToastLevel.Error, "Error", "An error as occured");
             }
         }
         private async Task Print()
