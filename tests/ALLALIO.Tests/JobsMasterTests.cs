@@ -29,6 +29,7 @@ public class JobsMasterTests : LocalAppTest
     {
         SignIn(a => a.SetRoles("Admin").SetClaims(
             new System.Security.Claims.Claim("Permission", "Permission.InventoryAdjustment.Create"),
+            new System.Security.Claims.Claim("Permission", "Permission.InventoryAdjustment.Delete"),
             new System.Security.Claims.Claim("Permission", "Permission.Customers.Delete"),
             new System.Security.Claims.Claim("Permission", "Permission.Employees.Create"),
             new System.Security.Claims.Claim("Permission", "Permission.Products.Read")),
@@ -140,17 +141,7 @@ public class JobsMasterTests : LocalAppTest
         await Save("adjustmentReason", "AR1", new AdjustmentReason { Id = "AR1", Reason = "Count" }.ToJson());
         var dialogs = _ctx.Render<SfDialogProvider>();
         var page = _ctx.Render<ProductForm>(ps => ps.Add(p => p.Code, "P01"));
-        const string Modal = "#kt_modal_adjuststock";
-        page.WaitForAssertion(() => Assert.Contains("Pear", page.Find(Modal).TextContent), Wait);
-
-        await page.InvokeAsync(() => page.FindAll("a").Single(a => a.TextContent.Trim() == "Adjust Stock").Click());
-        await page.InvokeAsync(() => page.Find(Modal + " input[placeholder='Batch No.']").Input("B7"));
-        await page.InvokeAsync(() => page.FindAll(Modal + " li.sf-item").Single(li => li.TextContent.Contains("B7")).MouseDown());
-        await page.InvokeAsync(() => page.Find(Modal + " .sf-numeric input").Change("5"));
-        await page.InvokeAsync(() => page.Find(Modal + " .sf-dd-value").Click());
-        await page.InvokeAsync(() => page.FindAll(Modal + " li.sf-item").Single(li => li.TextContent.Contains("Count")).MouseDown());
-        await page.InvokeAsync(() => page.Find(Modal + " form").Submit());
-        dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
+        await AdjustStock(page, dialogs, "B7", 5);
 
         page.WaitForAssertion(() => Assert.Equal(15, (int)Docs("inventory").Result.Single()["qty"]!), Wait);
         var saved = (await Docs("inventoryAdjustment")).Single();
@@ -163,6 +154,33 @@ public class JobsMasterTests : LocalAppTest
         dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
         page.WaitForAssertion(() => Assert.Empty(Docs("inventoryAdjustment").Result), Wait);
         Assert.Equal(10, (int)(await Docs("inventory")).Single()["qty"]!);
+    }
+    [Fact]
+    public async Task Two_adjustments_of_one_batch_in_one_visit_add_up_on_its_stock()
+    {
+        await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
+        await Save("adjustmentReason", "AR1", new AdjustmentReason { Id = "AR1", Reason = "Count" }.ToJson());
+        var dialogs = _ctx.Render<SfDialogProvider>();
+        var page = _ctx.Render<ProductForm>(ps => ps.Add(p => p.Code, "P01"));
+        await AdjustStock(page, dialogs, "B7", 5);
+        page.WaitForAssertion(() => Assert.Equal(15, (int)Docs("inventory").Result.Single()["qty"]!), Wait);
+        await AdjustStock(page, dialogs, "B7", -2);
+        page.WaitForAssertion(() => Assert.Equal(13, (int)Docs("inventory").Result.Single()["qty"]!), Wait);
+    }
+
+    /// <summary>Adjust Stock on the product form: the batch, the quantity adjusted and the reason Count, then Submit and the confirmation.</summary>
+    private static async Task AdjustStock(IRenderedComponent<ProductForm> page, IRenderedComponent<SfDialogProvider> dialogs, string batch, int qty)
+    {
+        const string Modal = "#kt_modal_adjuststock";
+        page.WaitForAssertion(() => Assert.Contains("Pear", page.Find(Modal).TextContent), Wait);
+        await page.InvokeAsync(() => page.FindAll("a").Single(a => a.TextContent.Trim() == "Adjust Stock").Click());
+        await page.InvokeAsync(() => page.Find(Modal + " input[placeholder='Batch No.']").Input(batch));
+        await page.InvokeAsync(() => page.FindAll(Modal + " li.sf-item").Single(li => li.TextContent.Contains(batch)).MouseDown());
+        await page.InvokeAsync(() => page.Find(Modal + " .sf-numeric input").Change(qty.ToString()));
+        await page.InvokeAsync(() => page.Find(Modal + " .sf-dd-value").Click());
+        await page.InvokeAsync(() => page.FindAll(Modal + " li.sf-item").Single(li => li.TextContent.Contains("Count")).MouseDown());
+        await page.InvokeAsync(() => page.Find(Modal + " form").Submit());
+        dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
     }
     [Fact]
     public async Task The_inventory_lists_stock_per_batch_with_its_value_filters_by_brand_and_prints_the_list_as_a_PDF()

@@ -107,8 +107,7 @@ namespace ALLALIO.RCLComponent.Pages.Products
 
         /// <summary>
         /// Blazor runs this after OnInitializedAsync has completed, so the collections assigned
-        /// there are available here. Any failure is swallowed, which leaves the model from the
-        /// previous state or a fresh default.
+        /// there are available here. Any failure sends the user back to the product list.
         /// </summary>
         protected override async Task OnParametersSetAsync()
         {
@@ -140,8 +139,7 @@ namespace ALLALIO.RCLComponent.Pages.Products
 
                     Inventories = invResults?.Count > 0 ? invResults.ToCObjects<Inventory>().ToList() : new List<Inventory>();
 
-                    // Lookup ids come from the joined objects here, whereas ReloadData reads the
-                    // flat BrandId, CategoryId, SizeId and UomId properties. UpdatedBy and
+                    // Lookup ids come from the joined objects here, as in ReloadData. UpdatedBy and
                     // UpdatedDate are stamped with the current user and time at load, not at save.
                     model = new ProductVM
                     {
@@ -196,7 +194,7 @@ namespace ALLALIO.RCLComponent.Pages.Products
             }
             catch (Exception ex)
             {
-
+                navigationManager.NavigateTo("product/list", false, false);
             }
 
             await base.OnParametersSetAsync();
@@ -279,10 +277,10 @@ namespace ALLALIO.RCLComponent.Pages.Products
                 Code = product.Code,
                 Name = product.Name,
                 Description = product.Description,
-                ProductBrandId = product.BrandId,
-                ProductCategoryId = product.CategoryId,
-                ProductSizeId = product.SizeId,
-                UomId = product.UomId,
+                ProductBrandId = product.Brand.Id.ToString(),
+                ProductCategoryId = product.Category.Id.ToString(),
+                ProductSizeId = product.Size.Id.ToString(),
+                UomId = product.Uom.Id.ToString(),
                 Price = product.Price,
                 Qty = product.Qty,
                 QtyOnShelf = product.QtyOnShelf,
@@ -356,7 +354,7 @@ namespace ALLALIO.RCLComponent.Pages.Products
             else
             {
                 Int64 newCodeNumber = Convert.ToInt64(latestProduct.Code.Substring(1)) + 1;
-                newCode = codePrefix + codeZero.Remove(0, newCodeNumber.ToString().Length) + newCodeNumber.ToString();
+                newCode = codePrefix + codeZero.Remove(0, Math.Min(codeZero.Length, newCodeNumber.ToString().Length)) + newCodeNumber.ToString();
             }
 
             return newCode;
@@ -510,9 +508,10 @@ namespace ALLALIO.RCLComponent.Pages.Products
                         {
                             MutableDocument invMutableDoc = invDoc.ToMutable();
 
-                            // Qty is set to the absolute NewQty, not incremented by QtyAdjusted.
-                            // For example, 40 available and an adjustment of -5 stores 35.
-                            invMutableDoc.SetInt("qty", InventoryAdjustmentDto.NewQty);
+                            // Qty is the stored qty incremented by QtyAdjusted.
+                            // For example, 40 stored and an adjustment of -5 stores 35.
+                            int currentQty = invMutableDoc.GetInt("qty");
+                            invMutableDoc.SetInt("qty", currentQty + InventoryAdjustmentDto.QtyAdjusted);
                             invMutableDoc.SetString("updatedBy", CurrentUserProfile.EmployeeNo);
                             invMutableDoc.SetDate("updatedDate", DateTimeOffset.Now);
 
@@ -1296,15 +1295,23 @@ namespace ALLALIO.RCLComponent.Pages.Products
                                 __builder6.CloseElement();
                                 __builder6.CloseElement();
                                 __builder6.AddMarkupContent(387, "\r\n\t\t\t\t\t\t\t\t\t\t\t\t\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t");
-                                __builder6.OpenElement(388, "div");
-                                __builder6.AddAttribute(389, "class", "menu-item px-3");
-                                __builder6.OpenElement(390, "a");
-                                __builder6.AddAttribute(391, "role", "button");
-                                __builder6.AddAttribute(392, "onclick", EventCallback.Factory.Create(this, () => DeleteAdjustment(record)));
-                                __builder6.AddAttribute(393, "class", "menu-link px-3");
-                                __builder6.AddContent(394, "Delete");
-                                __builder6.CloseElement();
-                                __builder6.CloseElement();
+                                __builder6.OpenComponent<AuthorizeView>(565);
+                                __builder6.AddAttribute(566, "Authorized", (RenderFragment<AuthenticationState>)(authContext => __builder7 =>
+                                {
+                                    if (authContext.User.HasClaim("Permission", "Permission.InventoryAdjustment.Delete"))
+                                    {
+                                        __builder7.OpenElement(388, "div");
+                                        __builder7.AddAttribute(389, "class", "menu-item px-3");
+                                        __builder7.OpenElement(390, "a");
+                                        __builder7.AddAttribute(391, "role", "button");
+                                        __builder7.AddAttribute(392, "onclick", EventCallback.Factory.Create(this, () => DeleteAdjustment(record)));
+                                        __builder7.AddAttribute(393, "class", "menu-link px-3");
+                                        __builder7.AddContent(394, "Delete");
+                                        __builder7.CloseElement();
+                                        __builder7.CloseElement();
+                                    }
+                                }));
+                                __builder6.CloseComponent();
                                 __builder6.CloseElement();
                             }));
                             __builder5.CloseComponent();
