@@ -63,6 +63,7 @@ namespace ALLALIO.RCLComponent.Pages.Products
             }
             catch (Exception ex)
             {
+                await ShowToast(ToastLevel.Error, "Error", "An error as occured");
             }
 
         }
