@@ -33,6 +33,7 @@ namespace ALLALIO.RCLComponent.Pages
         [Inject] private NavigationManager Navigation { get; set; } = default!;
         public bool LoginFailureHidden { get; set; } = true;
         private string Error { get; set; }
+        private bool employeeLookupFailed;
         private RegisterModel registerModel = new RegisterModel();
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -204,8 +205,8 @@ namespace ALLALIO.RCLComponent.Pages
 
             var result = await CheckEmployeeExists(registerModel.Email);
             // A null result covers both "no employee with this email" and any query or connection
-            // failure, since CheckEmployeeExists swallows exceptions; either way the user sees the
-            // same not-found message and no account is created.
+            // failure; employeeLookupFailed tells them apart for the message, and either way no
+            // account is created.
             if(result == null)
             {
                 // The indicator is turned off before the error fields are set, so the button can
@@ -214,7 +215,7 @@ namespace ALLALIO.RCLComponent.Pages
                 // Both the visibility flag and the message are set together; the alert markup
                 // reads both on the next render after this handler completes.
                 LoginFailureHidden = false;
-                Error = "Employee profile not found";
+                Error = employeeLookupFailed ? "Unable to check employee profile, please try again" : "Employee profile not found";
                 return;
             }
 
@@ -240,8 +241,10 @@ namespace ALLALIO.RCLComponent.Pages
         /// </summary>
         public async Task<EmployeeDoc?> CheckEmployeeExists(string email)
         {
-            // Every exception, including a database that cannot be reached, ends as null here, so
-            // callers cannot tell "not on file" from "lookup failed".
+            // Every exception, including a database that cannot be reached, ends as null here; the
+            // failure is recorded in employeeLookupFailed so "not on file" and "lookup failed"
+            // can be told apart.
+            employeeLookupFailed = false;
             try
             {
                 // InitDB is awaited before Bucket is read, so the bucket is expected to be ready
@@ -261,6 +264,7 @@ namespace ALLALIO.RCLComponent.Pages
             }
             catch (Exception ex)
             {
+                employeeLookupFailed = true;
                 return null;
             }
 
