@@ -208,7 +208,7 @@ public class AmbassadorDashboard : PageBase, IDisposable
         OrderList = Orders.ToList().Where(w => w.Market != null && w.Market.Country == BrandAmbassador.Employee.Country &&
         this.ProductCodes.Contains(w.Product.Code) &&
                                                (StartValue.HasValue && w.OrderDate.DateTime >= StartValue.Value) &&
-                                               (EndValue.HasValue && w.OrderDate.DateTime <= EndValue.Value))
+                                               (EndValue.HasValue && w.OrderDate.DateTime < EndValue.Value.Date.AddDays(1)))
                                 .Select(x => new OrdersStat
                                 {
                                     Id = x.Id.ToString(),

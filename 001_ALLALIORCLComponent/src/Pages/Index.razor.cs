@@ -172,12 +172,11 @@ namespace ALLALIO.RCLComponent.Pages
                 }
 
 
-                // Both ends of the range are inclusive. The comparisons use the DateTime part of
-                // the offset, which drops the offset itself. A null StartValue or EndValue makes
-                // the lifted comparison false for every order, which leaves OrderList empty. The
-                // default EndValue is midnight on 31 December, so orders placed later that day
-                // fall outside the range.
-                OrderList = OrderData.Where(w => w.OrderDate.DateTime >= StartValue && w.OrderDate.DateTime <= EndValue)
+                // The range runs from StartValue through the whole day of EndValue. The comparisons
+                // use the DateTime part of the offset, which drops the offset itself. A null
+                // StartValue or EndValue makes the lifted comparison false for every order, which
+                // leaves OrderList empty.
+                OrderList = OrderData.Where(w => w.OrderDate.DateTime >= StartValue && w.OrderDate.DateTime < EndValue?.Date.AddDays(1))
                 .Select(x => new OrdersStat
                 {
                     Id = x.Id.ToString(),

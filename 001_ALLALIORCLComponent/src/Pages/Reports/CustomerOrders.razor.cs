@@ -39,8 +39,8 @@ namespace ALLALIO.RCLComponent.Pages.Reports
         private List<WhereFilter> Predicate = new List<WhereFilter>();
         public Query SearchQuery { get; set; }
         /// <summary>
-        /// The default end value has midnight as its time of day, which matters for the full
-        /// date-time comparison in GetReport.
+        /// The default end value has midnight as its time of day; GetReport still includes the
+        /// whole end day.
         /// </summary>
         public DateTimeOffset? StartValue { get; set; } = new DateTimeOffset(new DateTime(DateTime.Now.Year, 1, 1));
         public DateTimeOffset? EndValue { get; set; } = new DateTimeOffset(new DateTime(DateTime.Now.Year, 12, 31));
@@ -74,35 +74,34 @@ namespace ALLALIO.RCLComponent.Pages.Reports
         }
         private async Task GetReport()
         {
-            // Only orders whose OrderDate falls between StartValue and EndValue, inclusive at both
-            // ends, are kept. Because this compares full date-times, an order timestamped later on
-            // the end day than EndValue's time is left out. onChange compares only the date parts,
-            // so the two paths can disagree on boundary-day orders.
+            // Only orders whose OrderDate falls from StartValue through the whole of EndValue's
+            // day are kept. The start is compared as a full date-time, while onChange compares
+            // only the date parts, so the two paths can disagree on start-day orders.
             CustOrders = this.Orders.Where(w =>
             w.OrderDate.DateTime >= this.StartValue &&
-            w.OrderDate.DateTime <= this.EndValue)
+            w.OrderDate.DateTime < this.EndValue?.Date.AddDays(1))
             .GroupBy(g => new
             {
-                g.Customer.CustomerName,
+                g.Customer?.CustomerName,
             }).Select(x => new CustomerOrdersVM
             {
                 CustomerName = x.Key.CustomerName,
-                Email = x.FirstOrDefault().Customer.Email,
-                Phone = x.FirstOrDefault().Customer.Phone,
-                Status = x.FirstOrDefault().Customer.Status,
+                Email = x.FirstOrDefault().Customer?.Email,
+                Phone = x.FirstOrDefault().Customer?.Phone,
+                Status = x.FirstOrDefault().Customer?.Status,
                 OrderCount = x.DistinctBy(a => a.OrderNo).Count(),
                 ProductCount = x.Sum(c => c.Qty),
                 Total = x.Sum(d => d.TotalDue),
             }).ToList();
-            // The base for the doughnut percentages is the sum over the top five customers only,
+            // The base for the doughnut percentages is the sum over the top N customers only,
             // not over every customer. Each share is therefore relative to that group, and the
-            // shares add up to about 100. This method always takes five, while OnInputTopCustomers
-            // takes TopCustomers.
-            var grandTotal = CustOrders.OrderByDescending(o => o.Total).Take(5).Sum(s => s.Total);
+            // shares add up to about 100. This method takes TopCustomers, falling back to five
+            // when it is empty, as OnInputTopCustomers does.
+            var grandTotal = CustOrders.OrderByDescending(o => o.Total).Take(TopCustomers ?? 5).Sum(s => s.Total);
             // Each Perc is Total * 100 / grandTotal rounded to two places. For example, totals
             // 600, 300 and 100 give 60, 30 and 10. With no customers in range the list is empty
             // and nothing is divided. A null Total reaches .Value and fails.
-            DoughnutChartPoints = CustOrders.OrderByDescending(o => o.Total).Take(5).Select(s => new DoughnutData
+            DoughnutChartPoints = CustOrders.OrderByDescending(o => o.Total).Take(TopCustomers ?? 5).Select(s => new DoughnutData
             {
                 Customer = s.CustomerName,
                 Total = s.Total,
@@ -135,11 +134,9 @@ namespace ALLALIO.RCLComponent.Pages.Reports
         }
         private async Task ResetFilter()
         {
-            // Reset narrows the range to the current moment. GetReport compares full date-times,
-            // so with start and end equal to now it usually keeps no orders, and the report
-            // empties until a new range is applied.
-            StartValue = new DateTimeOffset(DateTime.Now);
-            EndValue = new DateTimeOffset(DateTime.Now);
+            // Reset returns the range to the default of 1 Jan through 31 Dec of the current year.
+            StartValue = new DateTimeOffset(new DateTime(DateTime.Now.Year, 1, 1));
+            EndValue = new DateTimeOffset(new DateTime(DateTime.Now.Year, 12, 31));
             await GetReport();
             await this.HideDropDown("filterdropdown");
         }
@@ -214,13 +211,13 @@ namespace ALLALIO.RCLComponent.Pages.Reports
             w.OrderDate.Date <= this.EndValue.Value.Date)
             .GroupBy(g => new
             {
-                g.Customer.CustomerName,
+                g.Customer?.CustomerName,
             }).Select(x => new CustomerOrdersVM
             {
                 CustomerName = x.Key.CustomerName,
-                Email = x.FirstOrDefault().Customer.Email,
-                Phone = x.FirstOrDefault().Customer.Phone,
-                Status = x.FirstOrDefault().Customer.Status,
+                Email = x.FirstOrDefault().Customer?.Email,
+                Phone = x.FirstOrDefault().Customer?.Phone,
+                Status = x.FirstOrDefault().Customer?.Status,
                 OrderCount = x.DistinctBy(a => a.OrderNo).Count(),
                 ProductCount = x.Sum(c => c.Qty),
                 Total = x.Sum(d => d.TotalDue),
@@ -454,8 +451,8 @@ namespace ALLALIO.RCLComponent.Pages.Reports
                         var row = context as CustomerOrdersVM;
                         statusCell.OpenElement(138, "div");
                         // A Status of "active", in any casing, shows green and anything else shows
-                        // red. A null Status throws here.
-                        statusCell.AddAttribute(139, "class", "badge badge-light-" + (row.Status.ToLower() == "active" ? "success" : "danger"));
+                        // red, as does a null Status.
+                        statusCell.AddAttribute(139, "class", "badge badge-light-" + (row.Status?.ToLower() == "active" ? "success" : "danger"));
                         statusCell.AddContent(140, row.Status);
                         statusCell.CloseElement();
                     }));
@@ -511,12 +508,10 @@ namespace ALLALIO.RCLComponent.Pages.Reports
             builder.OpenElement(172, "div");
             builder.AddAttribute(173, "class", "card-body d-flex flex-column flex-center");
             builder.OpenComponent<Charts.SfChart>(174);
-            // The titles print TopCustomers, which can differ from the five used by GetReport's
-            // doughnut until the box is edited.
+            // The titles print TopCustomers, the same count both charts use.
             builder.AddComponentParameter(175, "Title", $"Top {TopCustomers} Customers By Value");
-            // These .Value calls assume both ends of the range are set. Clearing the picker leaves
-            // them null and breaks rendering.
-            builder.AddComponentParameter(176, "SubTitle", StartValue.Value.ToString("dd-MMM-yyyy") + " - " + EndValue.Value.ToString("dd-MMM-yyyy"));
+            // A cleared picker leaves the ends null, and they then print as empty text.
+            builder.AddComponentParameter(176, "SubTitle", StartValue?.ToString("dd-MMM-yyyy") + " - " + EndValue?.ToString("dd-MMM-yyyy"));
             builder.AddAttribute(177, "ChildContent", (RenderFragment)(chart =>
             {
                 chart.OpenComponent<Charts.ChartPrimaryXAxis>(178);
@@ -533,7 +528,7 @@ namespace ALLALIO.RCLComponent.Pages.Reports
                     seriesCollection.OpenComponent<Charts.ChartSeries>(186);
                     // The bar chart picks its top N at render time from CustOrders, while the
                     // doughnut uses the precomputed DoughnutChartPoints.
-                    seriesCollection.AddComponentParameter(187, "DataSource", (IEnumerable<object>)CustOrders.OrderByDescending(o => o.Total).Take(TopCustomers.Value));
+                    seriesCollection.AddComponentParameter(187, "DataSource", (IEnumerable<object>)CustOrders.OrderByDescending(o => o.Total).Take(TopCustomers ?? 5));
                     seriesCollection.AddComponentParameter(188, "XName", "CustomerName");
                     seriesCollection.AddComponentParameter(189, "YName", "Total");
                     seriesCollection.AddComponentParameter(190, "Type", Charts.ChartSeriesType.Column);
@@ -574,7 +569,7 @@ namespace ALLALIO.RCLComponent.Pages.Reports
             builder.AddAttribute(207, "class", "card-body pb-0");
             builder.OpenComponent<Charts.SfAccumulationChart>(208);
             builder.AddComponentParameter(209, "Title", $"Top {TopCustomers} Customers (%)");
-            builder.AddComponentParameter(210, "SubTitle", StartValue.Value.ToString("dd-MMM-yyyy") + " - " + EndValue.Value.ToString("dd-MMM-yyyy"));
+            builder.AddComponentParameter(210, "SubTitle", StartValue?.ToString("dd-MMM-yyyy") + " - " + EndValue?.ToString("dd-MMM-yyyy"));
             builder.AddAttribute(211, "ChildContent", (RenderFragment)(accChart =>
             {
                 accChart.OpenComponent<Charts.AccumulationChartLegendSettings>(212);

@@ -127,7 +127,7 @@ namespace ALLALIO.RCLComponent.Pages.Reports
             StockReportByDateVMs = Products
                 .GroupJoin(
                     InventoryAdjustments
-                    .Where(w => (w.AdjustmentDate >= StartValue && w.AdjustmentDate <= EndValue)),
+                    .Where(w => (w.AdjustmentDate >= StartValue && w.AdjustmentDate < EndValue?.Date.AddDays(1))),
                     o => o.Code,
                     i => i.ProductCode,
                     (o, i) => new StockReportByDateVM()
