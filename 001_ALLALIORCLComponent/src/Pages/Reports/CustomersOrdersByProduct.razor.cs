@@ -72,12 +72,12 @@ namespace ALLALIO.RCLComponent.Pages.Reports
 
             // Each order becomes one flat pivot row. Customer comes from the left outer join, Product
             // from the list above, so an order whose customer or product matches no record has no joined
-            // data here; these lines dereference it without a check.
+            // data here; these lines then leave the matching fields null.
             OrderVMs = Orders.Select(x => new PivotCustOrders
             {
-                CustomerName = x.Customer.CustomerName,
-                Product = x.Product.Name,
-                Size = x.Product.SizeName,
+                CustomerName = x.Customer?.CustomerName,
+                Product = x.Product?.Name,
+                Size = x.Product?.SizeName,
                 Qty = x.Qty,
                 Total = x.Total
             })

@@ -137,9 +137,9 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Sales
 				.Select(x => new PivotOrdersByCustomer
 				{
 					OrderDate = x.OrderDate.Date,
-					Customer = x.Customer.CustomerName,
-					Product = x.Product.Name,
-					Size = x.Product.SizeName,
+					Customer = x.Customer?.CustomerName,
+					Product = x.Product?.Name,
+					Size = x.Product?.SizeName,
 					Qty = x.QtySold,
 					Total = x.TotalSold.Value,
 				}).ToList();
