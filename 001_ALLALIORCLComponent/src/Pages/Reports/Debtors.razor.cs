@@ -66,7 +66,7 @@ namespace ALLALIO.RCLComponent.Pages.Reports
             foreach (var order in orders)
             {
                 // Orders with no matching product get a null Product here, which GetReport then
-                // dereferences when it builds the detail rows.
+                // shows as an empty product in the detail rows.
                 order.Product = productLists.FirstOrDefault(x => x.Code == order.ProductCode);
             }
             var queryPay = PaymentCollection.CreateQuery("select * from _.payment").Execute().AllResults();
@@ -87,7 +87,7 @@ namespace ALLALIO.RCLComponent.Pages.Reports
                 Id = x.Id.ToString(),
                 OrderNo = x.OrderNo,
                 OrderDate = x.OrderDate,
-                Product = new ProductVM
+                Product = x.Product == null ? new ProductVM() : new ProductVM
                 {
                     Code = x.Product.Code,
                     Name = x.Product.Name,
@@ -112,8 +112,8 @@ namespace ALLALIO.RCLComponent.Pages.Reports
             var customerData = orders.GroupBy(g => new { g.OrderNo }).Select(x => new
             {
                 x.Key.OrderNo,
-                x.FirstOrDefault().Customer.CustomerNo,
-                x.FirstOrDefault().Customer.CustomerName,
+                CustomerNo = x.FirstOrDefault().Customer?.CustomerNo,
+                CustomerName = x.FirstOrDefault().Customer?.CustomerName,
                 AmountDue = x.Sum(a => a.TotalDue)
             }).ToList();
             // Payments are summed per order number, so several partial payments add up. Example:
