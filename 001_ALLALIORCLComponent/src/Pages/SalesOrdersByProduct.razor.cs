@@ -210,9 +210,9 @@ namespace ALLALIO.RCLComponent.Pages
                 productData = OrderVMs.Select(x => x.Product).Distinct().ToList();
                 sizeData = OrderVMs.Select(x => x.Size).Distinct().ToList();
 
-                // This assigns the same list instance, not a copy, so the Members picker shows
-                // product names until ChangeField switches it.
-                memberData = productData;
+                // This assigns the same list instance, not a copy, of the selected field, so the
+                // Members picker keeps showing that field's names.
+                memberData = selectedIndex == 1 ? sizeData : productData;
             }
 
             public async Task ExportPDF(bool withChart)

@@ -150,8 +150,8 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Sales
 			productData = OrderVMs.Select(x => x.Product).Distinct().ToList();
 			sizeData = OrderVMs.Select(x => x.Size).Distinct().ToList();
 
-			// Customer is the default field, matching selectedIndex 0.
-			memberData = customerData;
+			// The member list follows the selected field; Customer is the default, selectedIndex 0.
+			memberData = (selectedIndex == 1 ? productData : selectedIndex == 2 ? sizeData : customerData);
 		}
 
 		/// <summary>

@@ -113,7 +113,7 @@ group by a.id").Execute().AllResults();
 			foreach (var order in Orders)
 			{
 				// Links each order to its product by code. When no product matches, Product
-				// becomes null and the projection below dereferences it.
+				// becomes null and the projection below leaves its product fields empty.
 				order.Product = products.FirstOrDefault(x => x.Code == order.ProductCode)!;
 			}
 
@@ -123,9 +123,9 @@ group by a.id").Execute().AllResults();
             OrderVMs = Orders.Where(x => x.OrderDate.Date >= StartValue && x.OrderDate.Date <= EndValue).Select(x => new PivotOrdersByEmployee
             {
                 OrderDate = x.OrderDate.Date,
-                SalesRep = x.Employee.EmployeeName,
-                Product = x.Product.Name,
-                Size = x.Product.SizeName,
+                SalesRep = x.Employee?.EmployeeName,
+                Product = x.Product?.Name,
+                Size = x.Product?.SizeName,
                 Qty = x.QtySold,
                 Total = x.TotalSold!.Value
             }).ToList();
@@ -135,9 +135,8 @@ group by a.id").Execute().AllResults();
             employeeData = OrderVMs.Select(x => x.SalesRep).Distinct().ToList();
             productData = OrderVMs.Select(x => x.Product).Distinct().ToList();
             sizeData = OrderVMs.Select(x => x.Size).Distinct().ToList();
-            // memberData shares the employee list rather than copying it, matching the default
-            // field index 0.
-            memberData = employeeData;
+            // memberData shares the list of the currently selected field rather than copying it.
+            memberData = selectedIndex == 1 ? productData : (selectedIndex == 2 ? sizeData : employeeData);
         }
 
         public async Task ExportPDF(bool withChart)
@@ -326,7 +325,7 @@ group by a.id").Execute().AllResults();
 		}
 		async Task ResetFilter()
 		{
-			PivotView.DataSourceSettings.FilterSettings.Clear();
+			PivotView.DataSourceSettings.FilterSettings = new List<PivotViewFilterSetting>();
 
 			await HideDropDown("filterdropdown");
 		}

@@ -198,9 +198,9 @@ public class SalesOrdersByMarket : PageBase
         productData = OrderVMs.Select(x => x.Product).Distinct().ToList();
         sizeData = OrderVMs.Select(x => x.Size).Distinct().ToList();
 
-        // Country is the default field (the Fields placeholder), so the member list starts with
-        // countries.
-        memberData = countryData;
+        // The member list follows the selected field. Country is the default field (the Fields
+        // placeholder), so the member list starts with countries.
+        memberData = selectedIndex == 1?regionData:selectedIndex == 2?marketData:selectedIndex == 3?productData:selectedIndex == 4?sizeData:countryData;
     }
 
     /// <summary>

@@ -91,10 +91,10 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Stock
                 };
             }).ToList();
 
-            // These distinct lists feed the Members multiselect. memberData starts as product
-            // names because selectedField defaults to "ProductName".
-            memberData = PivotStocks.Select(x => x.ProductName).Distinct().ToList();
+            // These distinct lists feed the Members multiselect. memberData follows the selected
+            // field and starts as product names because selectedField defaults to "ProductName".
             sizeData = PivotStocks.Select(x => x.Size).Distinct().ToList();
+            memberData = selectedIndex == 1 ? sizeData : PivotStocks.Select(x => x.ProductName).Distinct().ToList();
         }
 
         public async Task ExportPDF(bool withChart)

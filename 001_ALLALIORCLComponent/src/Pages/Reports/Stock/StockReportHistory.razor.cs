@@ -188,9 +188,10 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Stock
                     PivotStocks.AddRange(result);
                 });
             // These member lists feed the filter dropdown. They are rebuilt on every report run,
-            // so they only contain names that appear in the current year's rows.
-            memberData = PivotStocks.Select(x => x.ProductName).Distinct().ToList();
+            // so they only contain names that appear in the current year's rows. memberData
+            // follows the selected field.
             sizeData = PivotStocks.Select(x => x.Size).Distinct().ToList();
+            memberData = selectedIndex == 1 ? sizeData : PivotStocks.Select(x => x.ProductName).Distinct().ToList();
         }
 
         public async Task ExportPDF(bool withChart)
