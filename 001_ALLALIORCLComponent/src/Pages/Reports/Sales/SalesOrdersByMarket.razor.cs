@@ -181,11 +181,11 @@ public class SalesOrdersByMarket : PageBase
                     .Select(x => new PivotOrdersByMarket
                     {
                         OrderDate=x.OrderDate.Date,
-                        Market=x.Market.Name,
-                        Region=x.Market.Region,
-                        Country=x.Market.Country,
-                        Product=x.Product.Name,
-                        Size=x.Product.SizeName,
+                        Market=x.Market?.Name,
+                        Region=x.Market?.Region,
+                        Country=x.Market?.Country,
+                        Product=x.Product?.Name,
+                        Size=x.Product?.SizeName,
                         Qty=x.QtySold,
                         Total=x.TotalSold.Value
                     }).ToList();
@@ -403,7 +403,7 @@ public class SalesOrdersByMarket : PageBase
     /// </summary>
     private async Task ResetFilter()
     {
-        PivotView.DataSourceSettings.FilterSettings.Clear();
+        PivotView.DataSourceSettings.FilterSettings = new List<PivotViewFilterSetting>();
         await HideDropDown("filterdropdown");
     }
 
