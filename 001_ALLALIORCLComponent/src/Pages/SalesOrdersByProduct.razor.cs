@@ -199,8 +199,8 @@ namespace ALLALIO.RCLComponent.Pages
                 OrderVMs = this.Orders.Where(x => x.OrderDate.Date >= this.StartValue && x.OrderDate.Date <= this.EndValue).Select(x => new PivotOrdersByProduct()
                 {
                     OrderDate = x.OrderDate.Date,
-                    Product = x.Product.Name,
-                    Size = x.Product.SizeName,
+                    Product = x.Product?.Name,
+                    Size = x.Product?.SizeName,
                     Qty = x.QtySold,
                     Total = (double)x.TotalSold
                 }).ToList();

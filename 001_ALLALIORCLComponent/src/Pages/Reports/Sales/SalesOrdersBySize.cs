@@ -95,7 +95,7 @@ public class SalesOrdersBySize: PageBase
         {
 
             OrderDate = x.OrderDate.Date,
-            Size = x.Product.SizeName,
+            Size = x.Product?.SizeName,
             Qty = x.QtySold,
             Total = x.TotalSold.Value
 
