@@ -130,8 +130,8 @@ namespace ALLALIO.RCLComponent.Pages.Reports
                 order.Product = products.FirstOrDefault(x => x.Code == order.ProductCode);
             };
             // Market falls back to an empty string when there is no match, so unmatched orders
-            // still group under one blank Region and Market row. TotalDue.Value, TotalSold.Value
-            // and Employee.EmployeeName have no such fallback and throw if missing.
+            // still group under one blank Region and Market row. Missing totals fall back to 0
+            // and a missing Employee gives a null SalesRep.
             OrderVMs = Orders.Select(x => new PivotOrders()
             {
                 Id=x.Id.ToString(),
@@ -144,9 +144,9 @@ namespace ALLALIO.RCLComponent.Pages.Reports
                 QtyDelivered = x.QtyDelivered,
                 QtySold = x.QtySold,
                 Region = x.Market != null ? x.Market.Region : "",
-                Total = x.TotalDue.Value,
-                TotalSold = x.TotalSold.Value,
-                SalesRep = x.Employee.EmployeeName,
+                Total = x.TotalDue ?? 0,
+                TotalSold = x.TotalSold ?? 0,
+                SalesRep = x.Employee?.EmployeeName,
                 OrderDate = x.OrderDate,
                 OrderNo = x.OrderNo,
                 Status = x.Status
