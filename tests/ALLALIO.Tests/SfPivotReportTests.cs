@@ -125,6 +125,13 @@ public class SfPivotReportTests : LocalAppTest
 
         Assert.Equal(new[] { "+Juice", "Grand Total" }, page.FindAll("table.e-pivot-table tbody th").Select(th => th.TextContent));
         Assert.Equal(new[] { "15", C(37.5) }, page.FindAll("table.e-pivot-table tbody tr").Last().QuerySelectorAll("td").Select(td => td.TextContent));
+
+        // Reset brings every product back, and the filter still takes members afterwards.
+        page.InvokeAsync(() => page.FindAll("button").Single(b => b.TextContent == "Reset").Click()).Wait();
+        Assert.Equal(new[] { "+Juice", "+Water", "Grand Total" }, page.FindAll("table.e-pivot-table tbody th").Select(th => th.TextContent));
+        page.InvokeAsync(() => page.FindAll(".sf-multiselect li.sf-item").Single(li => li.TextContent.Trim() == "Juice").MouseDown()).Wait();
+        page.InvokeAsync(() => page.FindAll("button.btn-primary").Single(b => b.TextContent == "Apply").Click()).Wait();
+        Assert.Equal(new[] { "Grand Total" }, page.FindAll("table.e-pivot-table tbody th").Select(th => th.TextContent));
     }
 
     [Fact]

@@ -76,8 +76,7 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Stock
 
         private async Task GetReport()
         {
-            // Flattens each inventory record into one pivot row. Qty.Value and Price.Value throw
-            // InvalidOperationException when the record holds null.
+            // Flattens each inventory record into one pivot row. A null Qty or Price becomes 0.
             PivotStocks = Products.Select(s =>
             {
                 return new PivotStock()
@@ -86,8 +85,8 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Stock
                     BatchNo = s.BatchNo,
                     Size = s.Size,
                     Unit = s.ProductUom.Unit,
-                    Qty = s.Qty.Value,
-                    Price = s.Price.Value
+                    Qty = s.Qty.GetValueOrDefault(),
+                    Price = s.Price.GetValueOrDefault()
                 };
             }).ToList();
 
@@ -248,7 +247,7 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Stock
         {
             // Clears only the pivot's copy. The local FilterSettings and the selections in the
             // dropdown are left as they were.
-            this.PivotView.DataSourceSettings.FilterSettings.Clear();
+            this.PivotView.DataSourceSettings.FilterSettings = new List<PivotViewFilterSetting>();
             await HideDropDown("filterdropdown");
         }
 
