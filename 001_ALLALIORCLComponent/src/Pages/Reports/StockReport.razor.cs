@@ -1,5 +1,6 @@
 using Couchbase.Lite;
 using Couchbase.Lite.Query;
+using ALLALIO.RCLComponent.Data.Constants;
 using ALLALIO.RCLComponent.Data.Models;
 using ALLALIO.RCLComponent.Data.Repositories;
 using ALLALIO.RCLComponent.Shared;
@@ -59,8 +60,8 @@ namespace ALLALIO.RCLComponent.Pages.Reports
 
         public async Task Export(string type)
         {
-            // Any failure while building or saving the export is caught and dropped, so the user
-            // gets no file and no message.
+            // Any failure while building or saving the export is caught and shown to the user as an
+            // error toast.
             try
             {
                 // One name serves as the base file name for both formats, with the extension added
@@ -77,9 +78,9 @@ namespace ALLALIO.RCLComponent.Pages.Reports
 
                 // Only CurrentViewData is exported, so the file holds the rows the grid currently
                 // shows after search, sort and paging, not the whole product list. Price and
-                // TotalValue are read through .Value and formatted as currency with two decimals,
-                // so a product with either one null throws and no file is produced.
-                var gridData = this.DefaultGrid.CurrentViewData.Cast<Product>().Select(x => new { code = x.Code, name = x.Name, brand = x.BrandName, size = x.SizeName, qty = x.Qty, unit = x.UnitName, price = x.Price.Value.ToString("C2"), total = x.TotalValue.Value.ToString("C2") }).ToList<object>();
+                // TotalValue are formatted as currency with two decimals; a null one is exported
+                // as an empty cell.
+                var gridData = this.DefaultGrid.CurrentViewData.Cast<Product>().Select(x => new { code = x.Code, name = x.Name, brand = x.BrandName, size = x.SizeName, qty = x.Qty, unit = x.UnitName, price = x.Price?.ToString("C2") ?? string.Empty, total = x.TotalValue?.ToString("C2") ?? string.Empty }).ToList<object>();
 
                 // Headers are taken from the first eight visible columns so they pair one-to-one
                 // with the eight fields projected above; the field order here and the column order
@@ -114,7 +115,7 @@ namespace ALLALIO.RCLComponent.Pages.Reports
             }
             catch (Exception)
             {
-
+                await ShowToast(ToastLevel.Error, "Error", "An error as occured");
             }
         }
 
