@@ -132,7 +132,7 @@ namespace ALLALIO.RCLComponent.Pages.Reports
                     i => i.ProductCode,
                     (o, i) => new StockReportByDateVM()
                     {
-                        StockDate = EndValue.Value,
+                        StockDate = EndValue ?? DateTimeOffset.Now,
                         Code = o.Code,
                         Name = o.Name,
                         Size = o.SizeName,
@@ -220,7 +220,7 @@ namespace ALLALIO.RCLComponent.Pages.Reports
                 }).ToList<object>();
 
                 // Headers come from the grid's visible columns in display order.
-                var headers = (await DefaultGrid.GetVisibleColumnsAsync()).Take(8).Select(x => x.HeaderText).ToList();
+                var headers = (await DefaultGrid.GetVisibleColumnsAsync()).Take(9).Select(x => x.HeaderText).ToList();
 
                 if (type == "pdf")
                 {
