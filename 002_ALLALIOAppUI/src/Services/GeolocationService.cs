@@ -59,6 +59,7 @@ public class GeolocationService : ALLALIO.RCLComponent.Interfaces.IGeoLocationSe
             {
                 CurrentLocation.Latitude = location.Latitude;
                 CurrentLocation.Longitude = location.Longitude;
+                NotifyStateChanged();
             }
             isEnable = true;
         }
@@ -74,6 +75,7 @@ public class GeolocationService : ALLALIO.RCLComponent.Interfaces.IGeoLocationSe
         {
             GeolocationListeningRequest request = new GeolocationListeningRequest(GeolocationAccuracy.Default);
             await Geolocation.StartListeningForegroundAsync(request);
+            Geolocation.LocationChanged += Geolocation_LocationChanged;
         }
         catch (Exception ex)
         {
