@@ -88,10 +88,10 @@ namespace ALLALIO.RCLComponent.Pages.Administration.GeneralSetupPages
 			#region retrieve employees
 			// This query runs once at initialization and is not live, so employees added later
 			// appear only after the page is reloaded.
-			var extention = MarketCollection.CreateQuery("select a.id,a.employeeNo,a.firstName,a.lastName,b.positionName from _.employee a left outer join _.position b on a.position=b.id");
+			var employeeQuery = MarketCollection.CreateQuery("select a.id,a.employeeNo,a.firstName,a.lastName,b.positionName from _.employee a left outer join _.position b on a.position=b.id");
 			// The null-conditional operator here applies only when AllResults returns null, and in
 			// that case Employees is left null.
-			Employees = extention.Execute().AllResults()?.ToCObjects<Employee>().ToList();
+			Employees = employeeQuery.Execute().AllResults()?.ToCObjects<Employee>().ToList();
 
 			#endregion
 
