@@ -87,11 +87,11 @@ namespace ALLALIO.RCLComponent.Pages.Administration.GeneralSetupPages
                     Id = this.model.Id ?? Guid.NewGuid().ToString("N"),
                     Name = this.model.Name,
                 };
-                var banckDescJson = model.ToJson();
+                var categoryJson = model.ToJson();
                 // The document id is the category id, so saving with an existing id replaces the
                 // whole stored body with the JSON built from Id and Name.
-                var newBenchDescDocument = new MutableDocument(model.Id, banckDescJson);
-                this.ProductCategoryCollection.Save(newBenchDescDocument);
+                var categoryDocument = new MutableDocument(model.Id, categoryJson);
+                this.ProductCategoryCollection.Save(categoryDocument);
 
                 await DefaultGrid.Refresh();
                 await this.CloseModal("kt_modal_category");
