@@ -114,7 +114,7 @@ public class ReturnList:PageBase
         // brand, size, category or unit. Inventory quantity is summed per product id.
         var queryProduct = ReturnCollection.CreateQuery(@"select a.id,a.name,a.description,a.imageUrl,a.price,a.qty,sum(i.qty) as inventoryQty,a.qtyOnSelf,a.status,a.brand,a.category,a.size,a.unit,a.owner_id,a.createdDate,a.updatedDate,a.updatedBy,b.* as productBrand,c.* as productCategory,s.* as productSize,u.* as productUom from _.product a inner join _.productBrand b on a.brand=b.id inner join productSize s on a.size=s.id inner join productCategory c on a.category=c.id inner join uom u on a.unit=u.id left join _.inventory i on a.id=i.productCode group by a.id");
         var getProduct= queryProduct.Execute().AllResults();
-        var incomplete = getProduct!= null ? getProduct.ToCObjects<Data.Models.Product>().ToList() : null;
+        var products = getProduct!= null ? getProduct.ToCObjects<Data.Models.Product>().ToList() : null;
 
 
         // Returns without an Order are skipped, and the product list must not be null. Each
@@ -122,7 +122,7 @@ public class ReturnList:PageBase
         foreach (var ret in Returns)
         {
             if (ret.Order == null) continue;
-            ret.Order.Product = incomplete!.FirstOrDefault(p => p.Code == ret.Order.ProductCode);
+            ret.Order.Product = products!.FirstOrDefault(p => p.Code == ret.Order.ProductCode);
         }
 
         // Each RMA number becomes one grid row. Header fields are taken from the first return in
