@@ -114,7 +114,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
     // Handle search to grid via input
     public void OnInput(Microsoft.AspNetCore.Components.ChangeEventArgs args)
     {
-        Predicate = new() { new() { Field = "OrderNo", value = (object)args.Value, Operator = "contains", IgnoreCase = true }, new() { Field = "ShipmentNo", value = args.Value, Operator = "contains", IgnoreCase = true }, new() { Field = "CustomerName", value = args.Value, Operator = "contains", IgnoreCase = true } };
+        Predicate = new() { new() { Field = "OrderNo", value = args.Value, Operator = "contains", IgnoreCase = true }, new() { Field = "ShipmentNo", value = args.Value, Operator = "contains", IgnoreCase = true }, new() { Field = "CustomerName", value = args.Value, Operator = "contains", IgnoreCase = true } };
 
         ColumnPredicate = Syncfusion.Blazor.Data.WhereFilter.Or(Predicate);
         SearchQuery = new Syncfusion.Blazor.Data.Query().Where(ColumnPredicate);
@@ -127,7 +127,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
             SearchQuery = new Syncfusion.Blazor.Data.Query();
             return;
         }
-        Predicate = new() { new() { Field = "Status", value = (object)args.Value, Operator = "equal", IgnoreCase = true } };
+        Predicate = new() { new() { Field = "Status", value = args.Value, Operator = "equal", IgnoreCase = true } };
 
         ColumnPredicate = Syncfusion.Blazor.Data.WhereFilter.And(Predicate);
         SearchQuery = new Syncfusion.Blazor.Data.Query().Where(ColumnPredicate);
@@ -140,16 +140,16 @@ namespace ALLALIO.RCLComponent.Pages.Orders
         EndValue = args.EndDate;
     }
 
-    private void InitFilter() => Predicate = new() { new() { Field = "ShipmentDate", value = (object)StartValue, Operator = "greaterThan", IgnoreCase = true }, new() { Field = "ShipmentDate", value = (object)EndValue, Operator = "lessThan", IgnoreCase = true } };
+    private void InitFilter() => Predicate = new() { new() { Field = "ShipmentDate", value = StartValue, Operator = "greaterThan", IgnoreCase = true }, new() { Field = "ShipmentDate", value = EndValue, Operator = "lessThan", IgnoreCase = true } };
 
 
     // Handle datarange picker
     private async Task Applyfilter()
     {
 
-        Predicate = new() { new() { Field = "ShipmentDate", value = (object)StartValue, Operator = "greaterThanOrEqual", IgnoreCase = true }, new() { Field = "ShipmentDate", value = (object)EndValue?.AddDays(1), Operator = "lessThan", IgnoreCase = true } };
+        Predicate = new() { new() { Field = "ShipmentDate", value = StartValue, Operator = "greaterThanOrEqual", IgnoreCase = true }, new() { Field = "ShipmentDate", value = EndValue?.AddDays(1), Operator = "lessThan", IgnoreCase = true } };
         if (!String.IsNullOrEmpty(Status))
-            Predicate.Add(new() { Field = "Status", value = (object)Status, Operator = "equal", IgnoreCase = true });
+            Predicate.Add(new() { Field = "Status", value = Status, Operator = "equal", IgnoreCase = true });
 
         ColumnPredicate = Syncfusion.Blazor.Data.WhereFilter.And(Predicate);
         SearchQuery = new Syncfusion.Blazor.Data.Query().Where(ColumnPredicate);
