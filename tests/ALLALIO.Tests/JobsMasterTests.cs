@@ -137,10 +137,7 @@ public class JobsMasterTests : LocalAppTest
     [Fact]
     public async Task Adjust_Stock_on_a_product_sets_the_batchs_stock_lists_the_adjustment_and_deleting_it_restores_the_stock()
     {
-        await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
-        await Save("adjustmentReason", "AR1", new AdjustmentReason { Id = "AR1", Reason = "Count" }.ToJson());
-        var dialogs = _ctx.Render<SfDialogProvider>();
-        var page = _ctx.Render<ProductForm>(ps => ps.Add(p => p.Code, "P01"));
+        var (page, dialogs) = await OpenPearWithBatchB7();
         await AdjustStock(page, dialogs, "B7", 5);
 
         page.WaitForAssertion(() => Assert.Equal(15, (int)Docs("inventory").Result.Single()["qty"]!), Wait);
@@ -158,14 +155,20 @@ public class JobsMasterTests : LocalAppTest
     [Fact]
     public async Task Two_adjustments_of_one_batch_in_one_visit_add_up_on_its_stock()
     {
-        await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
-        await Save("adjustmentReason", "AR1", new AdjustmentReason { Id = "AR1", Reason = "Count" }.ToJson());
-        var dialogs = _ctx.Render<SfDialogProvider>();
-        var page = _ctx.Render<ProductForm>(ps => ps.Add(p => p.Code, "P01"));
+        var (page, dialogs) = await OpenPearWithBatchB7();
         await AdjustStock(page, dialogs, "B7", 5);
         page.WaitForAssertion(() => Assert.Equal(15, (int)Docs("inventory").Result.Single()["qty"]!), Wait);
         await AdjustStock(page, dialogs, "B7", -2);
         page.WaitForAssertion(() => Assert.Equal(13, (int)Docs("inventory").Result.Single()["qty"]!), Wait);
+    }
+
+    /// <summary>Pear's product form, with 10 in batch B7 and the adjustment reason Count on file.</summary>
+    private async Task<(IRenderedComponent<ProductForm>, IRenderedComponent<SfDialogProvider>)> OpenPearWithBatchB7()
+    {
+        await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
+        await Save("adjustmentReason", "AR1", new AdjustmentReason { Id = "AR1", Reason = "Count" }.ToJson());
+        var dialogs = _ctx.Render<SfDialogProvider>();
+        return (_ctx.Render<ProductForm>(ps => ps.Add(p => p.Code, "P01")), dialogs);
     }
 
     /// <summary>Adjust Stock on the product form: the batch, the quantity adjusted and the reason Count, then Submit and the confirmation.</summary>
