@@ -103,33 +103,59 @@ public class JobsSellingTests : LocalAppTest
     }
 
     [Fact]
-    public async Task A_return_approved_then_received_puts_the_quantity_back_in_stock()
+    public async Task A_return_made_approved_then_received_puts_each_lines_quantity_back_in_its_batch()
     {
+        // Lemon's brand is missing, so the product query leaves it out; its line still takes part.
+        await Save("product", "P02", new Product { Code = "P02", Name = "Lemon", BrandId = "B9", CategoryId = "K1", SizeId = "S25", UomId = "U1", Price = 50, Status = "Active" }.ToJson());
         await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
-        await Save("order", "L1", new Order { Id = "L1", OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = "P01", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 5, QtyDelivered = 5, Total = 500, Status = "Confirmed" }.ToJson());
-        // As ReturnComponent's New Return saves it.
-        await Save("Return", "R1", new Return { Id = "R1", RMANo = "RET1", ReturnDate = DateTimeOffset.Now, OrderNo = "O1", OrderId = "L1", BatchNo = "B7", QtyReturn = 2, Reason = "Damaged", Status = "Pending Approval", ReceiveStatus = "Not Received", EmployeeNo = "E1" }.ToJson());
+        foreach (var (id, product) in new[] { ("L1", "P01"), ("L2", "P02") })
+            await Save("order", id, new Order { Id = id, OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = product, CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 5, QtyDelivered = 5, Total = 500, Status = "Confirmed" }.ToJson());
         var dialogs = _ctx.Render<SfDialogProvider>();
         var rc = _ctx.Render<ReturnComponent>();
         rc.Instance.OrderNo = "O1";
+        AngleSharp.Dom.IElement Row(bool pear) => rc.FindAll("tr.e-row").Single(r => r.TextContent.Contains("Pear") == pear);
 
-        await rc.InvokeAsync(() => rc.Instance.ViewReturn("RET1"));
+        // New Return: each line with its own batch (the first text box of the row) and quantity.
+        await rc.InvokeAsync(() => rc.Instance.AddReturn());
+        rc.WaitForAssertion(() => Assert.Equal(2, rc.FindAll("tr.e-row").Count), Wait);
+        foreach (var (pear, batch, qty) in new[] { (true, "B7", "2"), (false, "B8", "1") })
+        {
+            await rc.InvokeAsync(() => Row(pear).QuerySelectorAll("input")[0].Change(batch));
+            await rc.InvokeAsync(() => Row(pear).QuerySelectorAll("input")[1].Change(qty));
+        }
+        await rc.InvokeAsync(() => rc.FindAll("input[type=text].form-control")[1].Change("Damaged"));
+        await rc.InvokeAsync(() => rc.Find("form").Submit());
+        dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
+        rc.WaitForAssertion(() => Assert.Equal(2, Docs("Return").Result.Count), Wait);
+        var made = (await Docs("Return")).ToDictionary(r => (string)r["order"]!);
+        Assert.Equal(("B7", "B8"), ((string?)made["L1"]["batchNo"], (string?)made["L2"]["batchNo"]));
+        var rma = (string)made["L1"]["rmaNo"]!;
+
+        await rc.InvokeAsync(() => rc.Instance.ViewReturn(rma));
         await rc.InvokeAsync(() => rc.FindAll("a").Single(a => a.TextContent == "Approve").Click());
         dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
-        rc.WaitForAssertion(() => Assert.Equal("Approved", (string?)Docs("Return").Result.Single()["status"]), Wait);
+        rc.WaitForAssertion(() => Assert.All(Docs("Return").Result, r => Assert.Equal("Approved", (string?)r["status"])), Wait);
 
-        await rc.InvokeAsync(() => rc.Instance.ViewReturn("RET1"));
+        await rc.InvokeAsync(() => rc.Instance.ViewReturn(rma));
         rc.WaitForAssertion(() => Assert.Contains(rc.FindAll("a"), a => a.TextContent == "Receive"), Wait);
-        // QTY RECEIVED: the second number box of the row.
-        await rc.InvokeAsync(() => rc.FindAll("tr.e-row input")[2].Change("2"));
+        // QTY RECEIVED and REMARKS: the third and fourth boxes of the row.
+        foreach (var (pear, qty, remarks) in new[] { (true, "2", "Resealed"), (false, "1", "Torn") })
+        {
+            await rc.InvokeAsync(() => Row(pear).QuerySelectorAll("input")[2].Change(qty));
+            await rc.InvokeAsync(() => Row(pear).QuerySelectorAll("input")[3].Change(remarks));
+        }
         await rc.InvokeAsync(() => rc.FindAll("a").Single(a => a.TextContent == "Receive").Click());
         dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
 
-        rc.WaitForAssertion(() => Assert.Equal("Received", (string?)Docs("Return").Result.Single()["receiveStatus"]), Wait);
-        var ret = (await Docs("Return")).Single();
-        Assert.Equal(2, (int)ret["qtyRecieved"]!);
-        Assert.Equal(12, (int)(await Docs("inventory")).Single()["qty"]!);
-        Assert.Equal(2, (int)(await Docs("order")).Single()["qtyReturned"]!);
+        rc.WaitForAssertion(() => Assert.All(Docs("Return").Result, r => Assert.Equal("Received", (string?)r["receiveStatus"])), Wait);
+        var received = (await Docs("Return")).ToDictionary(r => (string)r["order"]!);
+        Assert.Equal((2, "Resealed"), ((int)received["L1"]["qtyRecieved"]!, (string?)received["L1"]["remarks"]));
+        Assert.Equal((1, "Torn"), ((int)received["L2"]["qtyRecieved"]!, (string?)received["L2"]["remarks"]));
+        var stock = (await Docs("inventory")).ToDictionary(i => (string)i["productCode"]!);
+        Assert.Equal((12, "B7"), ((int)stock["P01"]["qty"]!, (string?)stock["P01"]["batchNo"]));
+        // Batch B8 had no stock record: the one made for it carries its batch.
+        Assert.Equal((1, "B8"), ((int)stock["P02"]["qty"]!, (string?)stock["P02"]["batchNo"]));
+        Assert.All(await Docs("order"), o => Assert.Equal(o["id"]!.ToString() == "L1" ? 2 : 1, (int)o["qtyReturned"]!));
     }
     [Fact]
     public async Task A_second_package_of_the_month_gets_the_next_three_digit_slip_number()

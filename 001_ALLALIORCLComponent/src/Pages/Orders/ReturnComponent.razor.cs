@@ -162,7 +162,8 @@ public class ReturnComponent : PageBase, IDisposable
 			mode = "Edit";
 			// Inventory quantity is summed across all inventory documents for the product, and the
 			// results are grouped per product. The inner joins drop any product that lacks a
-			// brand, size, category or unit. For such a product the lookup below returns null.
+			// brand, size, category or unit. For such a product the lookup below falls back to a
+			// product holding only its code, and the missing names stay empty.
 			var sq = ReturnCollection.CreateQuery("select a.id,a.name,a.description,a.imageUrl,a.price,a.qty,sum(i.qty) as inventoryQty,a.qtyOnSelf,a.status,a.brand,a.category,a.size,a.unit,a.owner_id,a.createdDate,a.updatedDate,a.updatedBy,b.* as productBrand,c.* as productCategory,s.* as productSize,u.* as productUom from _.product a inner join _.productBrand b on a.brand=b.id inner join productSize s on a.size=s.id inner join productCategory c on a.category=c.id inner join uom u on a.unit=u.id left join _.inventory i on a.id=i.productCode group by a.id").Execute().AllResults();
 			var prods = sq?.ToCObjects<Product>().ToList();
 			var query = ReturnCollection.CreateQuery("select a.id,a.rmaNo,a.returnDate,a.`order`,a.orderNo,a.batchNo,o as orderData,a.reason,a.qtyReturn,a.qtyRecieved,a.remarks,a.status,a.receiveStatus,a.employee,e as employeeData,a.owner_id,a.createdDate,a.updatedBy,a.updatedDate from _.`Return` a left outer join _.`order` o on a.`order`=o.id left outer join _.employee e on a.employee=e.id where a.rmaNo=$rmaNo");
@@ -174,7 +175,7 @@ public class ReturnComponent : PageBase, IDisposable
             {
 				// Product is matched to the order line by code so that the view model can show the
 				// product's name, image, size and unit.
-				ret.Order.Product = prods.FirstOrDefault(p =>p.Code==ret.Order.ProductCode);
+				ret.Order.Product = prods.FirstOrDefault(p =>p.Code==ret.Order.ProductCode) ?? new Product { Code = ret.Order.ProductCode };
             }
 			ReturnVMs = new List<ReturnVM>();
 			ReturnVMs = rets.Select(s => new ReturnVM() {
@@ -196,11 +197,11 @@ public class ReturnComponent : PageBase, IDisposable
 						ImageUrl = s.Order.Product.ImageUrl,
 						Price = s.Order.Product.Price,
 						Discounts = s.Order.Product.Discounts,
-						Unit = s.Order.Product.UnitName,
-						Category = s.Order.Product.CategoryName,
-						Brand = s.Order.Product.BrandName,
+						Unit = s.Order.Product.Uom?.Unit,
+						Category = s.Order.Product.Category?.Name,
+						Brand = s.Order.Product.Brand?.BrandName,
 						Qty = s.Order.Product.Qty,
-						Size = s.Order.Product.SizeName
+						Size = s.Order.Product.Size?.Size
 					}
 				},
 				Status = s.Status,
@@ -247,10 +248,11 @@ public class ReturnComponent : PageBase, IDisposable
 			query2.Parameters.SetValue("orderNo", orderNo);
 			var rts = query2.Execute().AllResults().Count>0 ? query2.Execute().AllResults()?.ToCObjects<Return>().ToList() : new List<Return>();
 			
-			// Lines whose product was dropped by the product query keep a null Product.
+			// Lines whose product was dropped by the product query keep the product joined to the
+			// order, without its brand, size, category or unit names.
 			foreach (var ord in ords)
 			{
-				ord.Product = prods.FirstOrDefault(p => p.Code == ord.ProductCode);
+				ord.Product = prods.FirstOrDefault(p => p.Code == ord.ProductCode) ?? ord.Product;
 			}
 
 			var rt = ords.Select(x => new OrderVM()
@@ -265,11 +267,11 @@ public class ReturnComponent : PageBase, IDisposable
 					ImageUrl = x.Product.ImageUrl,
 					Price = x.Product.Price,
 					Discounts = x.Product.Discounts,
-					Unit = x.Product.UnitName,
-					Category = x.Product.CategoryName,
-					Brand = x.Product.BrandName,
+					Unit = x.Product.Uom?.Unit,
+					Category = x.Product.Category?.Name,
+					Brand = x.Product.Brand?.BrandName,
 					Qty = x.Product.Qty,
-					Size = x.Product.SizeName
+					Size = x.Product.Size?.Size
 				},
 				Discount = x.Discount,
 				Price = x.Price,
@@ -303,9 +305,9 @@ public class ReturnComponent : PageBase, IDisposable
 				Status = "Pending Approval",
 				ReceiveStatus = "Not Received"
 			}).ToList();
-			// model holds the header fields (date, RMA number, reason, batch, status) for the
-			// whole return. The per-row values stay in ReturnVMs. If the order has no delivered
-			// lines, model becomes null.
+			// model holds the header fields (date, RMA number, reason, status) for the whole
+			// return. The per-row values (batch, quantities, remarks) stay in ReturnVMs. If the
+			// order has no delivered lines, model becomes null.
 			model = ReturnVMs.FirstOrDefault();
 			StateHasChanged();
 		}
@@ -319,11 +321,11 @@ public class ReturnComponent : PageBase, IDisposable
 	{
 		try
 		{
-			// The number is "RET" followed by two-digit year, month and day and then the
-			// milliseconds part of the current time, so it is always 12 characters long. For
-			// example, a call at 14:05:09.042 gives "RET" plus six date digits plus "042". The
-			// hour, minute and second are not part of the number.
-			return $"RET{DateTime.Now:yyMMddfff}";
+			// The number is "RET" followed by two-digit year, month, day, hour, minute and
+			// second and then the milliseconds, so it is always 18 characters long. For
+			// example, a call at 14:05:09.042 gives "RET" plus six date digits plus
+			// "140509042".
+			return $"RET{DateTime.Now:yyMMddHHmmssfff}";
 		}
 		catch(Exception)
         {
@@ -345,9 +347,9 @@ public class ReturnComponent : PageBase, IDisposable
 				await OnIndicator("kt_return_submit");
 				foreach (var item in ReturnVMs)
 				{					
-					// Per-line values (order id and quantity returned) come from item. Everything
-					// else comes from model, so all lines of one return share the same date, RMA
-					// number, batch, reason and status. A new Guid is used as the document id on
+					// Per-line values (order id, batch and quantity returned) come from item.
+					// Everything else comes from model, so all lines of one return share the same
+					// date, RMA number, reason and status. A new Guid is used as the document id on
 					// every save.
 					var ret = new Return()
 					{
@@ -356,7 +358,7 @@ public class ReturnComponent : PageBase, IDisposable
 						RMANo = model.RMANo,
 						OrderNo = model.OrderNo,
 						OrderId = item.Order.Id,
-						BatchNo = model.BatchNo,
+						BatchNo = item.BatchNo,
 						QtyReturn = item.QtyReturn,
 						Status = model.Status,
 						CreatedBy = CurrentUserProfile.id,
@@ -483,6 +485,7 @@ public class ReturnComponent : PageBase, IDisposable
 						AdjustmentDate = DateTimeOffset.Now,
 						RefNo = $"R{DateTime.Now:yyMMddHHmmssfff}",
 						ProductCode = item.Order.Product.Code,
+						BatchNo = item.BatchNo,
 						Reason = "Return Order",
 						Description = string.Empty,
 						QtyAvailable = qtyInInv ?? 0,
@@ -507,8 +510,8 @@ public class ReturnComponent : PageBase, IDisposable
 					else if (status.Equals("received", StringComparison.CurrentCultureIgnoreCase))
 					{
 						curRet.SetString("receiveStatus", status);
-						curRet.SetInt("qtyRecieved", model.QtyReceived);
-						curRet.SetString("remarks", model.Remarks);
+						curRet.SetInt("qtyRecieved", item.QtyReceived);
+						curRet.SetString("remarks", item.Remarks);
 						ReturnCollection.Save(curRet);
 						var order = OrderCollection.GetDocument(item.Order.Id).ToMutable();
 						// The order's qtyReturned is set to this line's return quantity. It
