@@ -158,18 +158,79 @@ public class JobsSellingTests : LocalAppTest
         Assert.All(await Docs("order"), o => Assert.Equal(o["id"]!.ToString() == "L1" ? 2 : 1, (int)o["qtyReturned"]!));
     }
     [Fact]
-    public async Task A_second_package_of_the_month_gets_the_next_three_digit_slip_number()
+    public async Task A_new_package_of_the_month_gets_the_number_after_its_highest_slip()
     {
         var prefix = $"PKG{DateTime.Now:yyMM}";
         await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
         await Save("order", "L1", new Order { Id = "L1", OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = "P01", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 5, Total = 500, Status = "Confirmed" }.ToJson());
-        // As PackageComponent saves the month's first slip.
-        await Save("package", "K1", new Package { Id = "K1", PackageSlipNo = prefix + "001", PackageDate = DateTimeOffset.Now, PackageProductCode = "P01", OrderNo = "O1", OrderId = "L1", BatchNo = "B7", Qty = 2, Status = "Not Shipped", CustomerNo = "C1" }.ToJson());
+        // As PackageComponent saves the month's slips; the database returns the second one first.
+        foreach (var (id, slip) in new[] { ("K1", "002"), ("K2", "001") })
+            await Save("package", id, new Package { Id = id, PackageSlipNo = prefix + slip, PackageDate = DateTimeOffset.Now, PackageProductCode = "P01", OrderNo = "O1", OrderId = "L1", BatchNo = "B7", Qty = 1, Status = "Not Shipped", CustomerNo = "C1" }.ToJson());
         var pc = _ctx.Render<PackageComponent>();
         pc.Instance.OrderNo = "O1";
 
         await pc.InvokeAsync(() => pc.Instance.AddPackage());
 
-        pc.WaitForAssertion(() => Assert.Equal(prefix + "002", pc.Find("#kt_modal_package input[readonly]").GetAttribute("value")), Wait);
+        pc.WaitForAssertion(() => Assert.Equal(prefix + "003", pc.Find("#kt_modal_package input[readonly]").GetAttribute("value")), Wait);
+    }
+
+    [Fact]
+    public async Task A_package_refused_for_short_stock_then_corrected_takes_each_batchs_quantity_once()
+    {
+        // Lemon's brand is missing, as in the return test.
+        await Save("product", "P02", new Product { Code = "P02", Name = "Lemon", BrandId = "B9", CategoryId = "K1", SizeId = "S25", UomId = "U1", Price = 50, Status = "Active" }.ToJson());
+        await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
+        await Save("inventory", "I2", new Inventory { Id = "I2", ProductCode = "P02", BatchNo = "B8", Qty = 2 }.ToJson());
+        foreach (var (id, product) in new[] { ("L1", "P01"), ("L2", "P02") })
+            await Save("order", id, new Order { Id = id, OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = product, CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 5, Total = 500, Status = "Confirmed" }.ToJson());
+        var dialogs = _ctx.Render<SfDialogProvider>();
+        var pc = _ctx.Render<PackageComponent>();
+        pc.Instance.OrderNo = "O1";
+        await pc.InvokeAsync(() => pc.Instance.AddPackage());
+        pc.WaitForAssertion(() => Assert.Equal(2, pc.FindAll("tr.e-row").Count), Wait);
+        Task Pack(string product, string qty) => pc.InvokeAsync(() => pc.FindAll("tr.e-row").Single(r => r.TextContent.Contains(product)).QuerySelector("input")!.Change(qty));
+
+        // Pear's 3 are taken from its batch before Lemon's 5 are found short; nothing is saved.
+        await Pack("Pear", "3");
+        await Pack("Lemon", "5");
+        await pc.InvokeAsync(() => pc.Find("form").Submit());
+        dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
+        dialogs.WaitForAssertion(() => Assert.Contains("Insufficient stock for product P02", dialogs.Markup), Wait);
+        await dialogs.InvokeAsync(() => dialogs.Find(".sf-ok").Click());
+        Assert.Empty(await Docs("package"));
+
+        await Pack("Lemon", "2");
+        await pc.InvokeAsync(() => pc.Find("form").Submit());
+        dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
+        pc.WaitForAssertion(() => Assert.Equal(2, Docs("package").Result.Count), Wait);
+        var stock = (await Docs("inventory")).ToDictionary(i => (string)i["id"]!, i => (int)i["qty"]!);
+        Assert.Equal((7, 0), (stock["I1"], stock["I2"]));
+    }
+
+    [Fact]
+    public async Task Deleting_a_shipment_frees_the_packages_of_all_its_slips_and_a_declined_package_delete_changes_nothing()
+    {
+        var prefix = $"PKG{DateTime.Now:yyMM}";
+        await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
+        await Save("order", "L1", new Order { Id = "L1", OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = "P01", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 5, Total = 500, Status = "Confirmed" }.ToJson());
+        foreach (var (id, slip) in new[] { ("K1", "001"), ("K2", "002") })
+            await Save("package", id, new Package { Id = id, PackageSlipNo = prefix + slip, PackageDate = DateTimeOffset.Now, PackageProductCode = "P01", OrderNo = "O1", OrderId = "L1", BatchNo = "B7", Qty = 1, Status = "Shipped", CustomerNo = "C1" }.ToJson());
+        await Save("shipment", "SHP1", new Shipment { ShipmentNo = "SHP1", ShipmentDate = DateTimeOffset.Now, PackageIds = new List<string> { "K1", "K2" }, OrderNo = "O1", CustomerNo = "C1", Status = "Shipped" }.ToJson());
+        var dialogs = _ctx.Render<SfDialogProvider>();
+        var pc = _ctx.Render<PackageComponent>();
+        pc.Instance.OrderNo = "O1";
+        await pc.InvokeAsync(() => pc.Instance.ViewPackage(prefix + "001"));
+        int Deleted() => _ctx.JSInterop.Invocations.Count(i => i.Identifier == "pageBase.showToast" && i.Arguments.Contains("Record Deleted"));
+
+        await pc.InvokeAsync(() => pc.FindAll("a").Single(a => a.TextContent == "Delete Shipment").Click());
+        dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
+        pc.WaitForAssertion(() => Assert.All(Docs("package").Result, k => Assert.Equal("Not Shipped", (string?)k["status"])), Wait);
+        Assert.Equal(1, Deleted());
+
+        await pc.InvokeAsync(() => pc.FindAll("a").Single(a => a.TextContent == "Delete Package").Click());
+        dialogs.WaitForAssertion(() => dialogs.Find(".sf-cancel").Click(), Wait);
+        dialogs.WaitForAssertion(() => Assert.Empty(dialogs.FindAll(".sf-cancel")), Wait);
+        Assert.Equal(2, (await Docs("package")).Count);
+        Assert.Equal(1, Deleted());
     }
 }

@@ -46,8 +46,8 @@ namespace ALLALIO.RCLComponent.Pages.Orders
         Collection InventoryCollection { get; set; }
         /// <summary>
         /// Opens the collections and starts replication, then loads confirmed orders, company
-        /// profile and all inventory for a new package. Inventory is loaded once here and is not
-        /// refreshed before submit.
+        /// profile and all inventory for a new package. Inventory is loaded here and read again
+        /// only when a submit is refused for short stock.
         /// </summary>
         public async Task AddPackage()
         {
@@ -70,7 +70,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
 
 
             var query2 = PackageCollection.CreateQuery("select * from _.companyProfile");
-            CompanyProfile = query2.Execute().AllResults()?.ToCObjects<CompanyProfile>()?.FirstOrDefault();
+            CompanyProfile = query2.Execute().AllResults()?.ToCObjects<CompanyProfile>("companyProfile")?.FirstOrDefault();
 
             OrderNos = orders.Select(x => x.OrderNo).Distinct().ToList();
 
@@ -168,9 +168,9 @@ namespace ALLALIO.RCLComponent.Pages.Orders
 
 				foreach (Package item in packages)
 				{
-					// Product and market are joined in memory by code and id. A missing product
-					// leaves Order.Product null, and the view-model projection below then throws.
-					item.Order.Product = productList.FirstOrDefault(x => x.Code == item.Order.ProductCode);
+					// Product and market are joined in memory by code and id. A product the product
+					// query leaves out (no brand, size, category or unit) keeps only its code.
+					item.Order.Product = productList.FirstOrDefault(x => x.Code == item.Order.ProductCode) ?? new Product { Code = item.Order.ProductCode };
 					item.Order.Market = marketList.FirstOrDefault(x => x.Id == item.Order.MarketNo);
 				}
 
@@ -199,11 +199,11 @@ namespace ALLALIO.RCLComponent.Pages.Orders
 							ImageUrl = s.Order.Product.ImageUrl,
 							Price = s.Order.Product.Price,
 							Discounts = s.Order.Product.Discounts,
-							Unit = s.Order.Product.UnitName,
-							Category = s.Order.Product.CategoryName,
-							Brand = s.Order.Product.BrandName,
+							Unit = s.Order.Product.Uom?.Unit,
+							Category = s.Order.Product.Category?.Name,
+							Brand = s.Order.Product.Brand?.BrandName,
 							Qty = s.Order.Product.Qty,
-							Size = s.Order.Product.SizeName
+							Size = s.Order.Product.Size?.Size
 						}
 					},
 					Status = s.Status,
@@ -268,7 +268,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
 
                 foreach (Order item in orders)
                 {
-                    item.Product = productList.FirstOrDefault(x => x.Code == item.ProductCode);
+                    item.Product = productList.FirstOrDefault(x => x.Code == item.ProductCode) ?? item.Product;
                 }
 
                 var orderList = orders.Select(x => new OrderVM
@@ -284,11 +284,11 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                         ImageUrl = x.Product.ImageUrl,
                         Price = x.Product.Price,
                         Discounts = x.Product.Discounts,
-                        Unit = x.Product.UnitName,
-                        Category = x.Product.CategoryName,
-                        Brand = x.Product.BrandName,
+                        Unit = x.Product.Uom?.Unit,
+                        Category = x.Product.Category?.Name,
+                        Brand = x.Product.Brand?.BrandName,
                         Qty = x.Product.Qty,
-                        Size = x.Product.SizeName
+                        Size = x.Product.Size?.Size
                     },
                     Discount = x.Discount,
                     Price = x.Price,
@@ -356,9 +356,9 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                 var query = PackageCollection.CreateQuery("select a.id,a.packageSlipNo,a.batchNo,a.packageDate,a.orderNo,a.`order`,o as orderData,a.customer,c as customerData,a.qty,a.status,a.remarks,a.owner_id,a.createdDate,a.updatedDate from _.package a left outer join _.`order` o on a.`order`=o.id left outer join _.customer c on a.customer=c.id");
                 List<Package> packages = query.Execute().AllResults()?.ToCObjects<Package>()?.ToList() ?? new List<Package>();
 
-                // The last row returned stands in for the newest slip. The query has no ORDER BY,
-                // so this relies on the order in which the database happens to return rows.
-                var packageLast = packages.LastOrDefault();
+                // The highest slip number stands in for the newest slip, whatever order the
+                // database returns the rows in.
+                var packageLast = packages.OrderBy(x => x.PackageSlipNo, StringComparer.Ordinal).LastOrDefault();
 
                 if (packageLast != null)
                 {
@@ -439,9 +439,11 @@ namespace ALLALIO.RCLComponent.Pages.Orders
 
                         // The whole submit stops on the first product that is short of stock.
                         // Packages already built in memory for earlier rows are not saved, because
-                        // saving only starts after this loop.
+                        // saving only starts after this loop, so the batches are read back to drop
+                        // the quantities already taken from them.
                         if (availableQty < qty)
                         {
+                            Inventories = InventoryCollection.CreateQuery(@"select * from _.inventory").Execute().AllResults()?.ToCObjects<Inventory>("inventory")?.ToList() ?? new List<Inventory>();
                             await Alert(ToastLevel.Warning, $"Insufficient stock for product {product}. Available quantity: {availableQty}, requested quantity: {qty}.", "btn btn-warning");
                             await OffIndicator("kt_package_submit");
                             return;
@@ -610,7 +612,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
             try
             {
                 // The confirmation dialog is shown before the query runs. The success toast,
-                // callback and modal close below still run when the user declines.
+                // callback and modal close run only when the user confirms.
                 var confirm = await ConfirmDeleteDialog(slipNo ?? "");
 
                 var query = PackageCollection.CreateQuery("select a.id,a.packageSlipNo,a.batchNo,a.packageDate,a.orderNo,a.`order`,o as orderData,a.customer,c as customerData,a.qty,a.status,a.remarks,a.owner_id,a.createdDate,a.updatedDate from _.package a left outer join _.`order` o on a.`order`=o.id left outer join _.customer c on a.customer=c.id where a.packageSlipNo=$slipNo");
@@ -692,11 +694,11 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                             InventoryCollection.Save(madeInvDoc);
                         }
                     }
+                    packages = null;
+                    await ShowToast(ToastLevel.Success, "Success", "Record Deleted");
+                    await OnSubmitSuccessful.InvokeAsync(true);
+                    await CloseModal("kt_modal_package");
                 }
-                packages = null;
-                await ShowToast(ToastLevel.Success, "Success", "Record Deleted");
-                await OnSubmitSuccessful.InvokeAsync(true);
-                await CloseModal("kt_modal_package");
             }
             catch (Exception)
             {
@@ -858,19 +860,19 @@ namespace ALLALIO.RCLComponent.Pages.Orders
         {
             try
             {
-                // Uses the packages attached to the shipment in LoadPackages, which are only the
-                // packages of the slip currently loaded.
+                // Uses the package ids stored on the shipment, so the packages of every slip it
+                // holds go back to "Not Shipped".
                 var confirm = await ConfirmDeleteDialog((shipment).ShipmentNo ?? "");
 
-                var packages = shipment.Packages;
+                var packages = shipment.PackageIds;
 
                 if (confirm)
                 {
                     var shipmentDoc = ShipmentCollection.GetDocument(shipment.ShipmentNo);
                     ShipmentCollection.Delete(shipmentDoc);
-                    foreach (Package item in packages)
+                    foreach (string id in packages)
                     {
-                        var packageDoc = PackageCollection.GetDocument(item.Id).ToMutable();
+                        var packageDoc = PackageCollection.GetDocument(id).ToMutable();
                         packageDoc.SetString("status", "Not Shipped");
                         PackageCollection.Save(packageDoc);
                     }
