@@ -199,16 +199,26 @@ public class JobsReportsTests : LocalAppTest
     [Fact]
     public async Task Stock_history_opens_on_this_years_adjustments_by_month()
     {
-        // Stock as ProductForm's Adjust Stock writes it: an inventory document per batch and a Manual adjustment.
+        // Stock as ProductForm's Adjust Stock writes it: an inventory document per batch and a Manual adjustment;
+        // 30 received on 15 Feb, 15 more on 2 Apr (an earlier day of the month).
         await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "BT1", Qty = 45 }.ToJson());
-        foreach (var (id, month) in new[] { ("A1", 2), ("A2", 4) })
-            await Save("inventoryAdjustment", id, new InventoryAdjustment { Id = id, RefNo = "R" + id, AdjustmentDate = new DateTimeOffset(new DateTime(Year, month, 1)), Reason = "Received",
-                ProductCode = "P01", BatchNo = "BT1", QtyAdjusted = 45, NewQty = 45, ReferenceNumber = id, Status = "Adjusted", AdjustmentType = "Manual" }.ToJson());
+        foreach (var (id, month, day, available, adjusted) in new[] { ("A1", 2, 15, 0, 30), ("A2", 4, 2, 30, 15) })
+            await Save("inventoryAdjustment", id, new InventoryAdjustment { Id = id, RefNo = "R" + id, AdjustmentDate = new DateTimeOffset(new DateTime(Year, month, day)), Reason = "Received",
+                ProductCode = "P01", BatchNo = "BT1", QtyAvailable = available, QtyAdjusted = adjusted, NewQty = available + adjusted, ReferenceNumber = id, Status = "Adjusted", AdjustmentType = "Manual" }.ToJson());
 
         var page = _ctx.Render<ALLALIO.RCLComponent.Pages.Reports.Stock.StockReportHistory>();
+        void AssertMonths()
+        {
+            Assert.Equal(new[] { "", "Apr", "Feb", "Mar", "Grand Total" },
+                page.FindAll("table.e-pivot-table thead tr").First().QuerySelectorAll("th").Select(th => th.TextContent));
+            // A month with an adjustment shows its new quantity; March, without one, the current stock.
+            Assert.Equal(new[] { "45", "30", "45", "120" }, Row(page, "Pear"));
+        }
+        page.WaitForAssertion(AssertMonths, TimeSpan.FromSeconds(10));
 
-        page.WaitForAssertion(() => Assert.Equal(new[] { "", "Apr", "Feb", "Mar", "Grand Total" },
-            page.FindAll("table.e-pivot-table thead tr").First().QuerySelectorAll("th").Select(th => th.TextContent)), TimeSpan.FromSeconds(10));
-        Assert.Equal(new[] { "45", "45", "45", "135" }, Row(page, "Pear"));
+        // Clearing the period and refreshing keeps this year's report.
+        await page.InvokeAsync(() => page.Find(".sf-datepicker .sf-clear").Click());
+        await page.InvokeAsync(() => page.FindAll("button").Single(b => b.TextContent.Contains("Refresh")).Click());
+        AssertMonths();
     }
 }

@@ -148,13 +148,13 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Stock
             var inventoryDateList = inventories.Select(o => (DateTimeOffset)o.AdjustmentDate).ToList();
             var beginMonth = inventoryDateList.Min();
             var endMonth = inventoryDateList.Max();
-            // This produces one date per month from beginMonth while it stays on or before
-            // endMonth. With adjustments on 15 Mar and 2 Jun it yields 15 Mar, 15 Apr and 15 May.
-            // 15 Jun is later than 2 Jun, so June is left out. int.MaxValue only serves as an open
-            // upper bound, and TakeWhile stops the sequence.
+            // This produces one date per month from beginMonth while its month is on or before
+            // endMonth's. With adjustments on 15 Mar and 2 Jun it yields 15 Mar, 15 Apr, 15 May and
+            // 15 Jun, so June is shown although 15 Jun is later than 2 Jun. int.MaxValue only serves
+            // as an open upper bound, and TakeWhile stops the sequence.
             Enumerable.Range(0, int.MaxValue)
                 .Select(offset => beginMonth.AddMonths(offset))
-                .TakeWhile(d => d <= endMonth)
+                .TakeWhile(d => d.Year == endMonth.Year && d.Month <= endMonth.Month)
                 .ToList()
                 .ForEach(x =>
                 {
@@ -182,7 +182,7 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Stock
                             ProductName = s.Name,
                             Size = s.Size,
                             Unit = s.Unit,
-                            Qty = s.Qty
+                            Qty = s.NewQty
                         }).ToList();
 
                     PivotStocks.AddRange(result);
@@ -499,9 +499,10 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Stock
             builder.AddComponentParameter(39, "Start", CalendarView.Decade);
             builder.AddComponentParameter(40, "Depth", CalendarView.Decade);
             // The picker uses decade view with a yyyy format, so only the year is chosen.
-            // GetReport and the exports read nothing but DateValue.Year.
+            // GetReport and the exports read nothing but DateValue.Year. Clearing the picker keeps
+            // the last year, so DateValue never becomes null.
             builder.AddComponentParameter(41, "Value", DateValue);
-            builder.AddComponentParameter(42, "ValueChanged", EventCallback.Factory.Create<DateTime?>(this, value => DateValue = value));
+            builder.AddComponentParameter(42, "ValueChanged", EventCallback.Factory.Create<DateTime?>(this, value => DateValue = value ?? DateValue));
             builder.AddComponentParameter(43, "ValueExpression", (Expression<Func<DateTime?>>)(() => DateValue));
             builder.CloseComponent();
             builder.CloseElement();
