@@ -194,6 +194,11 @@ public class JobsReportsTests : LocalAppTest
 
         // The members list opens on the default field, Customer.
         await ExcludeThenInclude(page, "Adom Stores", new[] { "Kumasi Traders", "Grand Total" }, new[] { "Adom Stores", "Grand Total" });
+
+        // A cleared date range leaves no orders in the period.
+        await page.InvokeAsync(() => page.Find(".sf-daterange .sf-clear").Click());
+        await page.InvokeAsync(() => page.FindAll("button").Single(b => b.TextContent.Contains("Refresh")).Click());
+        Assert.Equal(new[] { "Grand Total" }, RowHeaders(page));
     }
 
     [Fact]

@@ -655,9 +655,8 @@ namespace ALLALIO.RCLComponent.Pages.Reports.Sales
 				pivot.CloseComponent();
 
 				pivot.OpenComponent<PivotChartSettings>(242);
-				// Value is read from both dates, so this title needs StartValue and EndValue set
-				// whenever the page renders.
-				pivot.AddComponentParameter(243, "Title", $"Sales Analysis By Customer ({StartValue.Value.ToString("dd/MM/yyyy")} - {EndValue.Value.ToString("dd/MM/yyyy")})");
+				// A null bound prints as empty inside the parentheses.
+				pivot.AddComponentParameter(243, "Title", $"Sales Analysis By Customer ({StartValue?.ToString("dd/MM/yyyy")} - {EndValue?.ToString("dd/MM/yyyy")})");
 				pivot.AddAttribute(244, "ChildContent", (RenderFragment)(chart =>
 				{
 					chart.OpenComponent<PivotChartSeries>(245);
