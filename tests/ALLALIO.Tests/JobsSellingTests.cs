@@ -233,4 +233,23 @@ public class JobsSellingTests : LocalAppTest
         Assert.Equal(2, (await Docs("package")).Count);
         Assert.Equal(1, Deleted());
     }
+
+    [Fact]
+    public async Task A_shipment_opened_from_its_slip_saves_a_changed_carrier()
+    {
+        await Save("order", "L1", new Order { Id = "L1", OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = "P01", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 5, Total = 500, Status = "Confirmed" }.ToJson());
+        await Save("package", "K1", new Package { Id = "K1", PackageSlipNo = "PKG2601001", PackageDate = DateTimeOffset.Now, PackageProductCode = "P01", OrderNo = "O1", OrderId = "L1", BatchNo = "B7", Qty = 1, Status = "Shipped", CustomerNo = "C1" }.ToJson());
+        await Save("shipment", "SHP1", new Shipment { ShipmentNo = "SHP1", ShipmentDate = DateTimeOffset.Now, PackageIds = new List<string> { "K1" }, OrderNo = "O1", CustomerNo = "C1", Carrier = "Bus", Status = "Shipped" }.ToJson());
+        var dialogs = _ctx.Render<SfDialogProvider>();
+        var sc = _ctx.Render<ShipmentComponent>();
+        sc.Instance.OrderNo = "O1";
+
+        await sc.InvokeAsync(() => sc.Instance.ViewShipment("SHP1"));
+        await sc.InvokeAsync(() => sc.FindAll("input").Single(i => i.GetAttribute("value") == "Bus").Change("Courier"));
+        await sc.InvokeAsync(() => sc.Find("form").Submit());
+        dialogs.WaitForAssertion(() => dialogs.Find(".sf-ok").Click(), Wait);
+
+        sc.WaitForAssertion(() => Assert.Equal("Courier", (string?)Docs("shipment").Result.Single()["carrier"]), Wait);
+        Assert.Equal(new[] { "K1" }, Docs("shipment").Result.Single()["packages"]!.AsArray().Select(k => (string?)k));
+    }
 }

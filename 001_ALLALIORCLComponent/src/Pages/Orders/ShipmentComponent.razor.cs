@@ -75,11 +75,12 @@ namespace ALLALIO.RCLComponent.Pages.Orders
         }
         public async Task ViewShipment(string shipmentNo)
         {
-            // Only the shipment collection is replicated here. OnValueChange skips package loading
-            // in Edit mode, so PackageCollection is not touched before saving.
+            // OnValueChange skips package loading in Edit mode; the package collection is still
+            // opened, because saving marks the selected packages in it.
             Database = await Task.Run(() => CouchbaseService.GetDatabase());
             ShipmentCollection = await Task.Run(() => CouchbaseService.GetCollection(collectionName));
-            await Task.Run(() => CouchbaseService.StartReplication(new List<Collection> { ShipmentCollection }));
+            PackageCollection = await Task.Run(() => CouchbaseService.GetCollection("package"));
+            await Task.Run(() => CouchbaseService.StartReplication(new List<Collection> { ShipmentCollection, PackageCollection }));
 
             var query = ShipmentCollection
 			.CreateQuery("select o.id,o.orderNo,o.orderDate,o.product,o.customer,o.salesRep,o.market,o.price,o.qty,o.qtyDelivered,o.discount,o.discountApplied,o.total,o.status,o.Remarks,o.owner_id,o.createdDate,o.updatedBy,o.updatedDate,o.saleType,o.itemStatus,o.paymentStatus,o.approvalStatus,o.shipmentStatus,o.qtyReturned,p as productData,c as customerData,e as salesRepData,m as marketData from _.`order` as o left outer join _.product p on o.product=p.id left outer join _.customer c on o.customer=c.id left outer join _.employee e on o.salesRep=e.id left outer join _.market m on o.market=m.id where o.orderNo=$orderNo");
