@@ -58,6 +58,14 @@ public sealed class SignInTests
         Assert.True(state.User.Identity!.IsAuthenticated);
         Assert.True(state.User.IsInRole("Admin"));
         await ctx.Services.GetRequiredService<IAuthenticationService>().Logout();
+
+        // The other sign-in page sends the administrator, whose profile has a name, home.
+        var login = ctx.Render<Login>();
+        await Act(login, "input[name=email]", e => e.Change(ServersFixture.AdminUserName));
+        await Act(login, "input[name=password]", e => e.Change(ServersFixture.AdminPassword));
+        await login.InvokeAsync(() => login.Find("form").Submit());
+        login.WaitForAssertion(() => Assert.Equal(nav.BaseUri, nav.Uri), Wait);
+        await ctx.Services.GetRequiredService<IAuthenticationService>().Logout();
     }
 
     [Fact]

@@ -193,7 +193,8 @@ namespace ALLALIO.RCLComponent.Pages
         }
         else
         {
-            CustomUserData userData = new CustomUserData();
+            // The profile the sign-in just stored; one without a name is sent to be completed.
+            CustomUserData userData = AccessTokenInfo.CustomData;
             if (userData != null && userData.Name == null)
             {
                 // forceLoad is false here, so the app routes in place and keeps its current state.
