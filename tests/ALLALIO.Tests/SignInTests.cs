@@ -7,6 +7,7 @@ using ALLALIO.RCLComponent.Data.Models;
 using ALLALIO.RCLComponent.Interfaces;
 using ALLALIO.RCLComponent.Pages;
 using ALLALIO.RCLComponent.Pages.Account;
+using ALLALIO.RCLComponent.Pages.Administration.GeneralSetupPages;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.DependencyInjection;
@@ -223,6 +224,29 @@ public sealed class SignInTests
         var auth = ctx.Services.GetRequiredService<IAuthenticationService>();
         var signedIn = await auth.Login(new CBUser { UserName = email, Password = "Second#2026" });
         Assert.True(signedIn.IsAuthSuccessful, signedIn.ErrorMessage);
+        await auth.Logout();
+    }
+
+    [Fact]
+    public async Task The_user_list_saves_the_roles_given_to_an_account_that_is_neither_employee_nor_customer()
+    {
+        await using var start = new StartApp();
+        var id = Guid.NewGuid().ToString("N");
+        await Server(start, async s => (await s.TenantCollection("_default", "customUserData"))
+            .UpsertAsync(id, new { id, Name = "Efua Boateng", Username = $"{id}@test.example", Roles = new[] { "User" }, IsActivated = true, type = "customUserData" }));
+        await using var ctx = NewContext(start);
+        var auth = ctx.Services.GetRequiredService<IAuthenticationService>();
+        Assert.True((await auth.Login(new CBUser { UserName = ServersFixture.AdminUserName, Password = ServersFixture.AdminPassword })).IsAuthSuccessful);
+        var page = ctx.Render<UserList>();
+
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll("tr.e-row"), r => r.TextContent.Contains("Efua Boateng")), Wait);
+        await Act(page, "tr.e-row", _ => page.FindAll("tr.e-row").Single(r => r.TextContent.Contains("Efua Boateng")).QuerySelector("button[title=Permissions]")!.Click());
+        await Act(page, "#kt_modal_update_role .sf-multiselect .sf-dd-value", e => e.Click());
+        await Act(page, "#kt_modal_update_role", _ => page.FindAll("#kt_modal_update_role li.sf-item").Single(li => li.TextContent.Trim() == "Manager").MouseDown());
+        await Act(page, "#kt_modal_update_role_form", e => e.Submit());
+
+        page.WaitForAssertion(() => Assert.Contains(ctx.JSInterop.Invocations, i => i.Identifier == "pageBase.closeModal"), Wait);
+        Assert.Equal(new[] { "User", "Manager" }, (await ctx.Services.GetRequiredService<IUserService>().GetCustomUserData("_default", id)).Roles);
         await auth.Logout();
     }
 }

@@ -217,7 +217,8 @@ public class UserList : PageBase
 
 	/// <summary>
 	/// The branch is chosen from the roles stored on UserData, not from the roles just picked in
-	/// the dialog. A role change only takes effect inside a matching branch.
+	/// the dialog. An account with neither the Employee nor the Customer role takes the picked
+	/// roles alone.
 	/// </summary>
 	private async Task OnValidSubmit()
 	{
@@ -294,6 +295,10 @@ public class UserList : PageBase
 			UserData.Roles = roles;
 			UserData.AppPermissions = appPerms;
 			UserData.CustomerNo = validate2.CustomerNo;
+		}
+		else
+		{
+			UserData.Roles = roles;
 		}
 
 		// The grid is reloaded only after a successful save, so it reflects what was stored.
