@@ -136,6 +136,11 @@ public class JobsReportsTests : LocalAppTest
         Assert.EndsWith("1,800.00", Row(page, "Adom Stores").Single());
         Assert.EndsWith("500.00", Row(page, "Kumasi Traders").Single());
         Assert.EndsWith("2,300.00", Row(page, "Grand Total").Single());
+
+        // A cleared date range leaves no payments in the period.
+        page.Find(".sf-daterange .sf-clear").Click();
+        page.FindAll("button").Single(b => b.TextContent.Contains("Refresh")).Click();
+        page.WaitForAssertion(() => Assert.Equal(new[] { "Grand Total" }, page.FindAll("table.e-pivot-table tbody th").Select(th => th.TextContent)), TimeSpan.FromSeconds(10));
     }
 
     [Fact]

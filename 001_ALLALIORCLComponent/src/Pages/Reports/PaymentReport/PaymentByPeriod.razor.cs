@@ -47,7 +47,7 @@ namespace ALLALIO.RCLComponent.Pages.Reports.PaymentReport
 
         protected override async Task OnInitializedAsync()
         {
-            // The presets; the date range, read by the filter and the chart title (`StartValue.Value`),
+            // The presets; the date range, read by the filter and the chart title,
             // is set where StartValue and EndValue are declared.
             InitPredifinedDateRange();
             
