@@ -235,6 +235,21 @@ public class JobsSellingTests : LocalAppTest
     }
 
     [Fact]
+    public async Task A_new_shipment_of_the_month_gets_the_number_after_its_highest()
+    {
+        var prefix = $"SHP{DateTime.Now:yyMM}";
+        await Save("order", "L1", new Order { Id = "L1", OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = "P01", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 5, Total = 500, Status = "Confirmed" }.ToJson());
+        foreach (var no in new[] { "001", "002" })
+            await Save("shipment", prefix + no, new Shipment { ShipmentNo = prefix + no, ShipmentDate = DateTimeOffset.Now, PackageIds = new List<string>(), OrderNo = "O1", CustomerNo = "C1", Status = "Shipped" }.ToJson());
+        var sc = _ctx.Render<ShipmentComponent>();
+        sc.Instance.OrderNo = "O1";
+
+        await sc.InvokeAsync(() => sc.Instance.AddShipment());
+
+        sc.WaitForAssertion(() => Assert.Contains(sc.FindAll("input"), i => i.GetAttribute("value") == prefix + "003"), Wait);
+    }
+
+    [Fact]
     public async Task A_shipment_opened_from_its_slip_saves_a_changed_carrier()
     {
         await Save("order", "L1", new Order { Id = "L1", OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = "P01", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 5, Total = 500, Status = "Confirmed" }.ToJson());

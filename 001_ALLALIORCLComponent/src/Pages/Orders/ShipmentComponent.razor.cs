@@ -208,7 +208,7 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                 // this the latest one. That holds because the fixed prefix and zero padding make
                 // string order match numeric order.
                 var shipmentQ = ShipmentCollection
-                   .CreateQuery("select a.id,a.shipmentDate,a.packages,a.orderNo,a.customer,c as customerData,a.carrier,a.remarks,a.status,a.sendNotification,a.owner_id,a.createdDate,a.updatedBy,a.updatedDate from _.shipment a left outer join _.customer c on a.customer=c.id order by a.shipmentNo desc limit 1");
+                   .CreateQuery("select a.id,a.shipmentDate,a.packages,a.orderNo,a.customer,c as customerData,a.carrier,a.remarks,a.status,a.sendNotification,a.owner_id,a.createdDate,a.updatedBy,a.updatedDate from _.shipment a left outer join _.customer c on a.customer=c.id order by a.id desc limit 1");
                 var shipmentQResult = shipmentQ.Execute().AllResults();
                 var shipment = shipmentQResult.Count > 0 ? shipmentQResult?.ToList()?.ToCObjects<Shipment>().FirstOrDefault() : null;
 
