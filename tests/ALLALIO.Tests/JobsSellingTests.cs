@@ -108,8 +108,9 @@ public class JobsSellingTests : LocalAppTest
         // Lemon's brand is missing, so the product query leaves it out; its line still takes part.
         await Save("product", "P02", new Product { Code = "P02", Name = "Lemon", BrandId = "B9", CategoryId = "K1", SizeId = "S25", UomId = "U1", Price = 50, Status = "Active" }.ToJson());
         await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
-        foreach (var (id, product) in new[] { ("L1", "P01"), ("L2", "P02") })
-            await Save("order", id, new Order { Id = id, OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = product, CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 5, QtyDelivered = 5, Total = 500, Status = "Confirmed" }.ToJson());
+        // One of Pear's units came back in an earlier return.
+        foreach (var (id, product, returned) in new[] { ("L1", "P01", 1), ("L2", "P02", 0) })
+            await Save("order", id, new Order { Id = id, OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = product, CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 5, QtyDelivered = 5, QtyReturned = returned, Total = 500, Status = "Confirmed" }.ToJson());
         var dialogs = _ctx.Render<SfDialogProvider>();
         var rc = _ctx.Render<ReturnComponent>();
         rc.Instance.OrderNo = "O1";
@@ -155,7 +156,7 @@ public class JobsSellingTests : LocalAppTest
         Assert.Equal((12, "B7"), ((int)stock["P01"]["qty"]!, (string?)stock["P01"]["batchNo"]));
         // Batch B8 had no stock record: the one made for it carries its batch.
         Assert.Equal((1, "B8"), ((int)stock["P02"]["qty"]!, (string?)stock["P02"]["batchNo"]));
-        Assert.All(await Docs("order"), o => Assert.Equal(o["id"]!.ToString() == "L1" ? 2 : 1, (int)o["qtyReturned"]!));
+        Assert.All(await Docs("order"), o => Assert.Equal(o["id"]!.ToString() == "L1" ? 3 : 1, (int)o["qtyReturned"]!));
     }
     [Fact]
     public async Task A_new_package_of_the_month_gets_the_number_after_its_highest_slip()

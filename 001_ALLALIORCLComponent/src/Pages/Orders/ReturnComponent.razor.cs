@@ -514,9 +514,9 @@ public class ReturnComponent : PageBase, IDisposable
 						curRet.SetString("remarks", item.Remarks);
 						ReturnCollection.Save(curRet);
 						var order = OrderCollection.GetDocument(item.Order.Id).ToMutable();
-						// The order's qtyReturned is set to this line's return quantity. It
-						// replaces any earlier value rather than adding to it.
-						order.SetInt("qtyReturned", item.QtyReturn);
+						// This line's return quantity is added to the order's qtyReturned, so
+						// earlier returns of the same line stay counted.
+						order.SetInt("qtyReturned", order.GetInt("qtyReturned") + item.QtyReturn);
 						OrderCollection.Save(order);
 						var jsInvAdj = newInvAdj.ToJson();
 						var doc = new MutableDocument(newInvAdj.Id, jsInvAdj);
