@@ -42,6 +42,18 @@ public class JobsSellingTests : LocalAppTest
         await Save("customer", "C1", new Customer { CustomerNo = "C1", CustomerName = "Adom Stores", CreditLimit = 100000 }.ToJson());
     }
 
+    // A line of Adom Stores' confirmed order O1: 5 ordered.
+    Task SaveLine(string id, string product, int delivered = 0, int returned = 0) =>
+        Save("order", id, new Order { Id = id, OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = product, CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1",
+            Price = 100, Qty = 5, QtyDelivered = delivered, QtyReturned = returned, Total = 500, Status = "Confirmed" }.ToJson());
+
+    // Packages of one unit of line L1 from batch B7, as PackageComponent saves them.
+    async Task SavePackages(string status, params (string Id, string Slip)[] packages)
+    {
+        foreach (var (id, slip) in packages)
+            await Save("package", id, new Package { Id = id, PackageSlipNo = slip, PackageDate = DateTimeOffset.Now, PackageProductCode = "P01", OrderNo = "O1", OrderId = "L1", BatchNo = "B7", Qty = 1, Status = status, CustomerNo = "C1" }.ToJson());
+    }
+
     [Fact]
     public async Task Checkout_from_the_cart_writes_a_Draft_order_line_and_clears_the_cart()
     {
@@ -109,8 +121,8 @@ public class JobsSellingTests : LocalAppTest
         await Save("product", "P02", new Product { Code = "P02", Name = "Lemon", BrandId = "B9", CategoryId = "K1", SizeId = "S25", UomId = "U1", Price = 50, Status = "Active" }.ToJson());
         await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
         // One of Pear's units came back in an earlier return.
-        foreach (var (id, product, returned) in new[] { ("L1", "P01", 1), ("L2", "P02", 0) })
-            await Save("order", id, new Order { Id = id, OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = product, CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 5, QtyDelivered = 5, QtyReturned = returned, Total = 500, Status = "Confirmed" }.ToJson());
+        await SaveLine("L1", "P01", delivered: 5, returned: 1);
+        await SaveLine("L2", "P02", delivered: 5);
         var dialogs = _ctx.Render<SfDialogProvider>();
         var rc = _ctx.Render<ReturnComponent>();
         rc.Instance.OrderNo = "O1";
@@ -158,15 +170,15 @@ public class JobsSellingTests : LocalAppTest
         Assert.Equal((1, "B8"), ((int)stock["P02"]["qty"]!, (string?)stock["P02"]["batchNo"]));
         Assert.All(await Docs("order"), o => Assert.Equal(o["id"]!.ToString() == "L1" ? 3 : 1, (int)o["qtyReturned"]!));
     }
+
     [Fact]
     public async Task A_new_package_of_the_month_gets_the_number_after_its_highest_slip()
     {
         var prefix = $"PKG{DateTime.Now:yyMM}";
         await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
-        await Save("order", "L1", new Order { Id = "L1", OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = "P01", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 5, Total = 500, Status = "Confirmed" }.ToJson());
-        // As PackageComponent saves the month's slips; the database returns the second one first.
-        foreach (var (id, slip) in new[] { ("K1", "002"), ("K2", "001") })
-            await Save("package", id, new Package { Id = id, PackageSlipNo = prefix + slip, PackageDate = DateTimeOffset.Now, PackageProductCode = "P01", OrderNo = "O1", OrderId = "L1", BatchNo = "B7", Qty = 1, Status = "Not Shipped", CustomerNo = "C1" }.ToJson());
+        await SaveLine("L1", "P01");
+        // The database returns the month's second slip first.
+        await SavePackages("Not Shipped", ("K1", prefix + "002"), ("K2", prefix + "001"));
         var pc = _ctx.Render<PackageComponent>();
         pc.Instance.OrderNo = "O1";
 
@@ -182,8 +194,8 @@ public class JobsSellingTests : LocalAppTest
         await Save("product", "P02", new Product { Code = "P02", Name = "Lemon", BrandId = "B9", CategoryId = "K1", SizeId = "S25", UomId = "U1", Price = 50, Status = "Active" }.ToJson());
         await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
         await Save("inventory", "I2", new Inventory { Id = "I2", ProductCode = "P02", BatchNo = "B8", Qty = 2 }.ToJson());
-        foreach (var (id, product) in new[] { ("L1", "P01"), ("L2", "P02") })
-            await Save("order", id, new Order { Id = id, OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = product, CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 5, Total = 500, Status = "Confirmed" }.ToJson());
+        await SaveLine("L1", "P01");
+        await SaveLine("L2", "P02");
         var dialogs = _ctx.Render<SfDialogProvider>();
         var pc = _ctx.Render<PackageComponent>();
         pc.Instance.OrderNo = "O1";
@@ -213,9 +225,8 @@ public class JobsSellingTests : LocalAppTest
     {
         var prefix = $"PKG{DateTime.Now:yyMM}";
         await Save("inventory", "I1", new Inventory { Id = "I1", ProductCode = "P01", BatchNo = "B7", Qty = 10 }.ToJson());
-        await Save("order", "L1", new Order { Id = "L1", OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = "P01", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 5, Total = 500, Status = "Confirmed" }.ToJson());
-        foreach (var (id, slip) in new[] { ("K1", "001"), ("K2", "002") })
-            await Save("package", id, new Package { Id = id, PackageSlipNo = prefix + slip, PackageDate = DateTimeOffset.Now, PackageProductCode = "P01", OrderNo = "O1", OrderId = "L1", BatchNo = "B7", Qty = 1, Status = "Shipped", CustomerNo = "C1" }.ToJson());
+        await SaveLine("L1", "P01");
+        await SavePackages("Shipped", ("K1", prefix + "001"), ("K2", prefix + "002"));
         await Save("shipment", "SHP1", new Shipment { ShipmentNo = "SHP1", ShipmentDate = DateTimeOffset.Now, PackageIds = new List<string> { "K1", "K2" }, OrderNo = "O1", CustomerNo = "C1", Status = "Shipped" }.ToJson());
         var dialogs = _ctx.Render<SfDialogProvider>();
         var pc = _ctx.Render<PackageComponent>();
@@ -239,7 +250,7 @@ public class JobsSellingTests : LocalAppTest
     public async Task A_new_shipment_of_the_month_gets_the_number_after_its_highest()
     {
         var prefix = $"SHP{DateTime.Now:yyMM}";
-        await Save("order", "L1", new Order { Id = "L1", OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = "P01", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 5, Total = 500, Status = "Confirmed" }.ToJson());
+        await SaveLine("L1", "P01");
         foreach (var no in new[] { "001", "002" })
             await Save("shipment", prefix + no, new Shipment { ShipmentNo = prefix + no, ShipmentDate = DateTimeOffset.Now, PackageIds = new List<string>(), OrderNo = "O1", CustomerNo = "C1", Status = "Shipped" }.ToJson());
         var sc = _ctx.Render<ShipmentComponent>();
@@ -253,8 +264,8 @@ public class JobsSellingTests : LocalAppTest
     [Fact]
     public async Task A_shipment_opened_from_its_slip_saves_a_changed_carrier()
     {
-        await Save("order", "L1", new Order { Id = "L1", OrderNo = "O1", OrderDate = DateTimeOffset.Now, ProductCode = "P01", CustomerNo = "C1", SalesRepNo = "E1", MarketNo = "M1", Price = 100, Qty = 5, Total = 500, Status = "Confirmed" }.ToJson());
-        await Save("package", "K1", new Package { Id = "K1", PackageSlipNo = "PKG2601001", PackageDate = DateTimeOffset.Now, PackageProductCode = "P01", OrderNo = "O1", OrderId = "L1", BatchNo = "B7", Qty = 1, Status = "Shipped", CustomerNo = "C1" }.ToJson());
+        await SaveLine("L1", "P01");
+        await SavePackages("Shipped", ("K1", "PKG2601001"));
         await Save("shipment", "SHP1", new Shipment { ShipmentNo = "SHP1", ShipmentDate = DateTimeOffset.Now, PackageIds = new List<string> { "K1" }, OrderNo = "O1", CustomerNo = "C1", Carrier = "Bus", Status = "Shipped" }.ToJson());
         var dialogs = _ctx.Render<SfDialogProvider>();
         var sc = _ctx.Render<ShipmentComponent>();
