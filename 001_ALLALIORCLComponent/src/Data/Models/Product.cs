@@ -103,20 +103,20 @@ namespace ALLALIO.RCLComponent.Data.Models
 
         #region JSON Ignore Property
         /// <summary>
-        /// These derived names dereference the embedded objects and throw when those were not
-        /// loaded.
+        /// These derived names are null when the embedded objects were not loaded, as for a
+        /// product whose brand, category, unit or size is missing.
         /// </summary>
         [JsonIgnore]
-        public string BrandName => Brand.BrandName;
+        public string BrandName => Brand?.BrandName;
 
         [JsonIgnore]
-        public string CategoryName => Category.Name;
+        public string CategoryName => Category?.Name;
 
         [JsonIgnore]
-        public string UnitName => Uom.Unit;
+        public string UnitName => Uom?.Unit;
 
         [JsonIgnore]
-        public string SizeName => Size.Size;
+        public string SizeName => Size?.Size;
 
         /// <summary>
         /// Qty is never null, so this is null only when Price is; e.g. 5 units at 2.5 gives 12.5.

@@ -84,7 +84,7 @@ namespace ALLALIO.RCLComponent.Data.Models
         public string EmployeeName => Employee.EmployeeName;
 
         /// <summary>
-        /// Only a missing order is guarded; a missing product or its unit still throws.
+        /// Only a missing order is guarded; a missing product still throws, a missing unit gives null.
         /// </summary>
         [JsonIgnore]
         public string UnitName => Order == null ? "" : Order.Product.UnitName;

@@ -199,11 +199,11 @@ namespace ALLALIO.RCLComponent.Pages.Orders
 							ImageUrl = s.Order.Product.ImageUrl,
 							Price = s.Order.Product.Price,
 							Discounts = s.Order.Product.Discounts,
-							Unit = s.Order.Product.Uom?.Unit,
-							Category = s.Order.Product.Category?.Name,
-							Brand = s.Order.Product.Brand?.BrandName,
+							Unit = s.Order.Product.UnitName,
+							Category = s.Order.Product.CategoryName,
+							Brand = s.Order.Product.BrandName,
 							Qty = s.Order.Product.Qty,
-							Size = s.Order.Product.Size?.Size
+							Size = s.Order.Product.SizeName
 						}
 					},
 					Status = s.Status,
@@ -284,11 +284,11 @@ namespace ALLALIO.RCLComponent.Pages.Orders
                         ImageUrl = x.Product.ImageUrl,
                         Price = x.Product.Price,
                         Discounts = x.Product.Discounts,
-                        Unit = x.Product.Uom?.Unit,
-                        Category = x.Product.Category?.Name,
-                        Brand = x.Product.Brand?.BrandName,
+                        Unit = x.Product.UnitName,
+                        Category = x.Product.CategoryName,
+                        Brand = x.Product.BrandName,
                         Qty = x.Product.Qty,
-                        Size = x.Product.Size?.Size
+                        Size = x.Product.SizeName
                     },
                     Discount = x.Discount,
                     Price = x.Price,

@@ -197,11 +197,11 @@ public class ReturnComponent : PageBase, IDisposable
 						ImageUrl = s.Order.Product.ImageUrl,
 						Price = s.Order.Product.Price,
 						Discounts = s.Order.Product.Discounts,
-						Unit = s.Order.Product.Uom?.Unit,
-						Category = s.Order.Product.Category?.Name,
-						Brand = s.Order.Product.Brand?.BrandName,
+						Unit = s.Order.Product.UnitName,
+						Category = s.Order.Product.CategoryName,
+						Brand = s.Order.Product.BrandName,
 						Qty = s.Order.Product.Qty,
-						Size = s.Order.Product.Size?.Size
+						Size = s.Order.Product.SizeName
 					}
 				},
 				Status = s.Status,
@@ -267,11 +267,11 @@ public class ReturnComponent : PageBase, IDisposable
 					ImageUrl = x.Product.ImageUrl,
 					Price = x.Product.Price,
 					Discounts = x.Product.Discounts,
-					Unit = x.Product.Uom?.Unit,
-					Category = x.Product.Category?.Name,
-					Brand = x.Product.Brand?.BrandName,
+					Unit = x.Product.UnitName,
+					Category = x.Product.CategoryName,
+					Brand = x.Product.BrandName,
 					Qty = x.Product.Qty,
-					Size = x.Product.Size?.Size
+					Size = x.Product.SizeName
 				},
 				Discount = x.Discount,
 				Price = x.Price,
