@@ -151,8 +151,8 @@ public class JobsSellingTests : LocalAppTest
 
         await rc.InvokeAsync(() => rc.Instance.ViewReturn(rma));
         rc.WaitForAssertion(() => Assert.Contains(rc.FindAll("a"), a => a.TextContent == "Receive"), Wait);
-        // QTY RECEIVED and REMARKS: the third and fourth boxes of the row.
-        foreach (var (pear, qty, remarks) in new[] { (true, "2", "Resealed"), (false, "1", "Torn") })
+        // QTY RECEIVED and REMARKS: the third and fourth boxes of the row. One of Pear's two units never arrived.
+        foreach (var (pear, qty, remarks) in new[] { (true, "1", "Resealed"), (false, "1", "Torn") })
         {
             await rc.InvokeAsync(() => Row(pear).QuerySelectorAll("input")[2].Change(qty));
             await rc.InvokeAsync(() => Row(pear).QuerySelectorAll("input")[3].Change(remarks));
@@ -162,10 +162,11 @@ public class JobsSellingTests : LocalAppTest
 
         rc.WaitForAssertion(() => Assert.All(Docs("Return").Result, r => Assert.Equal("Received", (string?)r["receiveStatus"])), Wait);
         var received = (await Docs("Return")).ToDictionary(r => (string)r["order"]!);
-        Assert.Equal((2, "Resealed"), ((int)received["L1"]["qtyRecieved"]!, (string?)received["L1"]["remarks"]));
+        Assert.Equal((1, "Resealed"), ((int)received["L1"]["qtyRecieved"]!, (string?)received["L1"]["remarks"]));
         Assert.Equal((1, "Torn"), ((int)received["L2"]["qtyRecieved"]!, (string?)received["L2"]["remarks"]));
         var stock = (await Docs("inventory")).ToDictionary(i => (string)i["productCode"]!);
-        Assert.Equal((12, "B7"), ((int)stock["P01"]["qty"]!, (string?)stock["P01"]["batchNo"]));
+        // Stock takes what was received, not what was declared.
+        Assert.Equal((11, "B7"), ((int)stock["P01"]["qty"]!, (string?)stock["P01"]["batchNo"]));
         // Batch B8 had no stock record: the one made for it carries its batch.
         Assert.Equal((1, "B8"), ((int)stock["P02"]["qty"]!, (string?)stock["P02"]["batchNo"]));
         Assert.All(await Docs("order"), o => Assert.Equal(o["id"]!.ToString() == "L1" ? 3 : 1, (int)o["qtyReturned"]!));

@@ -489,8 +489,8 @@ public class ReturnComponent : PageBase, IDisposable
 						Reason = "Return Order",
 						Description = string.Empty,
 						QtyAvailable = qtyInInv ?? 0,
-						QtyAdjusted = item.QtyReturn,
-						NewQty = (qtyInInv ?? 0) + item.QtyReturn,
+						QtyAdjusted = item.QtyReceived,
+						NewQty = (qtyInInv ?? 0) + item.QtyReceived,
 						CreatedBy = CurrentUserProfile.id,
 						CreatedDate = DateTimeOffset.Now,
 						ReferenceNumber = model.RMANo,
@@ -523,7 +523,7 @@ public class ReturnComponent : PageBase, IDisposable
 						InventoryAdjustmentCollection.Save(doc);
 						// If a matching batch exists, its qty is overwritten with NewQty.
 						// Otherwise a new inventory document is created that holds only the
-						// returned quantity.
+						// received quantity.
 						if (inv != null)
                         {
 							var couchaInv = InventoryCollection.GetDocument(inv.Id);
